@@ -1,0 +1,13 @@
+using Dreamteck.Splines;
+using ELLEDEX;
+using UnityEngine;
+
+namespace CR
+{
+/// <summary>
+/// Empty component with no fields or behaviour of its own.
+/// </summary>
+public class FeaturedAppCircle : MonoBehaviour
+{
+}
+}

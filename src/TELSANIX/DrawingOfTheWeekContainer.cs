@@ -1,0 +1,24 @@
+using System;
+using ELLEDEX.Functions;
+using UnityEngine;
+
+namespace TELSANIX {
+    [Serializable]
+    public class DrawingOfTheWeekContainer {
+        public DrawingElementData data;
+        [Tooltip("format is dd-MM-yyyy. Example 14-02-18 for 14th february 2018")]
+        public string startingDate = "dd-MM-yy";
+        [Tooltip("format is dd-MM-yyyy. Example 14-02-18 for 14th february 2018")]
+        public string endingDate = "dd-MM-yy";
+
+        /// <summary>
+        /// Both dates are parsed as dd-MM-yyyy, four-digit year, although the defaults and tooltips
+        /// show two digits.
+        /// </summary>
+        public bool IsInRange() {
+            DateTime start = Date.ToDateTime(startingDate, "dd-MM-yyyy");
+            DateTime end = Date.ToDateTime(endingDate, "dd-MM-yyyy");
+            return Date.DateIsBetweenRange(DateTime.Now, start, end);
+        }
+    }
+}
