@@ -74,7 +74,7 @@ public class DownloadAndLoadGameBundle : MonoBehaviour
 
     void OnSceneLoaded (IAsyncOperation operation)
     {
-        ScenesManager.Instance.FadeAndLoadScene(sceneToLoad, hasFadeOut:true, removeAssets:true);
+        ScenesManager.Instance.FadeAndLoadScene(sceneToLoad, true, true);
     } 
 
     //Process after the catalogs are loaded
@@ -88,7 +88,7 @@ public class DownloadAndLoadGameBundle : MonoBehaviour
             }
 
             Debug.Log("Load Catalogs: operation succeeded! Loading Scene");
-            ScenesManager.Instance.FadeAndLoadScene(sceneToLoad,hasFadeOut:true, removeAssets:true);
+            ScenesManager.Instance.FadeAndLoadScene(sceneToLoad, true, true);
         }
         else if(operation.Status == AsyncOperationStatus.Failed)
         {

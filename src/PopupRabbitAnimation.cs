@@ -1,5 +1,4 @@
 using DG.Tweening;
-using MB;
 using MM.Constants;
 using UnityEngine;
 using UnityEngine.UI;

@@ -14,7 +14,7 @@ public class VerificationPanelTools
 	/// We can optionally add an action which will override the default action (to open the canvas)
     /// </summary>
     /// <param name="onGoodReponseAction">Action to do when the parent correctly answers the calculator question</param>
-    public void OpenCalculator( UnityEngine.Events.UnityAction onGoodReponseAction, UnityEngine.Events.UnityAction onBadAnswerAction )
+    public void OpenCalculator( UnityEngine.Events.UnityAction onGoodReponseAction, UnityEngine.Events.UnityAction onBadAnswerAction = null )
     {
         // The verificator canvas is shown before its callbacks are set. The callbacks are in place
         // before any answer can be given.

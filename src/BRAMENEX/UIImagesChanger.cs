@@ -1,4 +1,3 @@
-using BRAMENEX.Managers;
 using System.Collections;
 using ELLEDEX;
 using UnityEngine;

@@ -246,6 +246,82 @@ namespace ELLEDEX
             return null;
         }
 
+
+        /// <summary>
+        /// Loads one asset by address or AssetReference. The result is tracked (persistent or not)
+        /// before the caller's callback runs.
+        /// </summary>
+        public static IAsyncOperation<TObject> LoadAsset<TObject>(object key, System.Action<IAsyncOperation<TObject>> OnCompleted = null, bool persistent = false) where TObject : UnityEngine.Object
+        {
+            IAsyncOperation<TObject> loadOp = UnityEngine.AddressableAssets.Addressables.LoadAsset<TObject>(key);
+
+            if (Singleton<AddressablesManager>.Instance != null)
+            {
+                if (persistent)
+                {
+                    loadOp.Completed += Singleton<AddressablesManager>.Instance.OnAddressablePersistentAssetLoaded;
+                }
+                else
+                {
+                    loadOp.Completed += Singleton<AddressablesManager>.Instance.OnAddressableAssetLoaded;
+                }
+            }
+
+            if (OnCompleted != null)
+            {
+                loadOp.Completed += OnCompleted;
+            }
+
+            return loadOp;
+        }
+
+        /// <summary>
+        /// Loads every asset of an address or label; each one is tracked before perItem runs.
+        /// </summary>
+        public static IAsyncOperation<IList<TObject>> LoadAssets<TObject>(object key, System.Action<IAsyncOperation<TObject>> perItem, System.Action<IAsyncOperation<IList<TObject>>> OnCompleted) where TObject : UnityEngine.Object
+        {
+            IAsyncOperation<IList<TObject>> loadOp = UnityEngine.AddressableAssets.Addressables.LoadAssets<TObject>(key, (IAsyncOperation<TObject> itemOp) =>
+            {
+                if (Singleton<AddressablesManager>.Instance != null)
+                {
+                    Singleton<AddressablesManager>.Instance.OnAddressableAssetLoaded(itemOp);
+                }
+
+                if (perItem != null)
+                {
+                    perItem(itemOp);
+                }
+            });
+
+            if (OnCompleted != null)
+            {
+                loadOp.Completed += OnCompleted;
+            }
+
+            return loadOp;
+        }
+
+        /// <summary>
+        /// Instantiates the prefab at an address; the instance is tracked before the caller's
+        /// callback runs.
+        /// </summary>
+        public static IAsyncOperation<TObject> Instantiate<TObject>(object key, System.Action<IAsyncOperation<TObject>> OnCompleted = null, Transform parent = null) where TObject : UnityEngine.Object
+        {
+            IAsyncOperation<TObject> instantiateOp = UnityEngine.AddressableAssets.Addressables.Instantiate<TObject>(key, parent);
+
+            if (Singleton<AddressablesManager>.Instance != null)
+            {
+                instantiateOp.Completed += Singleton<AddressablesManager>.Instance.OnAddressableInstanceRetrieved;
+            }
+
+            if (OnCompleted != null)
+            {
+                instantiateOp.Completed += OnCompleted;
+            }
+
+            return instantiateOp;
+        }
+
         #endregion
 
         #region SCENES OPERATIONS

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ELLEDEX.Interfaces;
 using Polyglot;
-using UIManager;
+using static ELLEDEX.UIManager;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -13,4 +13,17 @@ namespace JALRITO.Constants
         public const int Foreground = 128732895;
         public const int Effects = 793064729;
     }
+
+    /// <summary>
+    /// The same sorting layers by name; ToString() gives the layer name.
+    /// </summary>
+    public enum SortingLayer
+    {
+        FarBackground,
+        NearBackground,
+        Default,
+        Player,
+        Foreground,
+        Effects
+    }
 }

@@ -3,7 +3,6 @@ using ELLEDEX;
 using ELLEDEX.IAP;
 using MM.Constants;
 using Polyglot;
-using MM.Constants.Paths;
 
 namespace JALRITO.Managers
 {
