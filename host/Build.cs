@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -52,6 +54,46 @@ namespace Host
             var button = go.AddComponent<Button>();
             if (label != null) Text("Text", go.transform, label);
             return button;
+        }
+    
+        /// <summary>
+        /// Gives every empty serialized reference of a game component (and of its nested serializable
+        /// data) a child object of the referenced engine type, as the prefab's children would be:
+        /// objects, transforms and UI parts. Game components are made by the scene builders.
+        /// </summary>
+        public static T Wire<T>(T component) where T : Component
+        {
+            WireFields(component, component.transform, 0);
+            return component;
+        }
+
+        static void WireFields(object target, Transform parent, int depth)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            for (Type t = target.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(all | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    object value = f.GetValue(target);
+                    Type type = f.FieldType;
+                    if (value == null || (value is UnityEngine.Object o && o == null))
+                    {
+                        UnityEngine.Object made = Make(type, f.Name, parent);
+                        if (made != null) f.SetValue(target, made);
+                    }
+                    else if (depth < 3 && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !(value is UnityEngine.Object))
+                        WireFields(value, parent, depth + 1);
+                }
+        }
+
+        static UnityEngine.Object Make(Type type, string name, Transform parent)
+        {
+            if (type == typeof(GameObject)) return Object(name, parent);
+            if (type == typeof(Transform)) return Object(name, parent).transform;
+            if (type == typeof(RectTransform)) return Rect(name, parent);
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.Assembly != typeof(Button).Assembly) return null;
+            if (type == typeof(Button)) return Button(name, parent, "");
+            return Rect(name, parent).gameObject.AddComponent(type);
         }
     }
 }

@@ -79,6 +79,7 @@ public class PopupPanelTools
 
 		// Showing the panel goes through the PopupPanel property, which returns null when no
 		// UIManager instance exists, so this method requires one.
+		PopupPanel.gameObject.SetActive(true);
 		PopupPanel.background.gameObject.SetActive(true);
 		PopupPanel.parentCanvas.gameObject.SetActive(true);
 		PopupPanel.positionCanvas.gameObject.SetActive(true);

@@ -53,24 +53,29 @@ namespace Host
         {
             Canvas canvas = Canvas("PopupPanel", parent);
             GameObject go = canvas.gameObject;
-            go.AddComponent<CanvasGroup>();
-            var background = Object("Background", go.transform).AddComponent<RawImage>();
-            RectTransform parentCanvas = Rect("ParentCanvas", go.transform);
-            RectTransform positionCanvas = Rect("PositionCanvas", parentCanvas);
+            RectTransform positionCanvas = Rect("PositionCanvas", Rect("ParentCanvas", go.transform));
+            var waitingMango = Object("WaitingMango", go.transform).AddComponent<Image>();
+            waitingMango.gameObject.AddComponent<CanvasGroup>();
             var panel = Add<PopupPanel>(go,
-                ("background", background),
-                ("parentCanvas", parentCanvas),
+                ("canvasGroup", go.AddComponent<CanvasGroup>()),
+                ("parentCanvas", positionCanvas.parent),
                 ("positionCanvas", positionCanvas),
-                ("canvasGroup", go.GetComponent<CanvasGroup>()),
+                ("waitingMango", waitingMango),
                 ("cancelButtons", new[] { Button("CancelButton", positionCanvas) }));
-            panel.titleInfo.text = Text("Title", positionCanvas);
             panel.titleInfo.animationsParent = Rect("TitleAnimations", positionCanvas);
+            panel.titleInfo.birdAnimation = Animation<BirdPopupAnimation>("Bird", panel.titleInfo.animationsParent);
+            panel.titleInfo.taupeAnimation = Animation<PopupTaupeAnimation>("Taupe", panel.titleInfo.animationsParent);
             panel.imagePlusTextPanel.panel = Object("ImagePlusTextPanel", positionCanvas);
-            panel.imagePlusTextPanel.text = Text("Text", panel.imagePlusTextPanel.panel.transform);
-            panel.yesNoPanel.panel = Object("YesNoPanel", positionCanvas);
-            panel.rateUsPanel.panel = Object("RateUsPanel", positionCanvas);
-            panel.imagesPanel.panel = Object("ImagesPanel", positionCanvas);
-            return panel;
+            panel.imagePlusTextPanel.animationsParent = Rect("Animations", panel.imagePlusTextPanel.panel.transform);
+            panel.imagePlusTextPanel.lapinAnimation = Animation<PopupRabbitAnimation>("Rabbit", panel.imagePlusTextPanel.animationsParent);
+            panel.imagePlusTextPanel.carlSadAnimation = Animation<PopupSadCarlAnimation>("SadCarl", panel.imagePlusTextPanel.animationsParent);
+            panel.imagePlusTextPanel.wifiAnimation = Animation<PopupNoInternetAnimation>("NoInternet", panel.imagePlusTextPanel.animationsParent);
+            return Wire(panel);
+        }
+
+        static T Animation<T>(string name, Transform parent) where T : PopupBaseAnimation
+        {
+            return Wire(Rect(name, parent).gameObject.AddComponent<T>());
         }
 
         static CalculatorVerificationV2 Calculator(Transform parent)
@@ -79,27 +84,18 @@ namespace Host
             GameObject go = canvas.gameObject;
             go.AddComponent<CanvasGroup>();
             RectTransform mainPanel = Rect("MainPanel", go.transform);
-            var buttons = new[] { Button("Answer0", mainPanel, "0"), Button("Answer1", mainPanel, "0"), Button("Answer2", mainPanel, "0") };
-            var matt = Rect("Matt", mainPanel).gameObject.AddComponent<PopupMattAnimation>();
-            matt.redLight = Object("RedLight", matt.transform).AddComponent<Image>();
-            matt.blueLight = Object("BlueLight", matt.transform).AddComponent<Image>();
-            matt.leftEye = Rect("LeftEye", matt.transform);
-            matt.rightEye = Rect("RightEye", matt.transform);
-            matt.eyebrows = Rect("Eyebrows", matt.transform);
-            matt.mouth = Rect("Mouth", matt.transform);
-            matt.mattButton = Button("MattButton", matt.transform);
-            return Add<CalculatorVerificationV2>(go,
+            var calculator = Add<CalculatorVerificationV2>(go,
                 ("mainPanel", mainPanel),
                 ("closeButtons", new[] { Button("CloseButton", mainPanel) }),
-                ("m_currentOperationText", Text("Operation", mainPanel)),
-                ("mattAnimation", matt),
-                ("m_solutionButtons", buttons),
+                ("mattAnimation", Animation<PopupMattAnimation>("Matt", mainPanel)),
+                ("m_solutionButtons", new[] { Button("Answer0", mainPanel, "0"), Button("Answer1", mainPanel, "0"), Button("Answer2", mainPanel, "0") }),
                 ("m_operations", new[]
                 {
                     new CalculatorVerificationV2.Operation(12, 7, CalculatorVerificationV2.Operation.OperationType.Sum),
                     new CalculatorVerificationV2.Operation(15, 6, CalculatorVerificationV2.Operation.OperationType.Substract),
                     new CalculatorVerificationV2.Operation(23, 9, CalculatorVerificationV2.Operation.OperationType.Sum),
                 }));
+            return Wire(calculator);
         }
     }
 }

@@ -504,7 +504,7 @@ namespace ELLEDEX
 
             if (AddressablesManager.Instance != null)
             {
-                AddressablesManager.Instance.UnloadDataOnSceneLoaded(this.name);
+                AddressablesManager.Instance.UnloadDataOnSceneLoaded(sceneName);
             }
 
             yield return StartCoroutine(LoadSceneAndSetActive(sceneName));

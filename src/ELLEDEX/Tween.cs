@@ -106,12 +106,6 @@ namespace ELLEDEX
             var go = descr.trans.gameObject;
             if (GameObjectTweens.ContainsKey(go))
             {
-                Action onCompleteCallbackAction = () =>
-                {
-                    RemoveFromList(go, descr);
-                };
-                onCompleteCallbackAction += onCompleteCallback;
-
                 // Earlier tweens of the same type on this object are stopped and dropped before
                 // the new one is added. This keeps at most one registered tween per type.
                 int i = GameObjectTweens[go].Count - 1;
@@ -122,10 +116,8 @@ namespace ELLEDEX
                         GameObjectTweens[go][i].toggle = false;
                         if (onCompleteCallback != null)
                         {
-                            // The replaced tween takes over the new callback and is cancelled with
-                            // completion, so that callback fires now. descr is not in the list
-                            // yet, so its RemoveFromList finds nothing.
-                            GameObjectTweens[go][i].setOnComplete(onCompleteCallbackAction);
+                            // The replaced tween is cancelled with its own completion; the new
+                            // callback waits for the new tween.
                             LeanTween.cancel(GameObjectTweens[go][i].id, true);
                         }
                         else

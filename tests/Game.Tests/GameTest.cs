@@ -29,7 +29,7 @@ namespace Game.Tests
         protected void StartGame()
         {
             Engine.StartScene(GameHost.ManagerScene);
-            Xunit.Assert.True(Engine.RunUntil(() => ELLEDEX.ScenesManager.Instance.CurrentSceneName == "JALRITO_Game_Selection" && !ELLEDEX.ScenesManager.Instance.IsLoadingScene, 10f));
+            Xunit.Assert.True(Engine.RunUntil(() => ELLEDEX.ScenesManager.Instance.CurrentSceneName == "JALRITO_Game_Selection" && !ELLEDEX.ScenesManager.Instance.IsLoadingScene && !ELLEDEX.ScenesManager.Instance.IsFading, 10f));
         }
 
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();

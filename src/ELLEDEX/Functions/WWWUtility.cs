@@ -229,12 +229,11 @@ namespace ELLEDEX.Functions
 
         /// <summary>
         /// In the editor this returns Assets/&lt;folder&gt;/. On device it returns
-        /// persistentDataPath + &lt;folder&gt;/, with no separator in between. Missing folders are
-        /// created.
+        /// persistentDataPath/&lt;folder&gt;/. Missing folders are created.
         /// </summary>
         public static string CreateOrGetLocalDataPath(string folderName = ""){
             string folderChar = string.IsNullOrEmpty(folderName) ? string.Empty : "/";
-            string localFolder = Application.isEditor ? Application.dataPath + "/" : Application.persistentDataPath;
+            string localFolder = Application.isEditor ? Application.dataPath + "/" : Application.persistentDataPath + "/";
             string path = localFolder + folderName + folderChar;
 
             if (!Directory.Exists(path))

@@ -47,7 +47,7 @@ namespace UnityEngine.StandIn
                 if (!moved)
                 {
                     co.stack.Pop();
-                    if (co.stack.Count == 0) { Finish(co); return; }
+                    if (co.stack.Count == 0) { Finish(co); ResumeWaiters(co); return; }
                     continue;
                 }
                 object current = top.Current;
@@ -61,6 +61,13 @@ namespace UnityEngine.StandIn
                 if (current is WaitForSeconds w) co.resumeTime = Time.time + w.seconds;
                 return;
             }
+        }
+
+        // As in Unity, a coroutine waiting on another one goes on as soon as that one ends.
+        static void ResumeWaiters(Coroutine finished)
+        {
+            foreach (Coroutine waiter in running.ToArray())
+                if (waiter.waitingOn == finished && !waiter.done) Advance(waiter);
         }
 
         static bool Ready(Coroutine co, bool endOfFrame)
