@@ -79,7 +79,6 @@ public class PopupPanelTools
 
 		// Showing the panel goes through the PopupPanel property, which returns null when no
 		// UIManager instance exists, so this method requires one.
-		PopupPanel.gameObject.SetActive(true);
 		PopupPanel.background.gameObject.SetActive(true);
 		PopupPanel.parentCanvas.gameObject.SetActive(true);
 		PopupPanel.positionCanvas.gameObject.SetActive(true);
@@ -511,6 +510,9 @@ public class PopupPanelTools
         }
 
 		PopupPanel.panelOpen = false;
+		// UIManager hides the popup root at start; every opener comes through here before it
+		// fills a submenu, so the root is shown again first.
+		PopupPanel.gameObject.SetActive(true);
 
 		CloseAllMenus();
         SetCloseButtonsInteractable(true);
