@@ -135,7 +135,8 @@ namespace DG.Tweening
             return a * Math.Pow(2, sign * 10 * y) * Math.Sin((y - shift) * TwoPi / period);
         }
 
-        static float Bounce(double x)
+        // Penner's out-bounce, shared with the LeanTween stand-in.
+        internal static float Bounce(double x)
         {
             if (x < 1 / 2.75) return (float)(7.5625 * x * x);
             if (x < 2 / 2.75) { x -= 1.5 / 2.75; return (float)(7.5625 * x * x + 0.75); }

@@ -107,14 +107,7 @@ internal static class LeanTweenRunner
         }
     }
 
-    static float Bounce(double x)
-    {
-        if (x < 1 / 2.75) return (float)(7.5625 * x * x);
-        if (x < 2 / 2.75) { x -= 1.5 / 2.75; return (float)(7.5625 * x * x + 0.75); }
-        if (x < 2.5 / 2.75) { x -= 2.25 / 2.75; return (float)(7.5625 * x * x + 0.9375); }
-        x -= 2.625 / 2.75;
-        return (float)(7.5625 * x * x + 0.984375);
-    }
+    static float Bounce(double x) => DG.Tweening.TweenMath.Bounce(x);
 
     // ---- Alpha on whatever draws the object ----
     // A stand-in component (not a game script) with a Color `color` property is tinted directly;

@@ -20,9 +20,10 @@ namespace UnityEngine
         internal static readonly List<Finger> fingers = new List<Finger>();
         static Touch[] current = new Touch[0];
         static bool mouseWasDown;
+        static Vector2 lastMousePosition;
         static bool mouseDownThisFrame, mouseUpThisFrame;
 
-        internal static void Reset() { fingers.Clear(); current = new Touch[0]; mouseWasDown = false; }
+        internal static void Reset() { fingers.Clear(); current = new Touch[0]; mouseWasDown = false; lastMousePosition = Vector2.zero; }
 
         internal static Finger Get(int id, bool create)
         {
@@ -46,6 +47,7 @@ namespace UnityEngine
                 f.fresh = false;
             }
             current = touches.ToArray();
+            if (current.Length > 0) lastMousePosition = current[0].position;
             bool mouseDown = current.Length > 0 && current[0].phase != TouchPhase.Ended;
             mouseDownThisFrame = mouseDown && !mouseWasDown;
             mouseUpThisFrame = !mouseDown && mouseWasDown;
@@ -57,7 +59,7 @@ namespace UnityEngine
         public static Touch GetTouch(int index) => current[index];
 
         public static bool mousePresent => false;
-        public static Vector3 mousePosition => current.Length > 0 ? (Vector3)current[0].position : Vector3.zero;
+        public static Vector3 mousePosition => lastMousePosition;
         public static bool GetMouseButton(int button) => button == 0 && mouseWasDown;
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDownThisFrame;
         public static bool GetMouseButtonUp(int button) => button == 0 && mouseUpThisFrame;
