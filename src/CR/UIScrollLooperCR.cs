@@ -25,7 +25,7 @@ namespace CR
         public bool testInit;
         [SerializeField]
         private float xMargin;
-        private bool scrollerPrepared;
+        public bool scrollerPrepared;
         public float scrollMaxDistanceToClickElement = 50f;
 
         public float XMargin => this.xMargin;
