@@ -24,7 +24,7 @@ public class GameSelectionCanvasJALRITO : Singleton<GameSelectionCanvasJALRITO>,
         // Continues setting up the list even on the path that destroys this component.
         if (Singleton<GameSelectionCanvasJALRITO>.Instance == null)
             Init();
-        else
+        else if (Singleton<GameSelectionCanvasJALRITO>.Instance != this)
             Destroy(this);
         
         // The list is rebuilt from the hierarchy, so anything set in the inspector is discarded.

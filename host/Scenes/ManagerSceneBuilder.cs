@@ -25,7 +25,50 @@ namespace Host
             Add<UIManager>(uiManager,
                 ("fadingTime", 0.3f),
                 ("PopupPanel", PopupPanel(uiManager.transform)),
-                ("ParentsVerificator", Calculator(uiManager.transform)));
+                ("ParentsVerificator", Calculator(uiManager.transform)),
+                ("forParentsCanvasTools", ForParents(uiManager.transform)));
+            SubscribePanel(uiManager.transform);
+        }
+
+        // The parents panel: news, about and settings tabs, and a button of each kind.
+        static ForParentsMultimenu ForParents(Transform parent)
+        {
+            Canvas canvas = Canvas("ForParents", parent);
+            Transform root = Rect("Root", canvas.transform);
+            var panel = Add<ForParentsMultimenu>(canvas.gameObject,
+                ("parentCanvasTween", root),
+                ("closeButtons", new[] { Button("Close", root) }),
+                ("restorePurchaseButtons", new[] { Button("Restore", root) }),
+                ("writeReviewButtons", new[] { Button("WriteReview", root) }),
+                ("contactButtons", new[] { Button("Contact", root) }),
+                ("privacyPolicyButtons", new[] { Button("PrivacyPolicy", root) }),
+                ("youtubeButtons", new[] { Button("Youtube", root) }),
+                ("getFullVersionButtons", new[] { Button("GetFullVersion", root) }));
+            return Wire(panel);
+        }
+
+        // The paywall: a buy button, a price text and a "subscribed" marker per plan, and its links.
+        static void SubscribePanel(Transform parent)
+        {
+            Canvas canvas = Canvas("SubscribePanel", parent);
+            Transform root = Rect("Root", canvas.transform);
+            Wire(Add<JALRITO.SubscribePanelJALRITO>(canvas.gameObject,
+                ("parentCanvasTween", root),
+                ("closeButtons", new[] { Button("Close", root) }),
+                ("monthlyButtons", new[] { Button("BuyMonthly", root) }),
+                ("monthlySubscribedRT", new[] { Rect("MonthlySubscribed", root) }),
+                ("monthlyTexts", new[] { Text("MonthlyPrice", root, "*** / month") }),
+                ("annualButtons", new[] { Button("BuyAnnual", root) }),
+                ("annualSubscribedRT", new[] { Rect("AnnualSubscribed", root) }),
+                ("annualTexts", new[] { Text("AnnualPrice", root, "*** / month (--- / year)") }),
+                ("lifetimeButtons", new[] { Button("BuyLifetime", root) }),
+                ("lifetimeSubscribedRT", new[] { Rect("LifetimeSubscribed", root) }),
+                ("lifetimeTexts", new[] { Text("LifetimePrice", root, "***") }),
+                ("freeTrialTexts", new[] { Text("FreeTrial", root) }),
+                ("privacyPolicyButtons", new[] { Button("PrivacyPolicy", root) }),
+                ("termsOfUseButtons", new[] { Button("TermsOfUse", root) }),
+                ("learnMoreButtons", new[] { Button("LearnMore", root) }),
+                ("restorePurchasesButtons", new[] { Button("Restore", root) })));
         }
 
         static GameObject SplashPrefab()

@@ -2,7 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using ELLEDEX;
-using MM.Constants.Paths;
 
 namespace JALRITO
 {

@@ -54,6 +54,7 @@ namespace UnityEngine.AddressableAssets
             Status = status;
             var calls = handlers.ToArray();
             handlers.Clear();
+            if (released) return; // a released operation tells nobody of its end
             foreach (var h in calls) Invoke(h.call);
         }
 

@@ -30,6 +30,9 @@ namespace Game.Tests
         {
             Engine.StartScene(GameHost.ManagerScene);
             Xunit.Assert.True(Engine.RunUntil(() => ELLEDEX.ScenesManager.Instance.CurrentSceneName == "JALRITO_Game_Selection" && !ELLEDEX.ScenesManager.Instance.IsLoadingScene && !ELLEDEX.ScenesManager.Instance.IsFading, 10f));
+            // The hub fades in once more when its carousel is built.
+            Engine.Step(3);
+            Xunit.Assert.True(Engine.RunUntil(() => !ELLEDEX.ScenesManager.Instance.IsFading, 5f));
         }
 
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();

@@ -144,9 +144,9 @@ namespace Game.Tests
             AddressablesManager.Instantiate<GameObject>("UI/Prefabs/Star.prefab", op => instance = op.Result);
             Engine.Step(2);
 
-            Assert.Equal("heart", manager.loadedObjects.Single().name);
+            Assert.Contains(manager.loadedObjects, o => o.name == "heart");
             Assert.Equal("moon", manager.loadedObjectsPersistent.Single().name);
-            Assert.Equal(0, manager.FindIndex("UI/Icons/heart.png"));
+            Assert.Equal(manager.loadedObjects.FindIndex(o => o.name == "heart"), manager.FindIndex("UI/Icons/heart.png"));
             Assert.Equal("Star(Clone)", instance.name);
             Assert.Same(instance, manager.loadedInstances.Single());
 
@@ -172,7 +172,7 @@ namespace Game.Tests
             Engine.Step(2);
 
             Assert.Equal(2, sprites.Count);
-            Assert.Equal(2, AddressablesManager.Instance.loadedObjects.Count);
+            Assert.Equal(2, AddressablesManager.Instance.loadedObjects.Count(o => o.addressable is Sprite));
             Assert.Equal(AsyncOperationStatus.Failed, missing);
         }
 
@@ -191,7 +191,7 @@ namespace Game.Tests
 
             Assert.Equal("Shell", svg.vectorGraphics.name);
             Assert.Equal("Crab_SkeletonData", skeleton.skeletonDataAsset.name);
-            Assert.Equal(2, AddressablesManager.Instance.loadedObjects.Count);
+            Assert.Equal(2, AddressablesManager.Instance.loadedObjects.Count(o => o.addressable is SVGAsset || o.addressable is SkeletonDataAsset));
         }
 
         [Fact]

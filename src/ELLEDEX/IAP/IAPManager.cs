@@ -812,7 +812,7 @@ namespace ELLEDEX.IAP
 
 			foreach (System.Globalization.CultureInfo culture in cultures)
 			{
-				System.Globalization.RegionInfo region = new System.Globalization.RegionInfo(culture.LCID);
+				System.Globalization.RegionInfo region = new System.Globalization.RegionInfo(culture.Name);
 				if (region.ISOCurrencySymbol == isoCode)
 					return culture;
 			}

@@ -186,6 +186,8 @@ namespace JALRITO.Managers
         void OnPlayButtonClicked()
         {
             Debug.Log("Clicked Game: " + prefabCells[GameSelectionScrollView.CellIndex].data.AppName);
+            // The source cells stay hidden, so whether the game is downloaded is worked out here.
+            prefabCells[GameSelectionScrollView.CellIndex].OnSetVisible();
             prefabCells[GameSelectionScrollView.CellIndex].OnPlayButtonClicked();
         }
 
@@ -322,6 +324,7 @@ namespace JALRITO.Managers
             // the button handler.
             try
             {
+                prefabCells[GameSelectionScrollView.CellIndex].OnSetVisible();
                 prefabCells[GameSelectionScrollView.CellIndex].OnPlayButtonClicked();
             }
             catch(System.Exception e)

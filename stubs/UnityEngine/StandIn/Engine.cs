@@ -105,17 +105,28 @@ namespace UnityEngine.StandIn
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Lifecycle.Broadcast("FixedUpdate");
-                FixedHooks?.Invoke();
+                RunHooks(FixedHooks);
             }
             Input.BeginFrame();
             Lifecycle.StartAndUpdate();
             Coroutines.Run(false);
             Invokes.Run();
-            UpdateHooks?.Invoke();
+            RunHooks(UpdateHooks);
             Lifecycle.Broadcast("LateUpdate");
-            LateHooks?.Invoke();
+            RunHooks(LateHooks);
             Coroutines.Run(true);
             RunDestroyQueue();
+        }
+
+        // A plug-in's frame work calls into game code; an exception there is logged, as Unity does, and the frame goes on.
+        static void RunHooks(Action hooks)
+        {
+            if (hooks == null) return;
+            foreach (Action hook in hooks.GetInvocationList())
+            {
+                try { hook(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)
