@@ -93,6 +93,12 @@ namespace Host
             if (type == typeof(RectTransform)) return Rect(name, parent);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.Assembly != typeof(Button).Assembly) return null;
             if (type == typeof(Button)) return Button(name, parent, "");
+            if (type == typeof(ScrollRect))
+            {
+                var scroll = Rect(name, parent).gameObject.AddComponent<ScrollRect>();
+                scroll.content = Rect("Content", scroll.transform);
+                return scroll;
+            }
             return Rect(name, parent).gameObject.AddComponent(type);
         }
     }

@@ -26,8 +26,8 @@ namespace Host
                 ("fadingTime", 0.3f),
                 ("PopupPanel", PopupPanel(uiManager.transform)),
                 ("ParentsVerificator", Calculator(uiManager.transform)),
-                ("forParentsCanvasTools", ForParents(uiManager.transform)));
-            SubscribePanel(uiManager.transform);
+                ("forParentsCanvasTools", ForParents(uiManager.transform)),
+                ("getFullVersionCanvas", SubscribePanel(uiManager.transform)));
         }
 
         // The parents panel: news, about and settings tabs, and a button of each kind.
@@ -48,11 +48,11 @@ namespace Host
         }
 
         // The paywall: a buy button, a price text and a "subscribed" marker per plan, and its links.
-        static void SubscribePanel(Transform parent)
+        static JALRITO.SubscribePanelJALRITO SubscribePanel(Transform parent)
         {
             Canvas canvas = Canvas("SubscribePanel", parent);
             Transform root = Rect("Root", canvas.transform);
-            Wire(Add<JALRITO.SubscribePanelJALRITO>(canvas.gameObject,
+            return Wire(Add<JALRITO.SubscribePanelJALRITO>(canvas.gameObject,
                 ("parentCanvasTween", root),
                 ("closeButtons", new[] { Button("Close", root) }),
                 ("monthlyButtons", new[] { Button("BuyMonthly", root) }),

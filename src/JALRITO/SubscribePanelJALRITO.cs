@@ -349,7 +349,11 @@ namespace JALRITO {
 
         public void OnLocalize()
         {
-            ReloadPriceTexts();
+            // The texts are filled in place, so they are filled only once the store has the prices.
+            if (IAPManager.PurchaserIsInitialized())
+            {
+                ReloadPriceTexts();
+            }
         }
 
         void ReloadPriceTexts()
