@@ -70,7 +70,7 @@ public class BasicGridLayout : MonoBehaviour
                     {
                         // In two-per-row mode the first two items share a row; later rows use
                         // offset, which only moves after each odd item.
-                        newPos.y = (i == 0 || i == 1) ? offset + cellSize.y / 2f : offset + cellSize.y + spacing.y;
+                        newPos.y = (i == 0 || i == 1) ? offset + cellSize.y / 2f : offset - cellSize.y - spacing.y;
 
                         bool even = (i % 2) == 0;
 

@@ -52,8 +52,6 @@ public class PlaceObjectInScreenSpace : MonoBehaviour
     // At the beginning
     void Start()
     {
-        // Start only uses the small ratio when useCustomSmallRatio is set, but OnEnable, Update
-        // and the getters ignore that flag and overwrite the value.
         firstUpdateDone = false;
         
         // Get whether we are in small ratio.
@@ -71,7 +69,7 @@ public class PlaceObjectInScreenSpace : MonoBehaviour
         firstUpdateDone = false;
 
         // Get whether we are in small ratio.
-        currentlyInSmallRatio = ScreenInfo.GetAspectRatio() < 1.55;
+        currentlyInSmallRatio = useCustomSmallRatio && ScreenInfo.GetAspectRatio() < 1.55;
 
         // Initial positions.
         startingPosition = currentlyInSmallRatio ?
@@ -85,7 +83,7 @@ public class PlaceObjectInScreenSpace : MonoBehaviour
         if (!firstUpdateDone)
         {
             // Get whether we are in small ratio.
-            currentlyInSmallRatio = ScreenInfo.GetAspectRatio() < 1.55;
+            currentlyInSmallRatio = useCustomSmallRatio && ScreenInfo.GetAspectRatio() < 1.55;
             // On the first frame lastPosition is seeded from the values for the active ratio, and
             // then the object is placed once.
             lastPosition.x = GetXPosition(false);
@@ -113,7 +111,7 @@ public class PlaceObjectInScreenSpace : MonoBehaviour
     public void UpdatePosition()
     {
         // Get whether we are in small ratio.
-        currentlyInSmallRatio = ScreenInfo.GetAspectRatio() < 1.55;
+        currentlyInSmallRatio = useCustomSmallRatio && ScreenInfo.GetAspectRatio() < 1.55;
 
         float height = 2f * UnityEngine.Camera.main.orthographicSize;
         float width = height * UnityEngine.Screen.width / UnityEngine.Screen.height;
@@ -159,7 +157,7 @@ public class PlaceObjectInScreenSpace : MonoBehaviour
     public float GetXPosition(bool recalculateScreen)
     {
         // Get whether we are in small ratio.
-        currentlyInSmallRatio = ScreenInfo.GetAspectRatio() < 1.55;
+        currentlyInSmallRatio = useCustomSmallRatio && ScreenInfo.GetAspectRatio() < 1.55;
 
         return currentlyInSmallRatio ? xPositionSmallRatio : xPosition;
     }
@@ -167,7 +165,7 @@ public class PlaceObjectInScreenSpace : MonoBehaviour
     public float GetYPosition(bool recalculateScreen)
     {
         // Get whether we are in small ratio.
-        currentlyInSmallRatio = ScreenInfo.GetAspectRatio() < 1.55;
+        currentlyInSmallRatio = useCustomSmallRatio && ScreenInfo.GetAspectRatio() < 1.55;
 
         return currentlyInSmallRatio ? yPositionSmallRatio : yPosition;
     }

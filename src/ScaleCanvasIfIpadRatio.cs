@@ -33,7 +33,7 @@ public class ScaleCanvasIfIpadRatio : MonoBehaviour
 
   void Scale()
   {
-    if (Functions.ScreenInfo.GetAspectRatio() >= 1.55f)
+    if (ELLEDEX.Functions.ScreenInfo.GetAspectRatio() >= 1.55f)
       transform.localScale = Constants.Vectors.One;
     else
       transform.localScale = Constants.Vectors.One * scaleMultiplier;

@@ -207,11 +207,11 @@ public class ScaleObjectInScreenSpace : MonoBehaviour
         // Special case if it has to scale more.
         if (useSpecialScaleMultiplier)
         {
-            // Both branches multiply only the Y scale.
+            // The axis that follows the scaled one is multiplied.
             if (scaleX && !scaleY)
                 transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y * specialScaleMultiplier, transform.localScale.z);
             else if (scaleY && !scaleX)
-                transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y * specialScaleMultiplier, transform.localScale.z);
+                transform.localScale = new Vector3(transform.localScale.x * specialScaleMultiplier, transform.localScale.y, transform.localScale.z);
         }
 
         // If we succeeded.

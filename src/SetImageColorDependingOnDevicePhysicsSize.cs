@@ -15,7 +15,7 @@ public class SetImageColorDependingOnDevicePhysicsSize : MonoBehaviour
         {
             // The color is set once at Start, so later changes to either color field are not
             // applied.
-            img.color = Device.IsTablet() ? smallDeviceColor : bigDeviceColor;
+            img.color = Device.IsTablet() ? bigDeviceColor : smallDeviceColor;
         }
     }
 }

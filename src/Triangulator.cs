@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using MM.Constants;
-using MM.Components;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
