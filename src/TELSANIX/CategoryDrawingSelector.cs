@@ -98,7 +98,7 @@ namespace TELSANIX
             {
                 // Locked categories open the full-version offer from the bottom instead of the
                 // drawing menu.
-                ELLEDEX.UIManager.GetFullVersionTools.Open(openDirectlyToTest: false, ELLEDEX.UIManager.CanvasTween.fromBottom);
+                ELLEDEX.UIManager.GetFullVersionTools.Open(useCalculator: false, ELLEDEX.UIManager.CanvasTween.fromBottom);
             }
         }
     }

@@ -3,6 +3,11 @@ namespace TELSANIX
 {
   public static class Constants
   {
+    public class Apps : ELLEDEX.Constants.Apps { }
+    public class Vectors : ELLEDEX.Constants.Vectors { }
+    public class Colors : ELLEDEX.Constants.Colors { }
+    public class LocalUrls : ELLEDEX.Constants.LocalUrls { }
+
     public static class Data
     {
 

@@ -46,6 +46,7 @@ namespace TELSANIX
             }
 
             string p = Constants.Data.ScreenshotDataPath + pathName;
+            Directory.CreateDirectory(Constants.Data.ScreenshotDataPath);
 
             // The capture is written at the end of the frame, so the file is not there yet when
             // this returns. superSize 2 on a 1024x768 screen gives 2048x1536.
@@ -74,7 +75,7 @@ namespace TELSANIX
             StartCoroutine(
                 WWWUtility.RequestLocalFile(
                     p,
-                    !Application.isEditor,
+                    false,
                     (string resultPath, WWW www) =>
                     {
                         Debug.Log("found screenshot");
