@@ -110,7 +110,7 @@ namespace Host
 
             GameObject outline = Object("Outline");
             var outlineRenderer = outline.AddComponent<SVGRenderer>();
-            Add<ScaleObjectInScreenSpace>(outline, ("xProportion", 80f), ("yProportion", 80f), ("smallRatioXProportion", 80f), ("smallRatioYProportion", 80f)).enabled = false;
+            Add<ScaleObjectInScreenSpace>(outline, ("xProportion", 80f), ("yProportion", 80f));
             var zone = Object("DrawingZone").AddComponent<BoxCollider2D>();
             zone.size = new Vector2(16f, 9f);
 

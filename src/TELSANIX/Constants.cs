@@ -3,6 +3,7 @@ namespace TELSANIX
 {
   public static class Constants
   {
+    // The framework's shared values, under the names this namespace's files call them by.
     public class Apps : ELLEDEX.Constants.Apps { }
     public class Vectors : ELLEDEX.Constants.Vectors { }
     public class Colors : ELLEDEX.Constants.Colors { }

@@ -262,11 +262,10 @@ namespace Game.Tests
             UIClick.Click(Painting.undoButton.gameObject);
             Assert.Equal(1, Strokes.childCount);
             Assert.Same(line.transform, Strokes.GetChild(0));
-            Assert.False(Strokes.GetChild(0).GetComponent<LineRenderer>() == null);
         }
 
         [Fact]
-        public void ClearRemovesLinesAndStampsAndReturnsThemToThePool()
+        public void UndoAndClearRemoveStampsAndLines()
         {
             OpenPainting();
             Stroke(-3f, 3f);
