@@ -21,6 +21,7 @@ namespace Host
         {
             Engine.RegisterScene(ManagerScene, ManagerSceneBuilder.Build);
             HubSceneBuilder.Register();
+            DrawingScenes.Register();
 
             // The welcome questions canvas DataManager opens; its own script is not part of this project.
             Assets.Register("Prefabs/Menus/StartQuestionsCanvas", Engine.Prefab("StartQuestionsCanvas", go => go.AddComponent<UnityEngine.Canvas>()));
