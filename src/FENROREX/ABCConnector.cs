@@ -127,6 +127,7 @@ namespace FENROREX
                 {
                     int newSize = 2;
                     lineRenderer.positionCount = newSize;
+                    numberOfPoints = newSize;
 
                     // newSize is always 2 here, so this branch always runs.
                     if (newSize <= 2)
@@ -198,8 +199,8 @@ namespace FENROREX
                         return false;
                     }
                 
-                    // The renderer is resized to numberOfPoints. The first accepted point gives a
-                    // count of 1 and overwrites the two points StartLine placed.
+                    // The renderer is resized to numberOfPoints, after the two points StartLine
+                    // placed.
                     lineRenderer.positionCount = numberOfPoints;
                     lineRenderer.SetPosition(lineRenderer.positionCount - 1, worldPos);
                 }

@@ -97,15 +97,14 @@ namespace FENROREX {
             }
 
             /// <summary>
-            /// Both touch and ending play through the switch on touchAnimation, so endingAnimation
-            /// has no effect on which tween is chosen. The busy flag stops overlapping tweens on
-            /// the same transform.
+            /// The ending plays endingAnimation, looped; a touch plays touchAnimation once. The
+            /// busy flag stops overlapping tweens on the same transform.
             /// </summary>
             private void PlayAnimation(float value, float time, bool loop = false) {
                 if (spriteRend && !m_playingAnimation) {
                     m_playingAnimation = true;
                     Tweener sprTween = null;
-                    switch (touchAnimation) {
+                    switch (loop ? endingAnimation : touchAnimation) {
                     case AnimationType.none:
                         SetNotPlayingAnimation();
                         break;

@@ -27,6 +27,7 @@ namespace FENROREX
 
         public void OnTouchUpdated(Vector3 worldPos)
         {
+            if (!m_dragging) return;
             // Scans only forward from the current position, so the follower never moves back. The
             // last sample within 0.25 wins: from 0.30 with the finger near 0.45 and 0.47, it ends
             // at 0.47.

@@ -34,6 +34,10 @@ namespace SVGImporter
         }
 
         public Color color { get => _color; set => _color = value; }
+
+        // The game's changed plug-in takes an array of its own colour pairs (original → new), or null to drop them; kept as given.
+        [System.NonSerialized] public System.Array colorSubstitution;
+        public void SetColorSubstitution(System.Array colors) => colorSubstitution = colors;
         public Material opaqueMaterial { get => _opaqueMaterial; set => _opaqueMaterial = value; }
         public Material transparentMaterial { get => _transparentMaterial; set => _transparentMaterial = value; }
 

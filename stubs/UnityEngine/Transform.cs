@@ -61,10 +61,12 @@ namespace UnityEngine
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Rotate(Vector3 axis, float angle) => localRotationValue = localRotationValue * Quaternion.AngleAxis(angle, axis);
         public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 worldPosition)
+        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 dir = worldPosition - position;
-            if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, Vector3.up);
+            if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, worldUp);
         }
 
         public void SetParent(Transform p) => SetParent(p, true);
