@@ -35,9 +35,10 @@ namespace SVGImporter
 
         public Color color { get => _color; set => _color = value; }
 
-        // The game's changed plug-in takes an array of its own colour pairs (original → new), or null to drop them; kept as given.
-        [System.NonSerialized] public System.Array colorSubstitution;
-        public void SetColorSubstitution(System.Array colors) => colorSubstitution = colors;
+        // The game's changed plug-in takes an array of its own colour pairs (original → new), or null to drop them.
+        public void SetColorSubstitution(System.Array colors) => ColorSubstitution = colors;
+        // Stand-in-only read-back (not the plug-in's API): the pairs last set.
+        public System.Array ColorSubstitution { get; private set; }
         public Material opaqueMaterial { get => _opaqueMaterial; set => _opaqueMaterial = value; }
         public Material transparentMaterial { get => _transparentMaterial; set => _transparentMaterial = value; }
 

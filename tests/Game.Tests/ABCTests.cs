@@ -7,7 +7,6 @@ using SVGImporter;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -206,8 +205,11 @@ namespace Game.Tests
             Assert.True(settings.endingParticles.isPlaying);
             Assert.True(character.gameObject.activeSelf);
             Assert.Equal("walk", character.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+            Engine.Run(0.5f);
+            Assert.Equal(1f, character.transform.localScale.x, 2);
             Assert.True(Engine.RunUntil(() => character.currentIndex == 3, 11f));
             Assert.True(Vector2.Distance(BarEnd, character.transform.position) < 0.01f);
+            Assert.True(character.transform.localScale.x < 0.05f);
             Assert.Empty(Engine.Errors);
         }
 
@@ -236,6 +238,7 @@ namespace Game.Tests
             }
             Assert.True(Engine.RunUntil(() => SceneReady(Menu), 15f));
             Assert.Null(Find<ABCGameController>());
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
@@ -301,12 +304,10 @@ namespace Game.Tests
         [Fact]
         public void TapAndEffectEnvironmentStampsObjectsInsteadOfALine()
         {
-            foreach (Environments name in System.Enum.GetValues(typeof(Environments)))
-            {
-                var load = Addressables.LoadAsset<GameObject>(Host.ABCScenes.EnvironmentsPath + name + ".prefab");
-                Engine.Step();
-                load.Result.GetComponent<ABCEnvironmentSettings>().environmentShape = ShapeType.TapAndEffect;
-            }
+            // Every environment name holds the host's one environment prefab.
+            var load = Addressables.LoadAsset<GameObject>(Host.ABCScenes.EnvironmentsPath + "Road.prefab");
+            Engine.Step();
+            load.Result.GetComponent<ABCEnvironmentSettings>().environmentShape = ShapeType.TapAndEffect;
             ABCShape shape = OpenGame();
 
             Trace(true, LeftFoot, Apex, RightFoot);
@@ -400,11 +401,11 @@ namespace Game.Tests
             var substitution = go.AddComponent<SVGColorSubstitution>();
             substitution.ColorsToChange = new[] { new SVGColorSubstitution.TwoColors { originalColor = Color.red, newColor = Color.blue } };
             Engine.Step();
-            Assert.Same(substitution.ColorsToChange, renderer.colorSubstitution);
+            Assert.Same(substitution.ColorsToChange, renderer.ColorSubstitution);
 
             substitution.ColorsToChange = new SVGColorSubstitution.TwoColors[0];
             substitution.UpdateColors();
-            Assert.Same(substitution.ColorsToChange, renderer.colorSubstitution);
+            Assert.Same(substitution.ColorsToChange, renderer.ColorSubstitution);
         }
 
         [Fact]
