@@ -22,6 +22,7 @@ namespace Host
             Engine.RegisterScene(ManagerScene, ManagerSceneBuilder.Build);
             HubSceneBuilder.Register();
             DrawingScenes.Register();
+            ABCScenes.Register();
 
             // The welcome questions canvas DataManager opens; its own script is not part of this project.
             Assets.Register("Prefabs/Menus/StartQuestionsCanvas", Engine.Prefab("StartQuestionsCanvas", go => go.AddComponent<UnityEngine.Canvas>()));
