@@ -2,7 +2,7 @@ using ELLEDEX.Interfaces;
 using UnityEngine;
 using DG.Tweening;
 using SVGImporter;
-using ELLEDEX.Constants;
+using static ELLEDEX.Constants;
 using CCPUZZLES.Managers;
 
 namespace CCPUZZLES

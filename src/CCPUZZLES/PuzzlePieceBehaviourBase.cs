@@ -1,4 +1,4 @@
-using ELLEDEX.Constants;
+using static ELLEDEX.Constants;
 using UnityEngine;
 
 namespace CCPUZZLES

@@ -3,9 +3,9 @@ using UnityEngine.UI;
 
 using CCPUZZLES.Managers;
 
-using ELLEDEX.UIManager;
+using static ELLEDEX.UIManager;
 using System.Collections;
-using ELLEDEX.Constants;
+using static ELLEDEX.Constants;
 
 namespace CCPUZZLES
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using ELLEDEX.Constants;
+using static ELLEDEX.Constants;
 using JALRITO.Managers;
 using CCPUZZLES.Managers;
 
