@@ -309,6 +309,7 @@ namespace CCPUZZLES.Managers
             {
                 m_piecesOutsideDeck[0].transform.position = lastTakenPosition;
                 m_piecesOutsideDeck[0].deckPosition = lastTakenPosition;
+                m_piecesOutsideDeck[0].gameObject.SetActive(true);
                 m_piecesOutsideDeck[0].SetSmall();
 
                 m_piecesOutsideDeck.RemoveAt(0);
