@@ -185,6 +185,7 @@ namespace Game.Tests
         public void LockedCategoryAndPuzzleAskForThePaywallAndOpenNothing()
         {
             OpenPuzzles();
+            Engine.Log.Clear();
 
             Tap(Category("vehicles"));
             Assert.True(PaywallAsked());
