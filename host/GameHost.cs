@@ -23,6 +23,7 @@ namespace Host
             HubSceneBuilder.Register();
             DrawingScenes.Register();
             ABCScenes.Register();
+            PuzzlesScenes.Register();
 
             // The welcome questions canvas DataManager opens; its own script is not part of this project.
             Assets.Register("Prefabs/Menus/StartQuestionsCanvas", Engine.Prefab("StartQuestionsCanvas", go => go.AddComponent<UnityEngine.Canvas>()));
