@@ -88,7 +88,7 @@ namespace Host
 
         static UnityEngine.Object Make(Type type, string name, Transform parent)
         {
-            if (type == typeof(GameObject)) return Object(name, parent);
+            if (type == typeof(GameObject)) return parent is RectTransform ? Rect(name, parent).gameObject : Object(name, parent);
             if (type == typeof(Transform)) return Object(name, parent).transform;
             if (type == typeof(RectTransform)) return Rect(name, parent);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.Assembly != typeof(Button).Assembly) return null;

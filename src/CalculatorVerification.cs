@@ -65,7 +65,7 @@ public class CalculatorVerification : ParentsVerification
             secondValue = DataManager.GetRandomRange(5, firstValue - 9);
             // This range can give 2, which is not a named type. The default branch treats it as a
             // sum.
-            operationType = (OperationType) DataManager.GetRandomRange(0,3);
+            operationType = (OperationType) DataManager.GetRandomRange(0,2);
         }
     }
 

@@ -81,8 +81,8 @@ public class CanvasTools : MonoBehaviour
 
         if (useCalculator)
         {
-            // With the calculator, OnPanelOpened is passed along to run later, not called here.
-            UIManager.ParentsVerificationTools.OpenCalculatorAndSetToOpenCanvas(canvasGroup, OnPanelOpened);
+            // With the calculator, OnPanelOpened and the tween are passed along to run later.
+            UIManager.ParentsVerificationTools.OpenCalculatorAndSetToOpenCanvas(canvasGroup, OnPanelOpened, tween);
         }
         else
         {

@@ -333,6 +333,8 @@ public class PopupPanelTools
 	void OnGoodFeedbackClicked()
 	{
 		GAManager.LogLikeEvent("click_goodfeedback");
+		// Reported before the store link closes the popup, which ends the like panel.
+		OnRateUsPanelClosed();
 		WriteGoodFeedbackInStore(m_likeUseCalculator);
 		PopupPanel.rateUsPanel.goodFeedbackButton.GetComponent<RectTransform>().localScale = Constants.Vectors.One;
 
@@ -341,13 +343,12 @@ public class PopupPanelTools
 			onGoodFeedbackActionForLike();
 			onGoodFeedbackActionForLike = null;
 		}
-
-		OnRateUsPanelClosed();
 	}
 
 	void OnBadFeedbackClicked()
 	{
 		GAManager.LogLikeEvent("click_badfeedback");
+		OnRateUsPanelClosed();
 		WriteBadFeedback(m_likeUseCalculator);
 
 		if(onBadFeedbackActionForLike != null)
@@ -355,8 +356,6 @@ public class PopupPanelTools
 			onBadFeedbackActionForLike();
 			onBadFeedbackActionForLike = null;
 		}
-
-		OnRateUsPanelClosed();
 	}
 
 	public void OnRateUsPanelClosed()

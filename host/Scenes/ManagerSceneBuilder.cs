@@ -43,6 +43,9 @@ namespace Host
                 ("contactButtons", new[] { Button("Contact", root) }),
                 ("privacyPolicyButtons", new[] { Button("PrivacyPolicy", root) }),
                 ("youtubeButtons", new[] { Button("Youtube", root) }),
+                ("facebookButtons", new[] { Button("Facebook", root) }),
+                ("pritanexButtons", new[] { Button("Website", root) }),
+                ("cctvButtons", new[] { Button("TV", root) }),
                 ("getFullVersionButtons", new[] { Button("GetFullVersion", root) }));
             return Wire(panel);
         }

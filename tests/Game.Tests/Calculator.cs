@@ -12,7 +12,7 @@ namespace Game.Tests
     /// </summary>
     static class Calculator
     {
-        public static void Answer(bool right)
+        public static void Answer(bool right, float wait = 2.5f)
         {
             var gate = UIManager.Instance.ParentsVerificator;
             string question = ((Text)Engine.Get(gate, "m_currentOperationText")).text;
@@ -22,7 +22,7 @@ namespace Game.Tests
             var buttons = (Button[])Engine.Get(gate, "m_solutionButtons");
             Button pick = buttons.First(button => (button.GetComponentInChildren<Text>().text == result.ToString()) == right);
             UIClick.Click(pick.gameObject);
-            Engine.Run(2.5f);
+            Engine.Run(wait);
         }
     }
 }
