@@ -14,5 +14,17 @@ public class XMLSerializationManager : Singleton<XMLSerializationManager>
 
     public bool InSales { get; private set; }
 
+    /// <summary>
+    /// Whether the sale data has been worked out (never here: no sale data is loaded).
+    /// </summary>
+    public bool SalesCalculated { get; private set; }
+
     public SalesData CurrentSalesData { get; private set; }
+
+    /// <summary>
+    /// Refreshes the sale popups of a newly loaded scene; with no sale on there is nothing to show.
+    /// </summary>
+    public void OnSceneLoaded()
+    {
+    }
 }

@@ -45,7 +45,7 @@ namespace CR
 			base.transform.localScale = this.startingScale;
 			// The target is uniform minScale, not relative to startingScale, so non-unit starting
 			// scales snap toward it.
-			this.theTween = ELLEDEX.Tween.Launch(LeanTween.scale(base.gameObject, Constants.Vectors.One * this.minScale, this.leanTime).setEaseInOutSine().setLoopPingPong(-1).setDelay(.05f), null);
+			this.theTween = ELLEDEX.Tween.Launch(LeanTween.scale(base.gameObject, ELLEDEX.Constants.Vectors.One * this.minScale, this.leanTime).setEaseInOutSine().setLoopPingPong(-1).setDelay(.05f), null);
 		}
 
 		public void SetStartingScale()
@@ -55,7 +55,7 @@ namespace CR
 
 		private void TweenAfterPlacing()
 		{
-			this.theTween = ELLEDEX.Tween.Launch(LeanTween.scale(base.gameObject, Constants.Vectors.One * this.minScale, this.leanTime).setEaseInOutSine().setLoopPingPong(-1), null);
+			this.theTween = ELLEDEX.Tween.Launch(LeanTween.scale(base.gameObject, ELLEDEX.Constants.Vectors.One * this.minScale, this.leanTime).setEaseInOutSine().setLoopPingPong(-1), null);
 		}
 
 		public void CancelTween()

@@ -1,4 +1,3 @@
-using Dreamteck.Splines;
 using ELLEDEX;
 using UnityEngine;
 

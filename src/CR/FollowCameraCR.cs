@@ -2,7 +2,6 @@ using UnityEngine;
 using CR.Managers;
 using MM.Constants;
 using ELLEDEX.Functions;
-using Tools;
 using UnityEngine.SceneManagement;
 using Vector3 = UnityEngine.Vector3;
 using Quaternion = UnityEngine.Quaternion;

@@ -78,7 +78,7 @@ namespace CR {
             // The flag keeps repeated enable cycles from stacking ping-pong scale tweens on the
             // sale badge; the tween loops forever at 85% of the current scale.
             if (!salesImageTweenInit && XMLSerializationManager.Instance != null && XMLSerializationManager.Instance.InSales && salesImage != null) {
-                Tween.Launch(LeanTween.scale(salesImage.GetComponent<RectTransform>(), salesImage.GetComponent<RectTransform>().localScale * 0.85f, 1.0f).setLoopPingPong(-1).setEase(LeanTweenType.easeInOutSine).setDelay(0.2f));
+                ELLEDEX.Tween.Launch(LeanTween.scale(salesImage.GetComponent<RectTransform>(), salesImage.GetComponent<RectTransform>().localScale * 0.85f, 1.0f).setLoopPingPong(-1).setEase(LeanTweenType.easeInOutSine).setDelay(0.2f));
                 salesImageTweenInit = true;
             }
         }

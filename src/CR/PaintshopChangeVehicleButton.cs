@@ -213,7 +213,7 @@ namespace CR
                     DataRoadworks.Instance.carID = -1;
                 }
 
-                Singleton<ScenesManager>.Instance.FadeAndLoadScene("Roadworks_Paintshop");
+                Singleton<ScenesManager>.Instance.FadeAndLoadSceneAddressable("Roadworks_Paintshop");
             }
 
             Tween.CancelTween(gameObject, TweenAction.SCALE);

@@ -130,7 +130,7 @@ namespace CR
             {
                 var placeObject = carPosition.GetComponent<PlaceObjectInScreenSpaceCR>();
                 placeObject.SetXPosition(placeObject.GetXPosition() + 5f);
-                newCar.transform.localScale = Constants.Vectors.One;
+                newCar.transform.localScale = ELLEDEX.Constants.Vectors.One;
             }
             else
             {

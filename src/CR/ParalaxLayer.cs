@@ -100,7 +100,7 @@ namespace CR
         private void Awake()
         {
             m_init = false;
-            m_quaternionIdentity = Constants.Quaternions.Identity;
+            m_quaternionIdentity = ELLEDEX.Constants.Quaternions.Identity;
         }
 
         private void OnEnable()
@@ -114,7 +114,7 @@ namespace CR
         /// </summary>
         private IEnumerator Start()
         {
-            transform.localScale = Constants.Vectors.One;
+            transform.localScale = ELLEDEX.Constants.Vectors.One;
 
             cameraTransform = Camera.main.gameObject.transform;
             parallaxStartPos = transform.position;

@@ -7,7 +7,6 @@ using CR.Interfaces;
 using SVGImporter;
 using CR.Managers;
 using JALRITO.Managers;
-using MM.UI;
 
 namespace CR
 {
@@ -98,7 +97,7 @@ namespace CR
 
 			this.curvePos = 0.001f;
 			IsInteractable = true;
-			carlColorMasker.localScale = Constants.Vectors.Zero;
+			carlColorMasker.localScale = ELLEDEX.Constants.Vectors.Zero;
 			InitPanelsWithGameMode();
 
 			carlStartPosition = carl.transform.position;
@@ -154,7 +153,7 @@ namespace CR
 			// LiftPlatformAfterTimeAndLoadNewScene.
 			if(numberOfTouches > 3 && isLoadingScene == false)
 			{
-				Singleton<ScenesManager>.Instance.FadeAndLoadScene("Roadworks_Game");
+				Singleton<ScenesManager>.Instance.FadeAndLoadSceneAddressable("Roadworks_Game");
 				isLoadingScene = true;
 			}
 
@@ -661,7 +660,7 @@ namespace CR
 			panelSelected.carAssigned.SetActive(true);
 
 
-			tweensToCancel.Add(LeanTween.scale(carlColorMasker.gameObject, Constants.Vectors.Zero, 1f).setEaseInExpo()
+			tweensToCancel.Add(LeanTween.scale(carlColorMasker.gameObject, ELLEDEX.Constants.Vectors.Zero, 1f).setEaseInExpo()
 				.setEaseInOutSine()
 				.setOnComplete(ReturnCarlToGround));
 		}
@@ -1005,7 +1004,7 @@ namespace CR
 
 			yield return new WaitForSeconds(waitingTime);
 
-			tweensToCancel.Add(LeanTween.scale(carlColorMasker.gameObject, Constants.Vectors.One * colorMaskerTargetScale,
+			tweensToCancel.Add(LeanTween.scale(carlColorMasker.gameObject, ELLEDEX.Constants.Vectors.One * colorMaskerTargetScale,
 				colorMaskerTime).setOnComplete(ChangeCarlOnAir));
 			yield return null;
 
@@ -1027,7 +1026,7 @@ namespace CR
 
 			if (isLoadingScene == false)
 			{
-				Singleton<ScenesManager>.Instance.FadeAndLoadScene("Roadworks_Game");
+				Singleton<ScenesManager>.Instance.FadeAndLoadSceneAddressable("Roadworks_Game");
 				isLoadingScene = true;
 			}
 		}

@@ -28,7 +28,7 @@ namespace CR {
 			public static IEnumerator ReloadRoadSceneCR(bool fade = true)
 			{
 				if (fade)
-					yield return Singleton<ScenesManager>.Instance.StartCoroutine(Singleton<ScenesManager>.Instance.Fade());
+					yield return Singleton<ScenesManager>.Instance.StartCoroutine(Singleton<ScenesManager>.Instance.Fade(1f));
 
 				Singleton<ScenesManager>.Instance.InvokeBeforeSceneUnloaded();
 

@@ -1,8 +1,6 @@
 using System;
 
 using JALRITO.Managers;
-using CR.Minigame.CarController;
-using CR.UI.Windows;
 
 using UnityEngine;
 using UnityEngine.Events;
@@ -10,9 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.ResourceManagement;
 
 using ELLEDEX;
-using MM.AdventureMode.NPC;
 
-using CR.MinigameITS.Dialogues;
 
 
 

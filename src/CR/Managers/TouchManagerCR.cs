@@ -28,7 +28,7 @@ namespace CR.Managers
         /// Copied from Input.touches once per frame on a device, then indexed by the same loop that
         /// runs to Input.touchCount.
         /// </summary>
-        public Touch[] touchStates;
+        public UnityEngine.Touch[] touchStates;
         /// <summary>
         /// -1 means no touch owns the selection.
         /// </summary>
