@@ -1,0 +1,141 @@
+using CR;
+using CR.Managers;
+using ELLEDEX;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class GarageTests : GarageTest
+    {
+        [Fact]
+        public void GarageOpensWithTheFreeCraneUnlockedAndTheTelevisionsOffScreen()
+        {
+            OpenGarage();
+
+            var selector = Find<SecondMenuCarSelector>();
+            Assert.Equal(-1, Data.pnjIndex);
+            Assert.True(selector.p_grue.gameModeAvailable);
+            Assert.False(selector.p_foreuse.gameModeAvailable);
+            Assert.False(selector.p_bulldozer.gameModeAvailable);
+            Assert.False(selector.p_pelleteuse.gameModeAvailable);
+            Assert.True(Data.data.gameMode_grue);
+            Assert.False(Data.data.gameMode_bulldozer);
+            Assert.True(selector.p_foreuse.lockedSign.activeSelf);
+            Assert.Equal(selector.panelsPositions[0].position, selector.p_grue.panel.transform.position);
+            Assert.Equal(selector.televisionMiddle.startPos + Vector3.up * 15f, selector.televisionMiddle.television.transform.position);
+            Assert.False(selector.televisionMiddle.television.GetComponent<PlaceObjectInScreenSpaceCR>().enabled);
+            Assert.Empty(Engine.Errors);
+        }
+    
+        [Fact]
+        public void ChoosingTheCraneAndAMapLiftsCarlAndLoadsTheRoadWithTheChoiceKept()
+        {
+            OpenGarage();
+            var selector = Find<SecondMenuCarSelector>();
+
+            Tap(selector.p_grue.panel.transform.position);
+
+            Assert.Equal(3, Data.carID);
+            Assert.Equal(3, Data.lastCarID);
+            Assert.Equal("Grue", selector.panelSelectedName);
+            Engine.Run(3f);
+            Assert.Equal(-6f, selector.p_grue.panel.transform.localPosition.y, 2);
+            Assert.Equal(selector.televisionMiddle.startPos, selector.televisionMiddle.television.transform.position);
+            Assert.Equal("Map1Grue", selector.televisionMiddle.screenSpriteRenderer.sprite.name);
+
+            Tap(selector.televisionMiddle.startPos);
+
+            Assert.Equal(1, Data.mapID);
+            Assert.Equal("city", FirebaseAnalytics.currentFirebaseScreen);
+            Assert.True(Logged("Start Road Level: level_grue_1"));
+            Engine.Run(6f);
+            Assert.True(selector.p_grue.carAssigned.activeSelf);
+            Assert.False(selector.defaultVehicle.activeSelf);
+            Assert.True(Engine.RunUntil(() => Settled("Roadworks_Game"), 20f));
+            Assert.Equal(3, Data.carID);
+            Assert.Equal(1, Data.mapID);
+            Assert.Equal(0, Data.disguiseID);
+            Assert.Empty(Engine.Errors);
+        }
+    
+        [Fact]
+        public void StoredKeysMoveTheFreeVehicleToTheFirstSlotAndUnlockBoughtOnes()
+        {
+            PlayerPrefs.SetString("free_vehicle", "foreuse");
+            PlayerPrefs.SetInt("cr_bulldozer_product", 1);
+
+            OpenGarage();
+
+            var selector = Find<SecondMenuCarSelector>();
+            Assert.Equal(selector.panelsPositions[0].position, selector.p_foreuse.panel.transform.position);
+            Assert.Equal(selector.postPositions[0].position, selector.p_foreuse.post.position);
+            Assert.True(selector.p_foreuse.gameModeAvailable);
+            Assert.True(selector.p_bulldozer.gameModeAvailable);
+            Assert.False(selector.p_grue.gameModeAvailable);
+            Assert.False(selector.p_pelleteuse.gameModeAvailable);
+        }
+
+        [Fact]
+        public void BackdropLaysItsBlocksEndToEndDrivesTheTruckAndRecyclesBlocksLeftBehind()
+        {
+            OpenGarage();
+            var map = Find<MenuMapGenerator>();
+            var truck = GameObject.Find("MenuCarl").GetComponent<WheelJointCarMovement>();
+            float startX = truck.transform.position.x;
+
+            Assert.Equal(4, map.transform.childCount);
+            for (int i = 0; i < 4; i++)
+            {
+                Transform block = map.transform.GetChild(i);
+                Assert.Equal(-20f + 50f * i, block.position.x, 3);
+                Assert.True(block.GetComponentInChildren<ZippyTerrain2D>().GroundsCreated > 0);
+            }
+            Assert.True(truck.autoMove);
+            Assert.Equal(0.6f, truck.moveDir);
+            Assert.Null(truck.GetComponentInChildren<MoveCarInput>());
+            Engine.Run(2f);
+            Assert.True(truck.transform.position.x > startX + 3f);
+
+            truck.transform.position = new Vector3(300f, -8f, 0f);
+            Engine.Run(3.2f);
+            Assert.Equal(180f, map.transform.GetChild(0).position.x, 3);
+        }
+
+        [Fact]
+        public void LockedVehicleOpensTheOfferAndTapsBehindItAreIgnored()
+        {
+            OpenGarage();
+            var selector = Find<SecondMenuCarSelector>();
+
+            Tap(selector.p_foreuse.panel.transform.position);
+            Engine.Run(1f);
+
+            CanvasGroup offer = UIManager.GetFullVersionTools.canvasGroup;
+            Assert.True(offer.gameObject.activeInHierarchy && offer.alpha > 0f);
+            Assert.Equal("null", selector.panelSelectedName);
+            Assert.True(Logged("click_getFullVersion_secondMenu_open"));
+            Tap(selector.p_grue.panel.transform.position);
+            Assert.Equal("null", selector.panelSelectedName);
+        }
+
+        [Fact]
+        public void SubscribingUnlocksEveryVehicle()
+        {
+            OpenGarage();
+            var selector = Find<SecondMenuCarSelector>();
+
+            StandInStore.ApproveNextPurchase();
+            JALRITO.Managers.IAPEvraLioWorld.Instance.BuySubscribeLifetime();
+            Engine.Run(1f);
+
+            Assert.True(selector.p_foreuse.gameModeAvailable);
+            Assert.True(selector.p_pelleteuse.gameModeAvailable);
+            Assert.False(selector.p_pelleteuse.lockedSign.activeSelf);
+        }
+    }
+}
