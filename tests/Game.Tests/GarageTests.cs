@@ -5,6 +5,7 @@ using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -136,6 +137,103 @@ namespace Game.Tests
             Assert.True(selector.p_foreuse.gameModeAvailable);
             Assert.True(selector.p_pelleteuse.gameModeAvailable);
             Assert.False(selector.p_pelleteuse.lockedSign.activeSelf);
+        }
+    
+        SecondMenuCarSelector ChooseCrane()
+        {
+            var selector = Find<SecondMenuCarSelector>();
+            Tap(selector.p_grue.panel.transform.position);
+            Engine.Run(3f);
+            return selector;
+        }
+
+        [Fact]
+        public void QuickTapsAfterTheChoiceSkipTheIntro()
+        {
+            OpenGarage();
+            var selector = ChooseCrane();
+            Tap(selector.televisionLeft.startPos);
+            Engine.Run(1.2f);
+
+            for (int i = 0; i < 5; i++)
+                Tap(new Vector3(4f, -2f, 0f));
+
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Roadworks_Game", 3f));
+            Assert.Equal(0, Data.mapID);
+        }
+
+        [Fact]
+        public void GoingBackBringsThePanelsUpAndSendsTheTelevisionsAway()
+        {
+            OpenGarage();
+            var selector = ChooseCrane();
+
+            Assert.True(UIClick.Click(selector.goBackButton.gameObject));
+            Engine.Run(4f);
+
+            Assert.Equal(selector.p_grue.startLocalPosition.y, selector.p_grue.panel.transform.localPosition.y, 2);
+            Assert.Equal(selector.p_foreuse.startLocalPosition.y, selector.p_foreuse.post.localPosition.y, 2);
+            Assert.Equal(selector.televisionRight.outsidePos, selector.televisionRight.television.transform.position);
+            Assert.True(selector.mainMenuButton.GetComponent<Button>().interactable);
+            Assert.False(selector.goBackButton.GetComponent<Button>().interactable);
+            Assert.True(selector.cityButton.GetComponent<Button>().interactable);
+            Tap(selector.p_grue.panel.transform.position);
+            Assert.Equal("Grue", selector.panelSelectedName);
+        }
+
+        [Fact]
+        public void CityButtonLeavesForTheMinigameCity()
+        {
+            OpenGarage();
+            Data.carID = 2;
+
+            Assert.True(UIClick.Click(Find<SecondMenuCarSelector>().cityButton.gameObject));
+
+            Assert.Equal(-1, Data.carID);
+            Assert.Equal(-1, Data.mapID);
+            Assert.True(Logged("Start Road Mode: city"));
+            Assert.True(Engine.RunUntil(() => Settled("Roadworks_Game"), 10f));
+        }
+
+        [Fact]
+        public void PlainCarlButtonLiftsThePlatformToTheRoad()
+        {
+            OpenGarage();
+            Button button = GameObject.Find("PlayCarlButton").GetComponent<Button>();
+
+            Assert.True(UIClick.Click(button.gameObject));
+
+            Assert.False(button.interactable);
+            Assert.Equal(-1, Data.carID);
+            Assert.Equal(0, Data.disguiseID);
+            Assert.True(Engine.RunUntil(() => Settled("Roadworks_Game"), 10f));
+            Assert.Equal(-1, Data.mapID);
+        }
+
+        [Fact]
+        public void LiftCarlSignNeverReacts()
+        {
+            OpenGarage();
+            var selector = ChooseCrane();
+            var sign = Find<SecondMenuButton>();
+
+            Tap(sign.transform.position);
+            Engine.Run(2f);
+
+            Assert.Equal(0f, selector.carl.transform.position.x, 3);
+            Assert.Equal(-3f, selector.carl.transform.position.y, 3);
+            Assert.Null(sign.buttonRenderer.sprite);
+        }
+
+        [Fact]
+        public void MainMenuButtonGoesBackToTheHub()
+        {
+            OpenGarage();
+
+            Assert.True(UIClick.Click(Find<SecondMenuCarSelector>().mainMenuButton.gameObject));
+
+            Assert.True(Logged("Current Screen: menu (Menu)"));
+            Assert.True(Engine.RunUntil(() => Settled("JALRITO_Game_Selection"), 10f));
         }
     }
 }
