@@ -144,9 +144,9 @@ namespace Host
 
             GameObject change = Object("ChangeVehicle", root.transform);
             change.transform.position = new Vector3(7f, -3.5f, 0f);
-            change.AddComponent<SpriteRenderer>();
+            change.AddComponent<SpriteRenderer>().sprite = Art("ChangeVehicle", 100);
             change.AddComponent<BoxCollider2D>();
-            change.AddComponent<ScaleObjectInScreenSpace>();
+            Add<ScaleObjectInScreenSpace>(change, ("yProportion", 15f));
             Add<PaintshopChangeVehicleButton>(change, ("onButtonClickedSound", "SFX/Paintshop/change_vehicle"));
 
             Canvas canvas = Canvas("PaintshopCanvas");
@@ -277,9 +277,9 @@ namespace Host
             return t;
         }
 
-        static Sprite Art(string name)
+        static Sprite Art(string name, int pixels = 4)
         {
-            Sprite sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
+            Sprite sprite = Sprite.Create(new Texture2D(pixels, pixels), new Rect(0f, 0f, pixels, pixels), new Vector2(0.5f, 0.5f));
             sprite.name = name;
             return sprite;
         }
