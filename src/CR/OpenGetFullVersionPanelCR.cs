@@ -14,6 +14,10 @@ namespace CR {
         #endregion
 
         #region Methods
+        private void Start() {
+            GetComponent<Button>().onClick.AddListener(OpenGetFullVersion);
+        }
+
         //------------------------------------------------------
         // OpenGetFullVersion()
         //------------------------------------------------------
