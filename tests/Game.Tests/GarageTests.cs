@@ -234,6 +234,7 @@ namespace Game.Tests
 
             Assert.True(Logged("Current Screen: menu (Menu)"));
             Assert.True(Engine.RunUntil(() => Settled("JALRITO_Game_Selection"), 10f));
+            Assert.Null(Find<DataRoadworks>());
         }
     }
 }
