@@ -58,7 +58,7 @@ namespace CR
         /// <summary>
         /// World position of the object's touch (zero when it holds none).
         /// </summary>
-        public static Vector3 GetCurrentTouchPosition(this Transform owner, bool useZ = false)
+        public static Vector3 GetCurrentTouchPosition(this Transform owner, bool unused = false)
         {
             TouchInfoCR info = GetCurrentTouchInfo(owner);
             return info != null ? info.touchPos : Vector3.zero;

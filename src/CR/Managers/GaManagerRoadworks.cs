@@ -4,15 +4,15 @@ using UnityEngine;
 namespace CR.Managers
 {
     /// <summary>
-    /// Roadworks analytics: remembers the running level, mode, minigame and road event with their start
-    /// times and writes one line per event to the "GoogleAnalytics" log filter; starts and returns are
-    /// handed on to GAManager. Nothing is sent over the network.
+    /// Roadworks analytics: remembers the running level, mode and minigame and when they (and the road
+    /// event) started, and writes one line per event to the "GoogleAnalytics" log filter; starts and
+    /// returns are handed on to GAManager. Nothing is sent over the network.
     /// </summary>
     public static class GaManagerRoadworks
     {
         const string kLogFilter = "GoogleAnalytics";
 
-        static string s_level, s_mode, s_minigame, s_event, s_screen;
+        static string s_level, s_mode, s_minigame, s_screen;
         static float s_levelStart, s_modeStart, s_minigameStart, s_eventStart;
 
         public static void StartRoadLevel(string levelName)
@@ -55,7 +55,6 @@ namespace CR.Managers
 
         public static void StartEventInRoad(string eventName)
         {
-            s_event = eventName;
             s_eventStart = Time.time;
             Log("Start Road Event: " + eventName);
         }
@@ -63,7 +62,6 @@ namespace CR.Managers
         public static void EndEventInRoad(string eventName)
         {
             Log("End Road Event: " + eventName + " after " + (int)(Time.time - s_eventStart) + " s");
-            s_event = null;
         }
 
         public static void SetCurrentScreen(string screenName, ScreenTypeRoadworks screenType)
