@@ -24,6 +24,7 @@ namespace Host
             DrawingScenes.Register();
             ABCScenes.Register();
             PuzzlesScenes.Register();
+            GarageScenes.Register();
 
             // The welcome questions canvas DataManager opens; its own script is not part of this project.
             Assets.Register("Prefabs/Menus/StartQuestionsCanvas", Engine.Prefab("StartQuestionsCanvas", go => go.AddComponent<UnityEngine.Canvas>()));
