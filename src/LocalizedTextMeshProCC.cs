@@ -34,10 +34,8 @@ public class LocalizedTextMeshProCC : MonoBehaviour,ILocalize
 		StringBuilder sb = new StringBuilder(text);
 		StringBuilder sbMatch = new StringBuilder();
 
-		// Each bracketed token is looked up as a localization key and replaced by its translation;
-		// the pattern is greedy, so "[A] x [B]" matches as one token from the first '[' to the
-		// last ']'.
-		foreach (Match match in Regex.Matches(text,"\\[.*\\]"))
+		// Each bracketed token is looked up as a localization key and replaced by its translation.
+		foreach (Match match in Regex.Matches(text,"\\[.*?\\]"))
 		{
 			sbMatch.Append(match.ToString()).Replace("[", string.Empty).Replace("]", string.Empty);
 			sb.Replace(match.ToString(), Polyglot.Localization.Get(sbMatch.ToString()));
