@@ -1,3 +1,4 @@
+using DORVEVO;
 using DORVEVO.Manager;
 using ELLEDEX;
 using System.Collections;

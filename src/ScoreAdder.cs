@@ -1,3 +1,4 @@
+using DORVEVO;
 using DORVEVO.Manager;
 using ELLEDEX;
 using System.Collections;
@@ -174,13 +175,13 @@ public class ScoreAdder : MonoBehaviour, ELLEDEX.Interfaces.ITouchTapOnObject  {
         }
 
         // Shows the score canvas before consuming so the coin has a visible target.
-        if (Singleton<DORVEVO.Manager.ScoreCanvasController>.Instance != null && Singleton<DORVEVO.Manager.ScoreCanvasController>.Instance.gameObject != null && !Singleton<DORVEVO.Manager.ScoreCanvasController>.Instance.gameObject.activeInHierarchy) {
+        if (Singleton<DORVEVO.ScoreCanvasController>.Instance != null && Singleton<DORVEVO.ScoreCanvasController>.Instance.gameObject != null && !Singleton<DORVEVO.ScoreCanvasController>.Instance.gameObject.activeInHierarchy) {
             var menuController = FindObjectOfType<MapUIMenuController>();
             if (menuController) {
                 menuController.ShowTopMenuButtons();
             }
             else {
-                Singleton<DORVEVO.Manager.ScoreCanvasController>.Instance.gameObject.SetActive(true);
+                Singleton<DORVEVO.ScoreCanvasController>.Instance.gameObject.SetActive(true);
             }
         }
 
@@ -235,17 +236,17 @@ public class ScoreAdder : MonoBehaviour, ELLEDEX.Interfaces.ITouchTapOnObject  {
 
             ScoreManager.Instance.AddScore(scoreToAdd);
 
-            if (Singleton<DORVEVO.Manager.ScoreCanvasController>.Instance) {
-                moveSpeed = Singleton<DORVEVO.Manager.ScoreCanvasController>.Instance.starsSpeed;
+            if (Singleton<DORVEVO.ScoreCanvasController>.Instance) {
+                moveSpeed = Singleton<DORVEVO.ScoreCanvasController>.Instance.starsSpeed;
 
-                if (!Singleton<DORVEVO.Manager.ScoreCanvasController>.Instance.gameObject.activeInHierarchy) {
+                if (!Singleton<DORVEVO.ScoreCanvasController>.Instance.gameObject.activeInHierarchy) {
                     var menuController = FindObjectOfType<MapUIMenuController>();
                     if (menuController) {
                         menuController.ShowTopMenuButtons();
                     }
                 }
 
-                Singleton<DORVEVO.Manager.ScoreCanvasController>.Instance.PlayCoinAnimation();
+                Singleton<DORVEVO.ScoreCanvasController>.Instance.PlayCoinAnimation();
 
             }
 

@@ -1,4 +1,5 @@
 using System.Collections;
+using DORVEVO;
 using DORVEVO.Manager;
 using ELLEDEX;
 using UnityEngine;

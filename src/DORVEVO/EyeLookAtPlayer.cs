@@ -27,7 +27,7 @@ namespace DORVEVO
             m_lookAtTargetPos = ELLEDEX.Constants.Vectors.Zero;
             if (lookAtFinger)
             {
-                m_lookAtTargetPos = ELLEDEX.Singleton<ELLEDEX.TouchManager>.Instance.GetLongTouchPosition();
+                m_lookAtTargetPos = Singleton<ELLEDEX.TouchManager>.Instance.GetLongTouchPosition();
             }
             else if (DORVEVO.Manager.PlayerController.Transform != null)
             {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using DORVEVO.Manager;
 using ELLEDEX;
+using Functions = ELLEDEX.Functions;
 using DG.Tweening;
 using UnityEngine.Events;
 using System;

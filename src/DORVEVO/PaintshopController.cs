@@ -246,7 +246,7 @@ namespace DORVEVO
                     {
                         // Color * float scales alpha too: white * 0.3 gives (0.3, 0.3, 0.3, 0.3),
                         // so a selected default item is both darker and fainter.
-                        m_uiElements[i].imageRenderer.color = Constants.Colors.White * 0.3f;
+                        m_uiElements[i].imageRenderer.color = ELLEDEX.Constants.Colors.White * 0.3f;
                     }
                     if (uiElementButton)
                     {
@@ -263,7 +263,7 @@ namespace DORVEVO
                     m_uiElements[i].buttonImage.sprite = notSelectedSprite;
                     if (m_uiElements[i].customization.name.Contains("default"))
                     {
-                        m_uiElements[i].imageRenderer.color = Constants.Colors.White;
+                        m_uiElements[i].imageRenderer.color = ELLEDEX.Constants.Colors.White;
                     }
                     if (uiElementButton)
                     {

@@ -63,14 +63,14 @@ namespace DORVEVO
             }
             else
             {
-                this.buttonImage.color   = Constants.Colors.White;
-                this.imageRenderer.color = Constants.Colors.White;
+                this.buttonImage.color   = ELLEDEX.Constants.Colors.White;
+                this.imageRenderer.color = ELLEDEX.Constants.Colors.White;
                 if (customization.justBought)
                 {
                     star.gameObject.SetActive(true);
                     // A loop count of -1 ping-pongs without end: 360 degrees one way over 5 s,
                     // then back.
-                    LeanTween.rotateAround(star.gameObject, Constants.Vectors.Forward, 360.0f, 5f).setEaseInOutSine().setLoopPingPong(-1);
+                    LeanTween.rotateAround(star.gameObject, ELLEDEX.Constants.Vectors.Forward, 360.0f, 5f).setEaseInOutSine().setLoopPingPong(-1);
                 }
                 else
                 {

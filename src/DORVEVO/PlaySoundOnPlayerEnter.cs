@@ -1,5 +1,4 @@
 using ELLEDEX;
-using MTAssets.NonDestructibleSingletonUtility.Core.NonDestructibleSingleton;
 using System;
 using UnityEngine;
 

@@ -202,7 +202,7 @@ namespace DORVEVO {
         /// <summary>
         /// The animate parameter is not read. The face always switches straight to the idle loop.
         /// </summary>
-        public void HideEnteredActiveAnimationZone(bool animate)
+        public void HideEnteredActiveAnimationZone(bool animate = false)
         {
             if (!m_questionMarkActive) {
                 return;

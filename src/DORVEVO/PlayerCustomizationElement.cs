@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using ELLEDEX;
-using MM.Localization;
 namespace DORVEVO
 {
     /// <summary>
@@ -71,7 +70,7 @@ namespace DORVEVO
         {
             if (bodySprite == null) {
                 this.bodyRend = rend;
-                AddressablesManager.LoadAsset<Sprite>(Constants.Apps.Underwater + "/Addressable_Resources/" + spriteName + ".png", OnBodyOrStickerLoaded, false);
+                AddressablesManager.LoadAsset<Sprite>(ELLEDEX.Constants.Apps.Underwater + "/Addressable_Resources/" + spriteName + ".png", OnBodyOrStickerLoaded, false);
             }
             else {
                 rend.sprite = bodySprite;
@@ -82,7 +81,7 @@ namespace DORVEVO
         {
             if (this.doorSprite == null) {
                 this.doorRend = rend;
-                AddressablesManager.LoadAsset<Sprite>(Constants.Apps.Underwater + "/Addressable_Resources/" + this.spriteName + "_door.png", OnDoorLoaded, false);
+                AddressablesManager.LoadAsset<Sprite>(ELLEDEX.Constants.Apps.Underwater + "/Addressable_Resources/" + this.spriteName + "_door.png", OnDoorLoaded, false);
             }
             else {
                 rend.sprite = doorSprite;
@@ -94,7 +93,7 @@ namespace DORVEVO
             Debug.Log("assigning ui image: " + uiImage);
             if (this.uiImageSprite == null) {
 				this.UIImage = uiImage;
-				AddressablesManager.LoadAsset<Sprite>(Constants.Apps.Underwater + "/Addressable_Resources/" + this.uiImageName + ".png", OnUIImageLoaded, false);
+				AddressablesManager.LoadAsset<Sprite>(ELLEDEX.Constants.Apps.Underwater + "/Addressable_Resources/" + this.uiImageName + ".png", OnUIImageLoaded, false);
 			}
             else {
                 uiImage.sprite = uiImageSprite;

@@ -1,5 +1,3 @@
-using Gley.TrafficSystem;
-using MadLevelManager;
 using ELLEDEX;
 using MM.Constants;
 using MM.Interfaces;

@@ -1,7 +1,5 @@
-using Gley.TrafficSystem.API;
 using ELLEDEX;
 using MM.Constants;
-using MM.ObjectPooling;
 using UnityEngine;
 
 namespace DORVEVO

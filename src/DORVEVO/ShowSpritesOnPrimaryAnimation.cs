@@ -54,7 +54,7 @@ namespace DORVEVO
             {
                 if (animType == AnimType.fadeIn)
                 {
-                    m_renderers[i].color = Constants.Colors.Invisible;
+                    m_renderers[i].color = ELLEDEX.Constants.Colors.Invisible;
                 }
                 else
                 {
@@ -96,7 +96,7 @@ namespace DORVEVO
                 Vector3 currentLocalRotation = m_renderers[0].transform.localEulerAngles;
                 for (int i = 0; i < m_renderers.Length; i++)
                 {
-                    m_renderers[i].transform.Rotate(Constants.Vectors.Forward, rotationSpeed * Time.deltaTime);
+                    m_renderers[i].transform.Rotate(ELLEDEX.Constants.Vectors.Forward, rotationSpeed * Time.deltaTime);
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace DORVEVO
         IEnumerator HideSpritesAfterTime()
         {
             yield return new WaitForSeconds(timeToHide);
-            HideSprites(Constants.Vectors.Zero);
+            HideSprites(ELLEDEX.Constants.Vectors.Zero);
         }
 
         void HideSprites(Vector3 position)

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace DORVEVO
 {
-    using UI;
 
     /// <summary>
     /// Shows a one-shot Spine splash and blocks repeats for 5 seconds, after which the graphic is

@@ -254,7 +254,7 @@ namespace DORVEVO.Manager
         /// The time argument is not used; the zoom always uses smoothTime. Passing useCustomSize
         /// false does not leave custom size mode.
         /// </summary>
-        public void SetOrtographicSize(bool useCustomSize, float size , float time, UnityAction onEnded = null)
+        public void SetOrtographicSize(bool useCustomSize, float size , float time = 0f, UnityAction onEnded = null)
         {
             if (!useCustomSize)
             {

@@ -1,5 +1,4 @@
 using System;
-using MM.Localization;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.ResourceManagement;

@@ -14,7 +14,7 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         // Unity's defaults for a new system: 5 s, looping, plays when its object wakes.
-        float durationValue = 5f, simulationSpeedValue = 1f;
+        float durationValue = 5f, simulationSpeedValue = 1f, startLifetimeValue = 5f;
         bool loopValue = true, playOnAwakeValue = true;
         Color startColorValue = Color.white;
         [NonSerialized] bool playing, paused;
@@ -28,6 +28,14 @@ namespace UnityEngine
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
 
+        // A constant, or a curve's largest value, as the main module takes them.
+        public struct MinMaxCurve
+        {
+            public float constantMax;
+            public MinMaxCurve(float constant) { constantMax = constant; }
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
         // A view onto the system's values, as in Unity: setting a member changes the system.
         public struct MainModule
         {
@@ -36,6 +44,7 @@ namespace UnityEngine
 
             public MinMaxGradient startColor { get => system.startColorValue; set => system.startColorValue = value.color; }
             public float simulationSpeed { get => system.simulationSpeedValue; set => system.simulationSpeedValue = value; }
+            public MinMaxCurve startLifetime { get => system.startLifetimeValue; set => system.startLifetimeValue = value.constantMax; }
             public float duration { get => system.durationValue; set => system.durationValue = value; }
             public bool loop { get => system.loopValue; set => system.loopValue = value; }
             public bool playOnAwake { get => system.playOnAwakeValue; set => system.playOnAwakeValue = value; }
