@@ -20,6 +20,7 @@ namespace Host
         public static void RegisterScenes()
         {
             Engine.RegisterScene(ManagerScene, ManagerSceneBuilder.Build);
+            UnderwaterScenes.Register();
 
             // The welcome questions canvas DataManager opens; its own script is not part of this project.
             Assets.Register("Prefabs/Menus/StartQuestionsCanvas", Engine.Prefab("StartQuestionsCanvas", go => go.AddComponent<UnityEngine.Canvas>()));
