@@ -168,6 +168,180 @@ namespace Host
 
         static void BuildMap(string scene)
         {
+            string mapCode = "map_" + scene.Split('_')[1].ToLower();
+
+            GameObject cameraObject = Object("MainCamera");
+            cameraObject.tag = "MainCamera";
+            cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+            Add<MainCamera>(cameraObject, ("cam", cameraObject.AddComponent<Camera>()));
+
+            Object("UpdateOnPlayerDistanceManager").AddComponent<UpdateOnPlayerDistanceManager>();
+            Object("PlayerStartPosition").AddComponent<SetPlayerStartPosition>();
+            Clamper("PlayerClampPositions", ClamperTopBottomPositions.ClamperType.Player, 10f, -10f);
+            Clamper("CameraClampPositions", ClamperTopBottomPositions.ClamperType.Camera, 4f, -4f);
+            Add<CUSetMusicAndAmbianceSounds>(Object("Sounds"), ("musicClipName", "Music/music_" + mapCode), ("ambianceClipName", "Ambiance/ambiance_underwater"));
+            var counter = Object("MapCounter").AddComponent<MapCounter>();
+            counter.mapCode = mapCode;
+
+            GameObject wave = Object("PlayerWave");
+            wave.transform.position = new Vector3(0f, 10f, 0f);
+            wave.AddComponent<PlayerWave>();
+            Object("Wave", wave.transform).AddComponent<SpriteRenderer>();
+
+            SpineAnimationBase creature = Creature("Octopus", new Vector3(30f, 0f, 0f), mapCode);
+            Teleporter(new Vector3(-30f, 0f, 0f), new Vector3(-20f, 5f, 0f));
+
+            GameObject stars = Object("ScoreMapController");
+            for (int i = 0; i < 6; i++)
+                Object("Spot" + i, stars.transform).transform.position = new Vector3(8f + 2f * i, 6f, 0f);
+            Add<ScoreMapController>(stars, ("primaryAnimationsCoinSpawners", new[] { creature }),
+                ("secondaryAnimationsCoinSpawners", new[] { creature }));
+
+            CanvasGroup top = Cinematic();
+            MapMenus(counter, top);
+        }
+
+        static void Clamper(string name, ClamperTopBottomPositions.ClamperType type, float top, float bottom)
+        {
+            GameObject go = Object(name);
+            var clamper = go.AddComponent<ClamperTopBottomPositions>();
+            clamper.Type = type;
+            clamper.topPos = Object("Top", go.transform).transform;
+            clamper.topPos.localPosition = new Vector3(0f, top, 0f);
+            clamper.bottomPos = Object("Bottom", go.transform).transform;
+            clamper.bottomPos.localPosition = new Vector3(0f, bottom, 0f);
+        }
+
+        // A creature with its Spine skeleton, its primary (layer 10, left by layer 12) and passive
+        // (layer 9, also tapped) triggers, the spots the submarine and camera take, and its star.
+        static SpineAnimationBase Creature(string name, Vector3 position, string mapCode)
+        {
+            GameObject go = Object(name);
+            go.transform.position = position;
+            GameObject skeleton = Object("skeleton_animation", go.transform);
+            Transform triggers = Object("triggers", skeleton.transform).transform;
+            GameObject active = Trigger("active_animation_trigger", triggers, Layers.active_animation, Vector3.zero, 6f);
+            GameObject exit = Object("active_animation_reset_trigger", triggers);
+            exit.layer = Layers.active_animation_reset;
+            var box = exit.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(90f, 45f);
+            GameObject passive = Trigger("pasive_animation_trigger", triggers, Layers.pasive_animation, new Vector3(0f, -8f, 0f), 2f);
+            Transform carl = Object("player_position", go.transform).transform;
+            carl.localPosition = new Vector3(-6f, 0f, 0f);
+            Transform lookAt = Object("player_look_at", go.transform).transform;
+            Transform cam = Object("cam_position", go.transform).transform;
+            cam.localPosition = new Vector3(-3f, 0f, 0f);
+
+            GameObject star = Object("Star", go.transform);
+            star.transform.localPosition = new Vector3(0f, 4f, 0f);
+            Transform starSprite = Object("StarSprite", star.transform).transform;
+            starSprite.gameObject.AddComponent<SpriteRenderer>();
+            Object("StarParticles", star.transform).AddComponent<ParticleSystem>();
+            var starAnimation = Add<Anim_Star_Rotate_Trigger>(star, ("primaryStarSprite", starSprite));
+
+            var creature = Add<SpineAnimationBase>(go, ("skeletonAnimation", skeleton.AddComponent<SkeletonAnimation>()),
+                ("animationId", name.ToLower()), ("mapId", mapCode),
+                ("idleLoopAnimation", "idle"), ("idleLoopEndedAnimation", "idle_end"),
+                ("usePasiveAnimation", true), ("pasiveAnimationName", "passive"),
+                ("useActiveAnimation", true), ("activeAnimationName", "primary"),
+                ("carlPosition", carl), ("carlLookAtPosition", lookAt), ("cameraPosition", cam),
+                ("useCustomCameraSize", true), ("activeTrigger", active), ("activeExitTrigger", exit), ("pasiveTrigger", passive),
+                ("starAnimation", starAnimation), ("setScaleTransformsActiveAnimation", new Transform[0]),
+                ("actionSound", "SFX/sfx_ingame_" + name.ToLower()));
+            passive.AddComponent<LaunchSecondaryAnimationOnTap>().animator = creature;
+            return creature;
+        }
+
+        static GameObject Trigger(string name, Transform parent, int layer, Vector3 localPosition, float radius)
+        {
+            GameObject go = Object(name, parent);
+            go.layer = layer;
+            go.transform.localPosition = localPosition;
+            var circle = go.AddComponent<CircleCollider2D>();
+            circle.isTrigger = true;
+            circle.radius = radius;
+            return go;
+        }
+
+        static void Teleporter(Vector3 position, Vector3 destination)
+        {
+            GameObject go = Object("Teleporter");
+            go.transform.position = position;
+            var circle = go.AddComponent<CircleCollider2D>();
+            circle.isTrigger = true;
+            circle.radius = 1.5f;
+            Transform target = Object("TeleporterDestination").transform;
+            target.position = destination;
+            go.AddComponent<PlayerTeleporter>().position = target;
+        }
+
+        // The cinematic bars of primary animations; returns the top buttons' group they fade.
+        static CanvasGroup Cinematic()
+        {
+            Canvas canvas = Canvas("CinematicCanvas");
+            CanvasGroup top = Rect("TopButtons", Canvas("TopCanvas").transform).gameObject.AddComponent<CanvasGroup>();
+            Add<CinematicWidescreenEffect>(canvas.gameObject, ("m_topBar", Rect("TopBar", canvas.transform)),
+                ("m_bottomBar", Rect("BottomBar", canvas.transform)), ("m_canvasToHideInAnimation", new[] { top }));
+            return top;
+        }
+
+        // The star meter and the map and minigame menus with their scene buttons.
+        static void MapMenus(MapCounter counter, CanvasGroup top)
+        {
+            Transform topCanvas = top.transform.parent;
+            var menus = topCanvas.gameObject.AddComponent<MapUIMenuController>();
+            menus.mapCounter = counter;
+            menus.topButtonsCanvasGroup = top;
+            menus.mapTopButton = Button("MapButton", top.transform);
+            menus.minigamesTopMenu = Button("MinigamesButton", top.transform);
+            menus.mainMenuButtonCanvasGroup = Rect("MainMenuButton", topCanvas).gameObject.AddComponent<CanvasGroup>();
+            SceneButton("Home", menus.mainMenuButtonCanvasGroup.transform, SceneNames.SceneName.MainMenu, "click_mainmenu").useGoBackSound = true;
+
+            menus.mapCanvas = Rect("MapMenu", topCanvas);
+            menus.summerPos = (RectTransform)SceneButton("Summer", menus.mapCanvas, SceneNames.SceneName.SummerMap, "click_summer").transform;
+            menus.winterPos = (RectTransform)SceneButton("Winter", menus.mapCanvas, SceneNames.SceneName.WinterMap, "click_winter").transform;
+            menus.nightPos = (RectTransform)SceneButton("Night", menus.mapCanvas, SceneNames.SceneName.NightMap, "click_night").transform;
+            menus.alienPos = (RectTransform)SceneButton("Alien", menus.mapCanvas, SceneNames.SceneName.AlienMap, "click_alien").transform;
+            menus.carlCurrentMapImage = Rect("YouAreHere", menus.mapCanvas);
+            menus.mapMenuGoBackButtons = Rect("MapGoBack", topCanvas).gameObject.AddComponent<CanvasGroup>();
+            Button("Close", menus.mapMenuGoBackButtons.transform);
+
+            menus.minigamesCanvas = Rect("MinigamesMenu", topCanvas);
+            SceneButton("Cooking", menus.minigamesCanvas, SceneNames.SceneName.MinigameCooking, "click_cooking");
+            SceneButton("Colors", menus.minigamesCanvas, SceneNames.SceneName.MinigameBubbles, "click_colors");
+            SceneButton("Connections", menus.minigamesCanvas, SceneNames.SceneName.MinigameConnections, "click_connections");
+            SceneButton("Sandcastles", menus.minigamesCanvas, SceneNames.SceneName.MinigameSandcastles, "click_sandcastles");
+            LoadSceneOnClickUnderwater paintshop = SceneButton("Paintshop", menus.minigamesCanvas, SceneNames.SceneName.Paintshop, "click_paintshop");
+            menus.paintshopRotationCanvas = Rect("PaintshopIcon", paintshop.transform);
+            menus.minigamesMenuGoBackButtons = Rect("MinigamesGoBack", topCanvas).gameObject.AddComponent<CanvasGroup>();
+            Button("Close", menus.minigamesMenuGoBackButtons.transform);
+
+            Canvas canvas = Canvas("ScoreCanvas");
+            var score = canvas.gameObject.AddComponent<ScoreCanvasController>();
+            score.mapUIController = menus;
+            score.unlockCanvasGroup = Rect("Unlock", canvas.transform).gameObject.AddComponent<CanvasGroup>();
+            Transform unlock = score.unlockCanvasGroup.transform;
+            score.filledImage = Object("Fill", unlock).AddComponent<Image>();
+            score.imageCurrentProductToUnlock = Object("ProductToUnlock", unlock).AddComponent<Image>();
+            score.unlockedProductImage = Object("UnlockedProduct", unlock).AddComponent<Image>();
+            score.blueCache = Rect("BlueCache", unlock);
+            score.uiStarsParent = Rect("UIStars", canvas.transform);
+            for (int i = 0; i < 3; i++)
+                Rect("UIStar" + i, score.uiStarsParent).gameObject.AddComponent<CanvasGroup>();
+            score.paintshopMenuLastProductBoughtRectTransform = Rect("LastProductBought", paintshop.transform);
+            score.paintshopMenuLastProductBoughtImage = score.paintshopMenuLastProductBoughtRectTransform.gameObject.AddComponent<Image>();
+        }
+
+        static LoadSceneOnClickUnderwater SceneButton(string name, Transform parent, SceneNames.SceneName scene, string eventName)
+        {
+            Button button = Button(name, parent);
+            var load = button.gameObject.AddComponent<LoadSceneOnClickUnderwater>();
+            load.sceneName = scene;
+            load.lockImage = Object("Lock", button.transform).AddComponent<Image>();
+            load.logEvent = true;
+            load.eventName = eventName;
+            return load;
         }
     }
 }

@@ -15,5 +15,23 @@ namespace Game.Tests
             ScenesManager.Instance.FadeAndLoadScene("JALRITO_Underwater_Main_Menu", true, false, true, false);
             Assert.True(Engine.RunUntil(() => ScenesManager.Instance.CurrentSceneName == "JALRITO_Underwater_Main_Menu" && !ScenesManager.Instance.IsLoadingScene, 10f));
         }
+
+        /// <summary>
+        /// Opens the app and waits until its manager has started and the screen has faded in.
+        /// </summary>
+        protected void OpenTitle()
+        {
+            StartGame();
+            OpenUnderwater();
+            Assert.True(Engine.RunUntil(() => DORVEVO.Manager.GameManagerUnderwater.GameInitalized && !ScenesManager.Instance.IsFading, 5f));
+        }
+
+        /// <summary>
+        /// Loads a scene of the app as its buttons do and waits until it has faded in.
+        /// </summary>
+        protected void WaitForScene(string scene)
+        {
+            Assert.True(Engine.RunUntil(() => ScenesManager.Instance.CurrentSceneName == scene && !ScenesManager.Instance.IsLoadingScene && !ScenesManager.Instance.IsFading, 10f));
+        }
     }
 }

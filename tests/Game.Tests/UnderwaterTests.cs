@@ -30,5 +30,27 @@ namespace Game.Tests
             foreach (var l in Engine.Errors) System.Console.WriteLine("ERR " + l);
             Assert.Empty(Engine.Errors);
         }
+
+        [Fact]
+        public void SummerButtonOpensTheMapWithTheSubmarineOnItsStart()
+        {
+            OpenTitle();
+            MapButton summer = Find<MainMenuCanvas>().summerButton;
+            Assert.True(UIClick.Click(summer.button.gameObject));
+            Assert.Equal("secondary_action", summer.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+            Assert.False(summer.button.transform.root.GetComponent<CanvasGroup>().interactable);
+            WaitForScene("Underwater_Summer_Map");
+
+            Assert.True(PlayerController.GameObject.activeInHierarchy);
+            Assert.Equal("DontDestroyOnLoad", PlayerController.GameObject.scene.name);
+            Assert.Equal(Vector3.zero, PlayerController.Transform.position);
+            Assert.True(PlayerController.Movement.AllowTouchMovement);
+            Assert.Equal(ClamperTopBottomPositions.ClamperType.Player, PlayerController.Movement.clampPositions.Type);
+            Assert.Equal(PlayerController.Transform, MainCamera.Instance.target);
+            Assert.Equal(12f, (float)Engine.Get(MainCamera.Instance, "m_startingOrtographicSize"));
+            Assert.Equal(0f, Camera.main.transform.position.x, 1);
+            Assert.Equal("helice_off", PlayerController.Animation.spine.AnimationState.GetCurrent(1).Animation.Name);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }
