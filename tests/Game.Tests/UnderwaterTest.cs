@@ -27,6 +27,31 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Opens the summer map from the title's button and waits until it has faded in.
+        /// </summary>
+        protected void OpenSummerMap()
+        {
+            OpenTitle();
+            Assert.True(UnityEngine.StandIn.UIClick.Click(UnityEngine.Object.FindObjectOfType<DORVEVO.MainMenuCanvas>().summerButton.button.gameObject));
+            WaitForScene("Underwater_Summer_Map");
+        }
+
+        /// <summary>
+        /// The screen point of a world point, for touches.
+        /// </summary>
+        protected static UnityEngine.Vector2 ScreenOf(float x, float y) => UnityEngine.Camera.main.WorldToScreenPoint(new UnityEngine.Vector3(x, y, 0f));
+
+        /// <summary>
+        /// The source SoundManager plays an address on, while it plays.
+        /// </summary>
+        protected static UnityEngine.AudioSource Sound(string address)
+        {
+            foreach (UnityEngine.AudioSource source in SoundManager.Instance.GetComponentsInChildren<UnityEngine.AudioSource>())
+                if (source.gameObject.name == address) return source;
+            return null;
+        }
+
+        /// <summary>
         /// Loads a scene of the app as its buttons do and waits until it has faded in.
         /// </summary>
         protected void WaitForScene(string scene)

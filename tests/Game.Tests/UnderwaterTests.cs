@@ -52,5 +52,56 @@ namespace Game.Tests
             Assert.Equal("helice_off", PlayerController.Animation.spine.AnimationState.GetCurrent(1).Animation.Name);
             Assert.Empty(Engine.Errors);
         }
+    
+        [Fact]
+        public void ShortTapSendsTheSubmarineThereWithItsMotorAndTheCameraFollows()
+        {
+            OpenSummerMap();
+            Pointer.Tap(ScreenOf(-8f, 3f));
+            Engine.Step(5);
+            Assert.NotNull(Sound("SFX/sfx_ingame_submarine_walk"));
+            Assert.Equal("helice_offtoon", PlayerController.Animation.spine.AnimationState.GetCurrent(1).Animation.Name);
+            Assert.False(PlayerController.Movement.AllowTouchMovement);
+
+            Engine.Run(4f);
+            Assert.True(Vector3.Distance(new Vector3(-8f, 3f, 0f), PlayerController.Transform.position) < 0.05f);
+            Assert.False(PlayerController.Movement.MovingCarl);
+            Assert.True(Camera.main.transform.position.x < -6f);
+            Assert.Equal(3f, Camera.main.transform.position.y, 0);
+            Engine.Run(2f);
+            Assert.Null(Sound("SFX/sfx_ingame_submarine_walk"));
+        }
+
+        [Fact]
+        public void HeldTouchPullsTheSubmarineAndReleasingStopsIt()
+        {
+            OpenSummerMap();
+            Vector2 finger = ScreenOf(9f, 0f);
+            Pointer.Down(finger);
+            for (int i = 0; i < 90; i++) { Pointer.Move(finger + Vector2.up * (i % 2)); Engine.Step(); }
+            Assert.True(PlayerController.Transform.position.x > 1f);
+            Assert.True(PlayerController.Movement.AllowTouchMovement);
+            Assert.Equal(1f, Sound("SFX/sfx_ingame_submarine_walk").pitch);
+            Pointer.Up();
+            Engine.Step(2);
+            Assert.False(PlayerController.Movement.MovingCarl);
+            Engine.Run(1.5f);
+            float x = PlayerController.Transform.position.x;
+            Engine.Run(0.5f);
+            Assert.Equal(x, PlayerController.Transform.position.x, 2);
+        }
+
+        [Fact]
+        public void TapAboveTheTopMarkerStopsTheSubmarineThereShowsTheWaveAndHoldsTheCamera()
+        {
+            OpenSummerMap();
+            Pointer.Tap(ScreenOf(0f, 11.5f));
+            Engine.Run(3f);
+            Assert.Equal(10f, PlayerController.Transform.position.y, 3);
+            Assert.True(PlayerController.Movement.IsInTopMap);
+            Assert.True(Find<PlayerWave>().transform.GetChild(0).gameObject.activeInHierarchy);
+            Assert.Equal(0.8f, Find<PlayerWave>().GetComponentInChildren<WaveAlphaController>().alpha, 2);
+            Assert.Equal(4f, Camera.main.transform.position.y, 0);
+        }
     }
 }
