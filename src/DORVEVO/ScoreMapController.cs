@@ -54,7 +54,8 @@ namespace DORVEVO
             int count = 0;
             bool spawnCoins = true;
             // Retries the pool for up to about 300 frames. If it never returns a coin, no coins
-            // are placed. The coin taken here is not used, and the loop below takes new ones.
+            // are placed. The coin taken here goes back to the pool, and the loop below takes the
+            // ones it places.
             while (coinGO == null && spawnCoins)
             {
                 coinGO = Singleton<MapPoolableObjects>.Instance.Get(COIN); 
@@ -65,6 +66,7 @@ namespace DORVEVO
                 }
                 yield return null;
             }
+            Singleton<MapPoolableObjects>.Instance.Release(coinGO);
 
             if (spawnCoins == true)
             {

@@ -63,7 +63,8 @@ namespace UnityPooler
             {
                 GameObject copy = MakeCopy(prefab);
                 Park(copy);
-                pool.idle.Add(copy);
+                // A copy whose OnDisable releases itself is already back in the pool.
+                if (!pool.idle.Contains(copy)) pool.idle.Add(copy);
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using DORVEVO;
 using DORVEVO.Manager;
 using ELLEDEX;
@@ -102,6 +103,31 @@ namespace Game.Tests
             Assert.True(Find<PlayerWave>().transform.GetChild(0).gameObject.activeInHierarchy);
             Assert.Equal(0.8f, Find<PlayerWave>().GetComponentInChildren<WaveAlphaController>().alpha, 2);
             Assert.Equal(4f, Camera.main.transform.position.y, 0);
+        }
+    
+        [Fact]
+        public void StarsLieOnTheMapSpotsAndATapCollectsOneOnce()
+        {
+            OpenSummerMap();
+            Engine.Run(1f);
+            ScoreAdder[] stars = Object.FindObjectsOfType<ScoreAdder>();
+            foreach (var st in stars) System.Console.WriteLine("STAR " + st.transform.position + " " + st.allowCarlContact + " " + st.gameObject.activeInHierarchy);
+            foreach (var st in MapPoolableObjects.Instance.GetCurrentActivePoolableObjects()) System.Console.WriteLine("ACTIVE " + st.transform.position + " " + st.activeSelf+ " " + st.activeInHierarchy + " " + (st.transform.parent==null?"-":st.transform.parent.name));
+            Assert.InRange(stars.Length, 1, 4);
+            foreach (ScoreAdder star in stars)
+                Assert.Contains(star.transform.position, Enumerable.Range(0, 6).Select(i => new Vector3(8f + 2f * i, 6f, 0f)));
+            int changed = 0;
+            ScoreManager.OnScoreChanged += score => changed = score;
+
+            ScoreAdder tapped = stars[0];
+            Pointer.Tap(ScreenOf(tapped.transform.position.x, tapped.transform.position.y));
+            Assert.True(tapped.IsConsumed);
+            Assert.Equal(1, PlayerPrefs.GetInt("score"));
+            Assert.Equal(1, PlayerPrefs.GetInt("stars"));
+            Assert.Equal(1, changed);
+            Engine.Run(3f);
+            Assert.False(tapped.gameObject.activeInHierarchy);
+            Assert.InRange(ScoreManager.Score, 1, stars.Length);
         }
     }
 }
