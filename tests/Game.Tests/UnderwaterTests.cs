@@ -129,5 +129,32 @@ namespace Game.Tests
             Assert.False(tapped.gameObject.activeInHierarchy);
             Assert.InRange(ScoreManager.Score, 1, stars.Length);
         }
+    
+        [Fact]
+        public void ThirdStarFillsTheMeterAndRevealsTheUnlockedCostume()
+        {
+            PlayerPrefs.SetInt("stars", 2);
+            OpenSummerMap();
+            Pointer.Tap(ScreenOf(-3f, -3f));
+            Engine.Run(3f);
+            var meter = ScoreCanvasController.Instance;
+            Assert.Equal(1f - 1f / 3f, meter.filledImage.fillAmount, 2);
+
+            ScoreAdder star = Object.FindObjectsOfType<ScoreAdder>().First(s => !s.IsConsumed);
+            Pointer.Tap(ScreenOf(star.transform.position.x, star.transform.position.y));
+            Assert.Equal(0, ScoreManager.Stars);
+            Assert.Equal(1, PlayerPrefs.GetInt("costume_diver"));
+            Assert.Equal("detail_hat", PlayerCustomizationData.Instance.currentElementToBuy.name);
+            Sprite diver = meter.imageCurrentProductToUnlock.sprite;
+            Assert.True(Engine.RunUntil(() => Sound("Paintshop/sfx_customization_yes") != null, 4f));
+            Assert.True(Engine.RunUntil(() => meter.filledImage.fillAmount < 0.05f, 3f));
+            Assert.Same(diver, PlayerCustomizationData.Instance.LastProductUnlockedSprite);
+            Assert.Same(diver, meter.paintshopMenuLastProductBoughtImage.sprite);
+            Assert.True(meter.unlockedProductImage.gameObject.activeSelf);
+            Assert.True(Engine.RunUntil(() => !meter.unlockCanvasGroup.gameObject.activeSelf, 8f));
+            Assert.True(Engine.RunUntil(() => meter.unlockedProductImage.sprite == null, 4f));
+            Engine.Step(3);
+            Assert.Equal("detail_hat", meter.imageCurrentProductToUnlock.sprite.name);
+        }
     }
 }
