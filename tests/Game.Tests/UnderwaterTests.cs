@@ -156,5 +156,33 @@ namespace Game.Tests
             Engine.Step(3);
             Assert.Equal("detail_hat", meter.imageCurrentProductToUnlock.sprite.name);
         }
+    
+        [Fact]
+        public void StayingByACreaturePlaysItsPrimaryAnimationThenBurstsStars()
+        {
+            OpenSummerMap();
+            SpineAnimationBase octopus = Find<SpineAnimationBase>();
+            Pointer.Tap(ScreenOf(17f, 0f));
+            Engine.Run(3f);
+            Pointer.Tap(ScreenOf(25f, 0f));
+            Assert.True(Engine.RunUntil(() => SpineAnimationBase.InPrimaryAnimation, 4f));
+            Assert.Equal(octopus.cameraPosition, MainCamera.Instance.target);
+            Assert.True(MainCamera.Instance.WidescreenEffect.transform.GetChild(0).gameObject.activeSelf);
+            Assert.True(Engine.RunUntil(() => octopus.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name == "primary", 8f));
+            Assert.True(Vector3.Distance(octopus.carlPosition.position, PlayerController.Transform.position) < 0.3f);
+            Assert.Equal(15f, Camera.main.orthographicSize, 0);
+            Assert.True(SoundManager.GetMusicVolume() < 0.3f);
+            Assert.Equal(0f, octopus.starAnimation.GetComponentInChildren<SpriteRenderer>().color.a, 2);
+
+            Assert.True(Engine.RunUntil(() => !SpineAnimationBase.InPrimaryAnimation, 3f));
+            Assert.Equal("idle_end", octopus.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+            Assert.Equal(PlayerController.Transform, MainCamera.Instance.target);
+            Assert.True(PlayerController.Movement.AllowTouchMovement);
+            Engine.Run(1.5f);
+            Assert.Equal(1f, SoundManager.GetMusicVolume(), 2);
+            Assert.False(MainCamera.Instance.WidescreenEffect.transform.GetChild(0).gameObject.activeSelf);
+            int burst = Object.FindObjectsOfType<ScoreAdder>().Count(s => Vector3.Distance(s.transform.position, octopus.carlPosition.position) < 2.1f);
+            Assert.InRange(burst, 2, 3);
+        }
     }
 }
