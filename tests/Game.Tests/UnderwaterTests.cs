@@ -184,5 +184,22 @@ namespace Game.Tests
             int burst = Object.FindObjectsOfType<ScoreAdder>().Count(s => Vector3.Distance(s.transform.position, octopus.carlPosition.position) < 2.1f);
             Assert.InRange(burst, 2, 3);
         }
+    
+        [Fact]
+        public void TappingACreaturePlaysItsPassiveAnimationWithItsSoundAndAStarBurst()
+        {
+            OpenSummerMap();
+            SpineAnimationBase octopus = Find<SpineAnimationBase>();
+            Pointer.Tap(ScreenOf(17f, -4f));
+            Engine.Run(3f);
+            Pointer.Tap(ScreenOf(30f, -8f));
+            Assert.Equal("passive", octopus.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+            Assert.NotNull(Sound("SFX/sfx_ingame_octopus"));
+            Engine.Run(0.5f);
+            int burst = Object.FindObjectsOfType<ScoreAdder>().Count(s => Vector3.Distance(s.transform.position, octopus.transform.position) < 2.1f);
+            Assert.InRange(burst, 2, 3);
+            Engine.Run(1f);
+            Assert.Equal("idle", octopus.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+        }
     }
 }
