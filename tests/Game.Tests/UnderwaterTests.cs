@@ -201,5 +201,20 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.Equal("idle", octopus.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
         }
+    
+        [Fact]
+        public void TeleportPadShrinksTheSubmarineAndRegrowsItAtItsDestination()
+        {
+            OpenSummerMap();
+            Pointer.Tap(ScreenOf(-17f, 0f));
+            Engine.Run(3f);
+            Pointer.Tap(ScreenOf(-30f, 0f));
+            Assert.True(Engine.RunUntil(() => PlayerController.Transform.position == new Vector3(-20f, 5f, 0f), 6f));
+            Assert.Equal(0f, PlayerController.Transform.localScale.x, 3);
+            Assert.False(PlayerController.Movement.AllowTouchMovement);
+            Engine.Run(2.6f);
+            Assert.Equal(Vector3.one, PlayerController.Transform.localScale);
+            Assert.True(PlayerController.Movement.AllowTouchMovement);
+        }
     }
 }
