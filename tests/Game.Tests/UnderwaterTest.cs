@@ -37,6 +37,26 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Shows the top buttons of a map as the first touch there does.
+        /// </summary>
+        protected void FirstTouch(DORVEVO.MapUIMenuController menus)
+        {
+            UnityEngine.StandIn.Pointer.Tap(ScreenOf(-3f, -3f));
+            Assert.True(Engine.RunUntil(() => menus.topButtonsCanvasGroup.interactable, 4f));
+        }
+
+        /// <summary>
+        /// The full-version panel the manager scene holds once the purchase screens are in (a plain one here).
+        /// </summary>
+        protected static CanvasTools FullVersionPanel()
+        {
+            var panel = Host.Build.Canvas("GetFullVersionCanvas").gameObject.AddComponent<CanvasTools>();
+            panel.gameObject.SetActive(false);
+            UIManager.Instance.SetGetFullVersionCanvas(panel);
+            return panel;
+        }
+
+        /// <summary>
         /// The screen point of a world point, for touches.
         /// </summary>
         protected static UnityEngine.Vector2 ScreenOf(float x, float y) => UnityEngine.Camera.main.WorldToScreenPoint(new UnityEngine.Vector3(x, y, 0f));

@@ -216,5 +216,80 @@ namespace Game.Tests
             Assert.Equal(Vector3.one, PlayerController.Transform.localScale);
             Assert.True(PlayerController.Movement.AllowTouchMovement);
         }
+    
+        [Fact]
+        public void MapMenuSlidesInWithTheCameraOnTheSubmarineAndGoBackReturnsToPlay()
+        {
+            OpenSummerMap();
+            var menus = Find<MapUIMenuController>();
+            Assert.False(menus.topButtonsCanvasGroup.gameObject.activeSelf);
+            FirstTouch(menus);
+            Engine.Run(3f);
+
+            Assert.True(UIClick.Click(menus.mapTopButton.gameObject));
+            Assert.True(UIManager.Instance.InMenu);
+            Assert.False(PlayerController.Movement.AllowTouchMovement);
+            Assert.Equal(PlayerController.Movement.camPositionMenu, MainCamera.Instance.target);
+            Assert.NotNull(Sound("UI/ingame_menus/ui_ingame_map_open"));
+            Assert.False(menus.carlCurrentMapImage.gameObject.activeSelf);
+            Engine.Run(1.5f);
+            Assert.Equal(Vector2.zero, menus.mapCanvas.anchoredPosition);
+            Assert.Equal(1f, menus.mapMenuGoBackButtons.alpha);
+            Assert.False(menus.topButtonsCanvasGroup.interactable);
+            Assert.Equal(8f, Camera.main.orthographicSize, 0);
+            Engine.Run(1f);
+
+            Assert.True(UIClick.Click(menus.mapMenuGoBackButtons.transform.GetChild(0).gameObject));
+            Engine.Run(0.6f);
+            Assert.False(UIManager.Instance.InMenu);
+            Assert.True(PlayerController.Movement.AllowTouchMovement);
+            Assert.Equal(PlayerController.Transform, MainCamera.Instance.target);
+            Engine.Run(0.6f);
+            Assert.False(menus.mapCanvas.gameObject.activeSelf);
+            Assert.Equal(800f, menus.mapCanvas.anchoredPosition.x);
+            Assert.True(menus.topButtonsCanvasGroup.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void MinigamesMenuOpensTheFreeGameAndLockedOnesOfferTheFullVersion()
+        {
+            OpenSummerMap();
+            CanvasTools fullVersion = FullVersionPanel();
+            var menus = Find<MapUIMenuController>();
+            FirstTouch(menus);
+            Assert.True(UIClick.Click(menus.minigamesTopMenu.gameObject));
+            Engine.Run(1.5f);
+            var cooking = menus.minigamesCanvas.Find("Cooking").GetComponent<LoadSceneOnClickUnderwater>();
+            Assert.True(cooking.lockImage.gameObject.activeSelf);
+            Assert.Equal((Color)new Color32(180, 180, 180, 255), cooking.GetComponent<UnityEngine.UI.Image>().color);
+
+            Assert.True(UIClick.Click(cooking.gameObject));
+            Engine.Step();
+            Assert.True(fullVersion.gameObject.activeSelf);
+            Assert.False(ScenesManager.Instance.IsLoadingScene);
+
+            var connections = menus.minigamesCanvas.Find("Connections").GetComponent<LoadSceneOnClickUnderwater>();
+            Assert.False(connections.lockImage.gameObject.activeSelf);
+            Assert.True(UIClick.Click(connections.gameObject));
+            WaitForScene("Underwater_Minigame_Connections");
+            Assert.False(PlayerController.GameObject.activeSelf);
+            Assert.Equal(SceneInfoSubmarine.Instance.lastMapScene, DORVEVO.Constants.SceneNames.SceneName.SummerMap);
+        }
+
+        [Fact]
+        public void BackFromAMinigameReturnsToTheLastMap()
+        {
+            Engine.RegisterScene("Underwater_Minigame_Connections", () =>
+                Host.Build.Button("GoBack", Host.Build.Canvas("MinigameCanvas").transform).gameObject.AddComponent<LoadLastMapScene>());
+            OpenSummerMap();
+            ScenesManager.Instance.FadeAndLoadSceneAddressable("Underwater_Minigame_Connections");
+            WaitForScene("Underwater_Minigame_Connections");
+
+            Assert.True(UIClick.Click(Find<LoadLastMapScene>().gameObject));
+            Assert.NotNull(Sound("UI/ui_button_go_back"));
+            WaitForScene("Underwater_Summer_Map");
+            Assert.True(PlayerController.GameObject.activeSelf);
+            Assert.Equal(Vector3.zero, PlayerController.Transform.position);
+        }
     }
 }
