@@ -3,6 +3,7 @@ using DORVEVO;
 using DORVEVO.Manager;
 using ELLEDEX;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -290,6 +291,64 @@ namespace Game.Tests
             WaitForScene("Underwater_Summer_Map");
             Assert.True(PlayerController.GameObject.activeSelf);
             Assert.Equal(Vector3.zero, PlayerController.Transform.position);
+        }
+    
+        [Fact]
+        public void TitleOpensOnlyTheSummerMapAndPulsesIt()
+        {
+            OpenTitle();
+            var menu = Find<MainMenuCanvas>();
+            Assert.Equal("map_available", menu.summerButton.image.sprite.name);
+            Assert.False(menu.summerButton.backgroundNotAvailable.gameObject.activeSelf);
+            foreach (MapButton locked in new[] { menu.winterButton, menu.nightButton, menu.alienButton })
+            {
+                Assert.Equal("map_not_available", locked.image.sprite.name);
+                Assert.True(locked.backgroundNotAvailable.gameObject.activeSelf);
+                Assert.Equal(0.9f, locked.button.transform.localScale.x, 3);
+            }
+            float smallest = 2f, largest = 0f, angle = 0f;
+            for (int i = 0; i < 100; i++)
+            {
+                Engine.Step();
+                smallest = Mathf.Min(smallest, menu.summerButton.image.transform.localScale.x);
+                largest = Mathf.Max(largest, menu.summerButton.image.transform.localScale.x);
+                angle = Mathf.Max(angle, Mathf.Abs(Mathf.DeltaAngle(0f, menu.winterButton.image.transform.eulerAngles.z)));
+            }
+            Assert.InRange(smallest, 1f, 1.01f);
+            Assert.InRange(largest, 1.14f, 1.15f);
+            Assert.InRange(angle, 9f, 10.01f);
+            Assert.Equal(7f, PlayerController.Movement.targetSpeed);
+            Assert.True(PlayerController.GameObject.activeSelf);
+        }
+
+        [Fact]
+        public void LockedMapOnTheTitleOffersTheFullVersionWithoutLoading()
+        {
+            OpenTitle();
+            CanvasTools fullVersion = FullVersionPanel();
+            Assert.True(UIClick.Click(Find<MainMenuCanvas>().winterButton.button.gameObject));
+            Assert.NotNull(Sound("UI/title_screen/ui_title_screen_locked_world"));
+            Engine.Run(1f);
+            Assert.True(fullVersion.gameObject.activeSelf);
+            Assert.Equal("JALRITO_Underwater_Main_Menu", ScenesManager.Instance.CurrentSceneName);
+            Assert.False(ScenesManager.Instance.IsLoadingScene);
+        }
+
+        [Fact]
+        public void SubscribingOpensTheWinterMapOnTheTitle()
+        {
+            OpenTitle();
+            var menu = Find<MainMenuCanvas>();
+            StandInStore.ApproveNextPurchase();
+            UIManager.ParentsVerificationTools.OpenCalculator(JALRITO.Managers.IAPEvraLioWorld.Instance.BuySubscribeMonthly, null);
+            Engine.Run(1f);
+            Calculator.Answer(right: true);
+            Assert.True(JALRITO.Managers.IAPEvraLioWorld.IsSubscribed);
+            Assert.Equal("map_available", menu.winterButton.image.sprite.name);
+            Assert.Equal(1f, menu.winterButton.button.transform.localScale.x);
+
+            Assert.True(UIClick.Click(menu.winterButton.button.gameObject));
+            WaitForScene("Underwater_Winter_Map");
         }
     }
 }

@@ -381,6 +381,12 @@ namespace ELLEDEX.IAP
 			recuperatedProductFound = false;
 			PlayerPrefs.SetInt(p.definition.id, 1);
 
+			// The handler records the purchase first, so listeners read the new subscription state.
+			if (IAPHandler != null)
+			{
+				recuperatedProductFound = IAPHandler.OnProductBoughtComplete(p);
+			}
+
 			if (OnProductBoughtCallbackString != null)
 			{
 				OnProductBoughtCallbackString(p.definition.id);
@@ -389,11 +395,6 @@ namespace ELLEDEX.IAP
 			if (OnProductBoughtCallbackProduct != null)
 			{
 				OnProductBoughtCallbackProduct(p);
-			}
-
-			if (IAPHandler != null)
-			{
-				recuperatedProductFound = IAPHandler.OnProductBoughtComplete(p);
 			}
 
 			if (recuperatedProductFound)
