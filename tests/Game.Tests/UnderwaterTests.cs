@@ -29,7 +29,6 @@ namespace Game.Tests
             Assert.NotNull(GameManagerUnderwater.PlayerCustomization);
             Assert.True(Engine.RunUntil(() => !ScenesManager.Instance.IsFading, 3f));
             Assert.Equal(0f, ((CanvasGroup)Engine.Get(ScenesManager.Instance, "faderCanvasGroup")).alpha);
-            foreach (var l in Engine.Errors) System.Console.WriteLine("ERR " + l);
             Assert.Empty(Engine.Errors);
         }
 
@@ -349,6 +348,31 @@ namespace Game.Tests
 
             Assert.True(UIClick.Click(menu.winterButton.button.gameObject));
             WaitForScene("Underwater_Winter_Map");
+        }
+    
+        [Fact]
+        public void ForParentsOnTheTitleAsksTheCalculatorFirstAndRateUsOpensThePopup()
+        {
+            OpenTitle();
+            var parents = Host.Build.Wire(Host.Build.Canvas("ForParentsCanvas").gameObject.AddComponent<ForParentsMultimenu>());
+            parents.scrollRect = null;
+            Engine.Step();
+            parents.gameObject.SetActive(false);
+            var menu = Find<MainMenuCanvas>();
+
+            Assert.True(UIClick.Click(menu.forParentsButton.gameObject));
+            Engine.Run(1f);
+            Assert.True(UIManager.Instance.ParentsVerificator.gameObject.activeSelf);
+            Assert.False(parents.gameObject.activeSelf);
+            Calculator.Answer(right: true);
+            Assert.True(parents.gameObject.activeSelf);
+            Assert.Equal(1f, parents.canvasGroup.alpha);
+
+            UIManager.ForParentsTools.Close();
+            Engine.Run(1f);
+            Assert.True(UIClick.Click(menu.rateUsButton.gameObject));
+            Engine.Run(1f);
+            Assert.True(UIManager.Instance.PopupPanel.rateUsPanel.panel.activeInHierarchy);
         }
     }
 }
