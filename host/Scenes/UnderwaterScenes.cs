@@ -45,7 +45,7 @@ namespace Host
                 Assets.Register(prefabs + "Globals/Number_" + i + ".prefab", Engine.Prefab("Number_" + i, go =>
                 {
                     go.AddComponent<PoolableGameObject>();
-                    go.AddComponent<SpriteRenderer>();
+                    go.AddComponent<SVGImporter.SVGRenderer>();
                 }));
         }
 
@@ -189,7 +189,7 @@ namespace Host
             Object("Wave", wave.transform).AddComponent<SpriteRenderer>();
 
             SpineAnimationBase creature = Creature("Octopus", new Vector3(30f, 0f, 0f), mapCode);
-            Teleporter(new Vector3(-30f, 0f, 0f), new Vector3(-20f, 5f, 0f));
+            Teleporter(new Vector3(-20f, -8f, 0f), new Vector3(-10f, 5f, 0f));
 
             GameObject stars = Object("ScoreMapController");
             for (int i = 0; i < 6; i++)
@@ -199,6 +199,203 @@ namespace Host
 
             CanvasGroup top = Cinematic();
             MapMenus(counter, top);
+
+            Decorations();
+            Sealife(creature);
+            Looping();
+            Object("GizmosMapManager").AddComponent<GizmosMapManager>();
+        }
+
+        // Things that answer a tap or a bump: a jumping shell, a coral puffing particles, a bubble
+        // holding a shell, rising ambient bubbles and a sound zone.
+        static void Decorations()
+        {
+            GameObject shell = Object("Shell");
+            shell.transform.position = new Vector3(-8f, -6f, 0f);
+            GameObject shellSprite = Object("ShellSprite", shell.transform);
+            shellSprite.AddComponent<SpriteRenderer>();
+            var jump = shell.AddComponent<AnimateOnPlayerTriggerEntered>();
+            jump.animationType = AnimateOnPlayerTriggerEntered.ScriptedAnimationType.Jump;
+            jump.goToAnimate = shellSprite;
+            jump.animationTime = 0.5f;
+            jump.showNumber = true;
+            jump.number = 3;
+            jump.numberLocalPos = new Vector2(0f, 1f);
+            jump.soundToPlay = "SFX/sfx_ingame_shell";
+            jump.pitch = 1.2f;
+
+            GameObject coral = Object("Coral");
+            coral.transform.position = new Vector3(-12f, -6f, 0f);
+            coral.AddComponent<CircleCollider2D>();
+            Transform puff = Object("PuffPosition", coral.transform).transform;
+            puff.localPosition = new Vector3(0f, 1f, 0f);
+            ParticleSystem.MainModule main = Object("Puff", coral.transform).AddComponent<ParticleSystem>().main;
+            main.loop = false;
+            main.playOnAwake = false;
+            Add<PlayParticlesOnTap>(coral, ("particles", coral.transform.Find("Puff").GetComponent<ParticleSystem>()),
+                ("particlesPosAndRot", puff), ("particlesDelay", 0.2f),
+                ("skeletonAnimation", Object("Spine", coral.transform).AddComponent<SkeletonAnimation>()),
+                ("animationToLaunch", "shake"), ("idleAnimation", "idle"), ("animationTimeScale", 2f));
+
+            GameObject bubble = Object("Bubble");
+            bubble.transform.position = new Vector3(-4f, -6f, 0f);
+            bubble.AddComponent<CircleCollider2D>();
+            GameObject inside = Object("Inside", bubble.transform);
+            inside.AddComponent<SpriteRenderer>();
+            inside.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
+            Add<BubbleExplosionOnTap>(bubble, ("bubble", Object("BubbleSprite", bubble.transform).AddComponent<SpriteRenderer>()),
+                ("objectToFall", inside.GetComponent<Rigidbody2D>()), ("timeToReset", 2f),
+                ("particlesExplosion", Engine.Prefab("BubbleSparks", go =>
+                {
+                    go.AddComponent<SparkParticles>();
+                    go.AddComponent<ParticleSystem>();
+                })));
+
+            GameObject spawner = Object("BubblesSpawner");
+            Add<BubblesSpawner>(spawner, ("numberToPopulate", 4), ("numberToCreateOnPress", 1), ("yExplodePosition", 10f),
+                ("offset", new Vector2(0f, -10f)), ("size", new Vector2(30f, 2f)),
+                ("bubblePrefab", Engine.Prefab("AmbientBubble", go =>
+                {
+                    go.AddComponent<SpriteRenderer>();
+                    go.AddComponent<CircleCollider2D>();
+                    go.AddComponent<PoolableGameObject>();
+                    Engine.Set(go.AddComponent<BubbleSpawned>(), "poolableParticlesCode", "sparks");
+                }).GetComponent<BubbleSpawned>()));
+
+            GameObject zone = Object("JellyfishZone");
+            zone.transform.position = new Vector3(-10f, 4f, 0f);
+            zone.AddComponent<CircleCollider2D>().radius = 3f;
+            Add<PlaySoundOnPlayerEnter>(zone, ("m_loopSound", "SFX/sfx_ingame_jellyfish_zone"));
+        }
+
+        // Fish that follow the submarine in their zones, a jellyfish riding a path, a crab walking
+        // its path when touched at one end, an eye following the player, and things that only move
+        // while the player is near.
+        static void Sealife(SpineAnimationBase creature)
+        {
+            GameObject fish = Object("Fish");
+            fish.transform.position = new Vector3(-16f, -2f, 0f);
+            Transform z = Object("RotationZ", fish.transform).transform;
+            Transform x = Object("RotationX", z).transform;
+            Transform body = Object("Body", x).transform;
+            Transform fin = Object("Fin", body).transform, dorsal = Object("Dorsal", body).transform, tail = Object("Tail", body).transform;
+            Transform eye = Object("Eye", body).transform;
+            Sprite[] Options(string part) => new[] { Art(part + "_a"), Art(part + "_b") };
+            Add<FishCreator>(fish, ("body", body), ("fin", fin), ("dorsal", dorsal), ("tail", tail), ("eye", eye),
+                ("bodyOptions", new[]
+                {
+                    new FishCreator.BodyOptions { bodySprite = Art("body_a"), finLocalPosition = new Vector2(0f, -0.3f), tailLocalPosition = new Vector2(-1f, 0f), dorsalLocalPosition = new Vector2(0f, 0.5f), eyeLocalPosition = new Vector2(0.6f, 0.2f) },
+                    new FishCreator.BodyOptions { bodySprite = Art("body_b"), finLocalPosition = new Vector2(0f, -0.4f), tailLocalPosition = new Vector2(-1.2f, 0f), dorsalLocalPosition = new Vector2(0f, 0.6f), eyeLocalPosition = new Vector2(0.7f, 0.2f) },
+                }),
+                ("colorOptions", new[]
+                {
+                    new FishCreator.ColorCombination { bodyColor = new Color(1f, 0.5f, 0f), detailsColor = Color.yellow },
+                    new FishCreator.ColorCombination { bodyColor = Color.blue, detailsColor = Color.cyan },
+                }),
+                ("finOptions", Options("fin")), ("dorsalOptions", Options("dorsal")), ("tailOptions", Options("tail")), ("eyeOptions", Options("eye")));
+            Add<FishAnimator>(fish, ("body", body), ("fin", fin), ("tail", tail));
+            Add<FollowPlayerInZone>(fish, ("followingZoneSize", new Vector2(12f, 10f)), ("lookAtTarget", true),
+                ("rotationZPivot", z), ("rotationXPivot", x), ("startAndEndDistancesToAccelerate", new Vector2(0.5f, 3f)));
+
+            GameObject school = Object("School");
+            school.transform.position = new Vector3(16f, -6f, 0f);
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject member = Object("SchoolFish" + i, school.transform);
+                member.transform.localPosition = new Vector3(2f * i, 0f, 0f);
+                Transform mz = Object("RotationZ", member.transform).transform;
+                Transform mx = Object("RotationX", mz).transform;
+                Add<FollowingFish>(member, ("rotationZPivot", mz), ("rotationXPivot", mx), ("bodyRenderer", mx.gameObject.AddComponent<SpriteRenderer>()));
+            }
+            Add<FollowingFishGroup>(school, ("followingZoneSize", new Vector2(10f, 6f)));
+
+            GameObject path = Object("JellyfishPath");
+            var curve = path.AddComponent<BezierCurves.BezierCurve3D>();
+            curve.AddKeyPoint(new Vector3(-22f, -8f, 0f));
+            curve.AddKeyPoint(new Vector3(-22f, 8f, 0f));
+            GameObject jellyfish = Object("Jellyfish", path.transform);
+            Add<FollowBezierCurve>(jellyfish, ("bezier", curve), ("useFastAnimation", true), ("bezierFollowTime", 0.25f),
+                ("spriteRend", jellyfish.AddComponent<SpriteRenderer>()), ("rotateAlongCurve", false));
+
+            GameObject walkPath = Object("CrabPath");
+            var walk = walkPath.AddComponent<BezierCurves.BezierCurve3D>();
+            walk.AddKeyPoint(new Vector3(2f, -9f, 0f));
+            walk.AddKeyPoint(new Vector3(10f, -9f, 0f));
+            GameObject crab = Object("Crab", walkPath.transform);
+            GameObject crabSkeleton = Object("skeleton_animation", crab.transform);
+            var crabAnimation = Add<SpineAnimationBase>(crab, ("skeletonAnimation", crabSkeleton.AddComponent<SkeletonAnimation>()),
+                ("idleLoopAnimation", "idle"), ("idleLoopEndedAnimation", "idle"), ("setScaleTransformsActiveAnimation", new Transform[0]));
+            var crabFollower = Add<FollowBezierCurve>(crab, ("bezier", walk), ("rotateAlongCurve", false), ("alwaysForward", true));
+            crab.AddComponent<CircleCollider2D>().radius = 1f;
+            Add<SpineAnimationBezierFollower>(crab, ("m_animation", crabAnimation), ("m_follower", crabFollower), ("m_speed", 0.5f));
+
+            GameObject eyeHolder = Object("Anemone");
+            eyeHolder.transform.position = new Vector3(-6f, 2f, 0f);
+            Object("Pupil", eyeHolder.transform).AddComponent<EyeLookAtPlayer>().rotationVectorForce = 0.3f;
+
+            GameObject wheel = Object("Wheel");
+            wheel.transform.position = new Vector3(4f, -4f, 0f);
+            wheel.AddComponent<ConstantRotation>().speed = 90f;
+            GameObject seaweed = Object("Seaweed");
+            seaweed.transform.position = new Vector3(6f, -8f, 0f);
+            Add<WaveSineMovement>(Object("Leaf", seaweed.transform), ("movementAmplitude", 0.5f), ("movementFrequency", 2f),
+                ("rotationAmplitude", 5f), ("rotationFrequency", 1f));
+            GameObject far = Object("FarVent");
+            far.transform.position = new Vector3(150f, -8f, 0f);
+            far.AddComponent<ParticlesPlayOnPlayerDistance>();
+            far.AddComponent<ConstantRotation>().speed = 90f;
+        }
+
+        static void MapPoint(string tag, float x)
+        {
+            GameObject go = Object(tag);
+            go.tag = tag;
+            go.transform.position = new Vector3(x, 0f, 0f);
+        }
+
+        // The endless map: the teleporter that loops the map with the player, camera and parallax,
+        // the parallax layer, the looping pieces, and the dressing that keeps to the camera or the player.
+        static void Looping()
+        {
+            // The map loops over x -30..30: its end point is the origin, where the pooled objects' container sits.
+            MapPoint("StartMapPosition", -60f);
+            MapPoint("MiddleMapPosition", -30f);
+            MapPoint("EndMapPosition", 0f);
+            GameObject loop = Object("TeleportPlayerAndCamera");
+            Transform teleport = Object("TeleportPosition", loop.transform).transform;
+            teleport.localPosition = new Vector3(30f, 0f, 0f);
+            GameObject parallaxObject = Object("BackgroundParallax", loop.transform);
+            Transform layer = Object("FarRocks", parallaxObject.transform).transform;
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject piece = Object("Rocks" + i, layer);
+                piece.transform.localPosition = new Vector3(20f * i, -5f, 0f);
+                piece.AddComponent<SpriteRenderer>().sprite = Art("rocks");
+            }
+            var parallax = Add<BackgroundParallax>(parallaxObject, ("parallaxEffects", new[]
+            {
+                new BackgroundParallax.ForceAndBackgrounds { name = "FarRocks", parallaxParent = layer, effectForce = 0.5f },
+            }));
+            Add<TeleportPlayerAndCamera>(loop, ("teleportPosition", teleport), ("parallax", parallax));
+
+            GameObject pieces = Object("MapPieces");
+            var looper = pieces.AddComponent<MapLooper>();
+            looper.mapPieces = new Transform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                looper.mapPieces[i] = Object("Piece" + i, pieces.transform).transform;
+                looper.mapPieces[i].position = new Vector3(10f + 20f * i, -10f, 0f);
+            }
+
+            Object("SeaBackground").AddComponent<CameraBackgroundFollower>().transform.position = new Vector3(0f, -2f, 5f);
+            Object("LightRays").AddComponent<PositionSameAsCamera>();
+            Object("PlayerShadow").AddComponent<SetPositionSameAsPlayer>();
+            GameObject plant = Object("SpinePlant");
+            Add<SetLayerSortingOrder>(plant, ("sortingLayer", JALRITO.Constants.SortingLayer.Foreground), ("sortingOrder", 3));
+            RectTransform icons = Rect("WobblingIcons", Canvas("DressingCanvas").transform);
+            for (int i = 0; i < 3; i++)
+                Rect("Icon" + i, icons);
+            icons.gameObject.AddComponent<RotateUIChildren>();
         }
 
         static void Clamper(string name, ClamperTopBottomPositions.ClamperType type, float top, float bottom)

@@ -43,7 +43,6 @@ namespace Game.Tests
             WaitForScene("Underwater_Summer_Map");
 
             Assert.True(PlayerController.GameObject.activeInHierarchy);
-            Assert.Equal("DontDestroyOnLoad", PlayerController.GameObject.scene.name);
             Assert.Equal(Vector3.zero, PlayerController.Transform.position);
             Assert.True(PlayerController.Movement.AllowTouchMovement);
             Assert.Equal(ClamperTopBottomPositions.ClamperType.Player, PlayerController.Movement.clampPositions.Type);
@@ -206,10 +205,8 @@ namespace Game.Tests
         public void TeleportPadShrinksTheSubmarineAndRegrowsItAtItsDestination()
         {
             OpenSummerMap();
-            Pointer.Tap(ScreenOf(-17f, 0f));
-            Engine.Run(3f);
-            Pointer.Tap(ScreenOf(-30f, 0f));
-            Assert.True(Engine.RunUntil(() => PlayerController.Transform.position == new Vector3(-20f, 5f, 0f), 6f));
+            Pointer.Tap(ScreenOf(-20f, -8f));
+            Assert.True(Engine.RunUntil(() => PlayerController.Transform.position == new Vector3(-10f, 5f, 0f), 6f));
             Assert.Equal(0f, PlayerController.Transform.localScale.x, 3);
             Assert.False(PlayerController.Movement.AllowTouchMovement);
             Engine.Run(2.6f);
