@@ -117,7 +117,7 @@ namespace DORVEVO
             {
                 case ScriptedAnimationType.Scale:
                     ELLEDEX.Tween.Launch(
-                        LeanTween.scale(goToAnimate, transform.localScale * animationTargetValue, animationTime)
+                        LeanTween.scale(goToAnimate, goToAnimate.transform.localScale * animationTargetValue, animationTime)
                             .setEaseInOutSine().setLoopPingPong(repeatTimes == -1 ? -1 : repeatTimes + 1),
                             AllowAnimation);
                     break;
@@ -130,7 +130,7 @@ namespace DORVEVO
 
                 case ScriptedAnimationType.Jump:
                     ELLEDEX.Tween.Launch(
-                        LeanTween.moveLocalY(goToAnimate, transform.localPosition.y + animationTargetValue, animationTime)
+                        LeanTween.moveLocalY(goToAnimate, goToAnimate.transform.localPosition.y + animationTargetValue, animationTime)
                             .setEaseInOutSine().setLoopPingPong(repeatTimes == -1 ? -1 : repeatTimes + 1), 
                             AllowAnimation);
                     break;
@@ -142,7 +142,7 @@ namespace DORVEVO
                             .setEaseInOutSine());
 
                     ELLEDEX.Tween.Launch(
-                        LeanTween.moveLocalY(goToAnimate, transform.localPosition.y + secondAnimationTargetValue, animationTime)
+                        LeanTween.moveLocalY(goToAnimate, goToAnimate.transform.localPosition.y + secondAnimationTargetValue, animationTime)
                             .setEaseInOutSine().setLoopPingPong(repeatTimes == -1 ? -1 : repeatTimes + 1),
                             AllowAnimation);
                     break;
