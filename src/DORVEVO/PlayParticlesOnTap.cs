@@ -95,9 +95,8 @@ namespace DORVEVO
             {
                 skeletonAnimation.AnimationState.TimeScale = animationTimeScale;
                 skeletonAnimation.AnimationState.SetAnimation(0, animationToLaunch, false);
-                // trackTime is read directly after SetAnimation, so this delay comes from the new
-                // entry's current time and not from the clip length.
-                Invoke("ResetTimeScale", skeletonAnimation.AnimationState.GetCurrent(0).trackTime - 0.01f);
+                // The time scale goes back just before the new clip ends at animationTimeScale.
+                Invoke("ResetTimeScale", skeletonAnimation.AnimationState.GetCurrent(0).Animation.Duration / animationTimeScale - 0.01f);
                 skeletonAnimation.AnimationState.AddAnimation(0, idleAnimation, true, 0f);
             }
         }

@@ -31,5 +31,21 @@ namespace Game.Tests
             Engine.Run(0.5f);
             Assert.Equal(-6f, shell.position.y, 1);
         }
+    
+        [Fact]
+        public void TappedCoralPuffsItsParticlesAndShakesAtDoubleSpeed()
+        {
+            OpenSummerMap();
+            var coral = Find<PlayParticlesOnTap>();
+            Pointer.Tap(ScreenOf(-12f, -6f));
+            Engine.Run(0.2f);
+            Assert.True(coral.particles.isPlaying);
+            Assert.Equal(new Vector3(-12f, -5f, 0f), coral.particles.transform.position);
+            Assert.Equal("shake", coral.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+            Assert.Equal(2f, coral.skeletonAnimation.AnimationState.TimeScale);
+            Engine.Run(0.5f);
+            Assert.Equal("idle", coral.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+            Assert.Equal(1f, coral.skeletonAnimation.AnimationState.TimeScale);
+        }
     }
 }
