@@ -259,7 +259,9 @@ namespace Host
                     go.AddComponent<SpriteRenderer>();
                     go.AddComponent<CircleCollider2D>();
                     go.AddComponent<PoolableGameObject>();
-                    Engine.Set(go.AddComponent<BubbleSpawned>(), "poolableParticlesCode", "sparks");
+                    var ambient = go.AddComponent<BubbleSpawned>();
+                    ambient.randomXFrequency = new Vector2(0.01f, 0.03f);
+                    Engine.Set(ambient, "poolableParticlesCode", "sparks");
                 }).GetComponent<BubbleSpawned>()));
 
             GameObject zone = Object("JellyfishZone");
