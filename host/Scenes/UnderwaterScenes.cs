@@ -516,9 +516,17 @@ namespace Host
             menus.minigamesMenuGoBackButtons = Rect("MinigamesGoBack", topCanvas).gameObject.AddComponent<CanvasGroup>();
             Button("Close", menus.minigamesMenuGoBackButtons.transform);
 
+            ScoreCanvas(true, paintshop.transform).mapUIController = menus;
+        }
+
+        /// <summary>
+        /// The star meter of a map or a minigame; its last-unlocked image sits on the paintshop button.
+        /// </summary>
+        public static ScoreCanvasController ScoreCanvas(bool isMap, Transform paintshopButton)
+        {
             Canvas canvas = Canvas("ScoreCanvas");
             var score = canvas.gameObject.AddComponent<ScoreCanvasController>();
-            score.mapUIController = menus;
+            score.isMap = isMap;
             score.unlockCanvasGroup = Rect("Unlock", canvas.transform).gameObject.AddComponent<CanvasGroup>();
             Transform unlock = score.unlockCanvasGroup.transform;
             score.filledImage = Object("Fill", unlock).AddComponent<Image>();
@@ -528,8 +536,10 @@ namespace Host
             score.uiStarsParent = Rect("UIStars", canvas.transform);
             for (int i = 0; i < 3; i++)
                 Rect("UIStar" + i, score.uiStarsParent).gameObject.AddComponent<CanvasGroup>();
-            score.paintshopMenuLastProductBoughtRectTransform = Rect("LastProductBought", paintshop.transform);
+            score.nothingToUnlockImage = Object("NothingToUnlock", unlock).AddComponent<Image>();
+            score.paintshopMenuLastProductBoughtRectTransform = Rect("LastProductBought", paintshopButton);
             score.paintshopMenuLastProductBoughtImage = score.paintshopMenuLastProductBoughtRectTransform.gameObject.AddComponent<Image>();
+            return score;
         }
 
         static LoadSceneOnClickUnderwater SceneButton(string name, Transform parent, SceneNames.SceneName scene, string eventName)

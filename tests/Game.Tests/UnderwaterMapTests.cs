@@ -87,5 +87,111 @@ namespace Game.Tests
             Engine.Run(1.1f);
             Assert.False(sparks.activeSelf);
         }
+    
+        [Fact]
+        public void SoundZonePlaysItsLoopWhileTheSubmarineIsInside()
+        {
+            OpenSummerMap();
+            Pointer.Tap(ScreenOf(-10f, 4f));
+            Engine.Run(3f);
+            AudioSource loop = Sound("SFX/sfx_ingame_jellyfish_zone");
+            Assert.True(loop.loop);
+            Assert.True(loop.volume > 0.5f);
+            Pointer.Tap(ScreenOf(4f, 4f));
+            Assert.True(Engine.RunUntil(() => Sound("SFX/sfx_ingame_jellyfish_zone") == null, 6f));
+        }
+
+        [Fact]
+        public void SwimmingPastTheLeftSeamCarriesSubmarineAndCameraToTheRightEnd()
+        {
+            OpenSummerMap();
+            Transform piece = GameObject.Find("Piece2").transform;
+            Assert.Equal(-10f, piece.position.x);
+            Pointer.Tap(ScreenOf(-18f, 9f));
+            Engine.Run(3f);
+            Pointer.Tap(ScreenOf(-38f, 9f));
+            Assert.True(Engine.RunUntil(() => PlayerController.Transform.position.x > 20f, 8f));
+            Assert.True(Camera.main.transform.position.x > 20f);
+            Assert.Equal(9f, PlayerController.Transform.position.y, 1);
+            Engine.Step();
+            Assert.Equal(50f, piece.position.x);
+        }
+
+        [Fact]
+        public void FishGetRandomPartsAndFollowTheSubmarineInsideTheirZone()
+        {
+            OpenSummerMap();
+            var fish = Find<FollowPlayerInZone>();
+            var creator = fish.GetComponent<FishCreator>();
+            Assert.Contains(creator.body.GetComponent<SpriteRenderer>().sprite.name, new[] { "body_a", "body_b" });
+            Assert.Contains(creator.tail.GetComponent<SpriteRenderer>().sprite.name, new[] { "tail_a", "tail_b" });
+            Assert.Contains(creator.body.GetComponent<SpriteRenderer>().color, new[] { new Color(1f, 0.5f, 0f), Color.blue });
+            Transform pupil = GameObject.Find("Pupil").transform;
+            Assert.True(pupil.localPosition.x > 0.2f);
+            Assert.Null(fish.currentTarget);
+
+            Pointer.Tap(ScreenOf(-14f, 0f));
+            Engine.Run(3f);
+            Assert.Contains(PlayerController.Movement.followingSlots, slot => slot.transform == fish.currentTarget && !slot.free);
+            float distance = Vector3.Distance(fish.transform.position, fish.currentTarget.position);
+            Engine.Run(0.5f);
+            Assert.True(Vector3.Distance(fish.transform.position, fish.currentTarget.position) < distance);
+
+            Pointer.Tap(ScreenOf(4f, 0f));
+            Engine.Run(2f);
+            Assert.All(PlayerController.Movement.followingSlots, slot => Assert.True(slot.free));
+        }
+
+        [Fact]
+        public void JellyfishRidesItsPathAndTheCrabWalksAcrossWhenTouched()
+        {
+            OpenSummerMap();
+            var jellyfish = GameObject.Find("Jellyfish").transform;
+            float y = jellyfish.position.y;
+            Engine.Run(1f);
+            Assert.True(jellyfish.position.y > y);
+            Assert.Equal(-22f, jellyfish.position.x, 0);
+
+            Transform crab = GameObject.Find("Crab").transform;
+            Assert.Equal(new Vector3(2f, -9f, 0f), crab.position);
+            Pointer.Tap(ScreenOf(1f, -8f));
+            Engine.Run(1.5f);
+            Assert.Equal("secondary_action", crab.GetComponent<SpineAnimationBase>().skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+            Engine.Run(2.5f);
+            Assert.Equal(10f, crab.position.x, 0);
+            Assert.Equal("idle", crab.GetComponent<SpineAnimationBase>().skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+        }
+
+        [Fact]
+        public void PropsMoveOnlyWhileThePlayerIsNear()
+        {
+            OpenSummerMap();
+            Transform wheel = GameObject.Find("Wheel").transform, far = GameObject.Find("FarVent").transform;
+            Transform leaf = GameObject.Find("Leaf").transform;
+            float angle = wheel.eulerAngles.z;
+            Engine.Run(0.5f);
+            Assert.Equal(45f, Mathf.DeltaAngle(angle, wheel.eulerAngles.z), 0);
+            Assert.Equal(0f, far.eulerAngles.z);
+            Assert.False(far.GetComponent<ParticleSystem>().isPlaying);
+            Assert.NotEqual(0f, leaf.localPosition.y);
+            Assert.True(Find<SpineAnimationBase>().starAnimation.GetComponentInChildren<ParticleSystem>().isPlaying);
+        }
+
+        [Fact]
+        public void DressingKeepsToTheCameraAndThePlayer()
+        {
+            OpenSummerMap();
+            Pointer.Tap(ScreenOf(-8f, 3f));
+            Engine.Run(3f);
+            Vector3 camera = Camera.main.transform.position;
+            Assert.Equal(new Vector3(camera.x, -2f, 5f), GameObject.Find("SeaBackground").transform.position);
+            Assert.Equal(new Vector3(camera.x, camera.y, 0f), GameObject.Find("LightRays").transform.position);
+            Assert.Equal(PlayerController.Transform.position, GameObject.Find("PlayerShadow").transform.position);
+            MeshRenderer plant = GameObject.Find("SpinePlant").GetComponent<MeshRenderer>();
+            Assert.Equal("Foreground", plant.sortingLayerName);
+            Assert.Equal(3, plant.sortingOrder);
+            Transform icons = GameObject.Find("WobblingIcons").transform;
+            Assert.True(Engine.RunUntil(() => icons.Cast<Transform>().Any(icon => icon.localEulerAngles.z != 0f), 6f));
+        }
     }
 }
