@@ -371,5 +371,51 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.True(UIManager.Instance.PopupPanel.rateUsPanel.panel.activeInHierarchy);
         }
+    
+        [Fact]
+        public void MinigameWinPopsRewardStarsThatAreCollectedOneByOne()
+        {
+            Engine.RegisterScene("Underwater_Minigame_Connections", () =>
+            {
+                Host.UnderwaterScenes.ScoreCanvas(false, Host.Build.Object("PaintshopButton").transform);
+                Transform popping = Host.Build.Object("PoppingStars").transform;
+                popping.position = new Vector3(0f, -2f, 0f);
+                Host.Build.Add<MinigameRewardCoinsSpawner>(Host.Build.Object("RewardStars"), ("m_poppingStarsPosition", popping));
+            });
+            OpenSummerMap();
+            ScenesManager.Instance.FadeAndLoadSceneAddressable("Underwater_Minigame_Connections");
+            WaitForScene("Underwater_Minigame_Connections");
+
+            Find<MinigameRewardCoinsSpawner>().SpawnRewardCoins();
+            var spawner = Find<CoinSpawner>();
+            Assert.Equal(new Vector3(0f, -2f, 0f), spawner.transform.position);
+            Assert.True(spawner.particles.isPlaying);
+            Assert.NotNull(Sound("Paintshop/sfx_anim_star_collect_1"));
+            Engine.Run(0.3f);
+            ScoreAdder[] stars = Object.FindObjectsOfType<ScoreAdder>().Where(star => !star.IsConsumed).ToArray();
+            Assert.InRange(stars.Length, 1, 4);
+            Assert.All(stars, star => Assert.Equal(stars.Length > 1 ? 2f : 0f, Vector3.Distance(star.transform.position, spawner.transform.position), 2));
+
+            Engine.Run(2.3f);
+            Assert.Equal(1, ScoreManager.Score);
+            Engine.Run(0.35f * stars.Length);
+            Assert.Equal(stars.Length, ScoreManager.Score);
+            Engine.Run(1f);
+            Assert.False(spawner.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void BackWithNoMapVisitedGoesToTheTitle()
+        {
+            OpenTitle();
+            ScenesManager.Instance.FadeAndLoadSceneAddressable("Underwater_Paintshop");
+            WaitForScene("Underwater_Paintshop");
+            Assert.True(PlayerController.GameObject.activeSelf);
+            SceneInfoSubmarine.Instance.LoadLastMapScene();
+            WaitForScene("JALRITO_Underwater_Main_Menu");
+            Assert.Equal(7f, PlayerController.Movement.targetSpeed);
+            Assert.Single(Object.FindObjectsOfType<PlayerController>());
+            Assert.Single(Object.FindObjectsOfType<GameManagerUnderwater>());
+        }
     }
 }
