@@ -149,12 +149,14 @@ namespace Host
             {
                 Pool("coin", "Prefabs/Globals/Coin", 12),
                 Pool("coin_spawner", "Prefabs/Globals/CoinSpawner", 2),
-                Pool("sparks", "Prefabs/Globals/Sparks", 4),
+                Pool("sparks", "Prefabs/Globals/Sparks", 4, SceneNames.SceneName.SummerMap, SceneNames.SceneName.WinterMap,
+                    SceneNames.SceneName.NightMap, SceneNames.SceneName.AlienMap),
             };
         }
 
-        static PoolableObject Pool(string code, string path, int number) =>
-            new PoolableObject { code = code, resourcesPath = path, startingNumber = number, persistBetweenScenes = true };
+        // An entry kept across scenes, or one filled on each load of the listed scenes.
+        static PoolableObject Pool(string code, string path, int number, params SceneNames.SceneName[] scenes) =>
+            new PoolableObject { code = code, resourcesPath = path, startingNumber = number, persistBetweenScenes = scenes.Length == 0, includedInScenes = scenes };
 
         // A blank sprite standing in for a piece of art the scene references.
         static Sprite Art(string name)

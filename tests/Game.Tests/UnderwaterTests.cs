@@ -15,6 +15,8 @@ namespace Game.Tests
         [Fact]
         public void OpeningTheAppWakesItsManagerLoadsTheCustomizationAndFadesIn()
         {
+            bool initialized = false;
+            GameManagerUnderwater.OnGameInitializedCallback = () => initialized = true;
             StartGame();
             OpenUnderwater();
             Transform manager = GameManagerUnderwater.Instance.transform;
@@ -26,7 +28,11 @@ namespace Game.Tests
             Assert.False(GameManagerUnderwater.GameInitalized);
 
             Assert.True(Engine.RunUntil(() => GameManagerUnderwater.GameInitalized, 3f));
+            Assert.True(initialized);
             Assert.NotNull(GameManagerUnderwater.PlayerCustomization);
+            Assert.Equal(-35, Physics2D.GetLayerCollisionMask(8));
+            Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+            Assert.Equal("music_title_screen", SoundManager.Instance.transform.Find("Music").GetComponent<AudioSource>().clip.name);
             Assert.True(Engine.RunUntil(() => !ScenesManager.Instance.IsFading, 3f));
             Assert.Equal(0f, ((CanvasGroup)Engine.Get(ScenesManager.Instance, "faderCanvasGroup")).alpha);
             Assert.Empty(Engine.Errors);
@@ -50,6 +56,7 @@ namespace Game.Tests
             Assert.Equal(12f, (float)Engine.Get(MainCamera.Instance, "m_startingOrtographicSize"));
             Assert.Equal(0f, Camera.main.transform.position.x, 1);
             Assert.Equal("helice_off", PlayerController.Animation.spine.AnimationState.GetCurrent(1).Animation.Name);
+            Assert.Equal("music_map_summer", SoundManager.Instance.transform.Find("Music").GetComponent<AudioSource>().clip.name);
             Assert.Empty(Engine.Errors);
         }
     
@@ -270,7 +277,7 @@ namespace Game.Tests
             Assert.True(UIClick.Click(connections.gameObject));
             WaitForScene("Underwater_Minigame_Connections");
             Assert.False(PlayerController.GameObject.activeSelf);
-            Assert.Equal(SceneInfoSubmarine.Instance.lastMapScene, DORVEVO.Constants.SceneNames.SceneName.SummerMap);
+            Assert.Equal(DORVEVO.Constants.SceneNames.SceneName.SummerMap, SceneInfoSubmarine.Instance.lastMapScene);
         }
 
         [Fact]
@@ -416,6 +423,41 @@ namespace Game.Tests
             Assert.Equal(7f, PlayerController.Movement.targetSpeed);
             Assert.Single(Object.FindObjectsOfType<PlayerController>());
             Assert.Single(Object.FindObjectsOfType<GameManagerUnderwater>());
+        }
+    
+        [Fact]
+        public void PoolsHandOutPersistentPrefabsAtOnceAndMapOnlyOnesOnceAMapLoads()
+        {
+            OpenTitle();
+            GameObject star = MapPoolableObjects.Instance.Get("coin");
+            Assert.NotNull(star.GetComponent<ScoreAdder>());
+            MapPoolableObjects.Instance.Release(star);
+            Assert.False(star.activeSelf);
+            Assert.Equal("Number_5", MapPoolableObjects.Instance.Get("5").name);
+            Assert.Null(MapPoolableObjects.Instance.Get("sparks"));
+
+            Assert.True(UIClick.Click(Find<MainMenuCanvas>().summerButton.button.gameObject));
+            WaitForScene("Underwater_Summer_Map");
+            Assert.NotNull(MapPoolableObjects.Instance.Get<SparkParticles>("sparks"));
+        }
+
+        [Fact]
+        public void TouchOnTheSubmarineDragsItAlongWithTheFinger()
+        {
+            OpenSummerMap();
+            Vector2 from = ScreenOf(0f, 0f), to = ScreenOf(5f, -3f);
+            Pointer.Down(from);
+            Engine.Step(2);
+            Assert.True(PlayerController.Movement.InDragMode);
+            for (int i = 1; i <= 30; i++) { Pointer.Move(from + (to - from) * (i / 30f)); Engine.Step(); }
+            Engine.Step(20);
+            // Heading right, the submarine keeps a margin behind the finger that grows with its distance from the camera.
+            var finger = (Vector3)Engine.Get(PlayerController.Movement, "m_touchWorldPos");
+            Assert.Equal(finger.y, PlayerController.Transform.position.y, 1);
+            Assert.InRange(PlayerController.Transform.position.x, 3f, finger.x - 1f);
+            Pointer.Up();
+            Engine.Step(2);
+            Assert.False(PlayerController.Movement.InDragMode);
         }
     }
 }
