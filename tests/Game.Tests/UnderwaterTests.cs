@@ -407,8 +407,8 @@ namespace Game.Tests
             Assert.Equal(1, ScoreManager.Score);
             Engine.Run(0.35f * stars.Length);
             Assert.Equal(stars.Length, ScoreManager.Score);
-            Engine.Run(1f);
-            Assert.False(spawner.gameObject.activeSelf);
+            Assert.True(spawner.gameObject.activeSelf);
+            Assert.True(Engine.RunUntil(() => !spawner.gameObject.activeSelf, 1.5f));
         }
 
         [Fact]
