@@ -66,7 +66,8 @@ namespace Host
 
         static void BuildTitle()
         {
-            // The app's manager: not kept by its own code, so the scene keeps it while the app runs.
+            // The app's manager: its own code never keeps it across loads, so the scene gives it the
+            // game's DontDestroyOnLoad component (kept while the app runs, dropped when the hub resets).
             GameObject manager = Object("GameManagerUnderwater");
             manager.AddComponent<GameManagerUnderwater>();
             manager.AddComponent<global::DontDestroyOnLoad>();
