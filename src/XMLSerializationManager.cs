@@ -12,6 +12,13 @@ public class XMLSerializationManager : Singleton<XMLSerializationManager>
         public string salesSpecialText3;
     }
 
+    public delegate void SalesCallback(UnityEngine.GameObject canvas);
+
+    /// <summary>
+    /// Raised once the sale data is worked out.
+    /// </summary>
+    public static SalesCallback onSalesCallback;
+
     public bool InSales { get; private set; }
 
     /// <summary>
@@ -25,6 +32,13 @@ public class XMLSerializationManager : Singleton<XMLSerializationManager>
     /// Refreshes the sale popups of a newly loaded scene; with no sale on there is nothing to show.
     /// </summary>
     public void OnSceneLoaded()
+    {
+    }
+
+    /// <summary>
+    /// Shows the sale canvas when a sale is on; with no sale on there is nothing to show.
+    /// </summary>
+    public void ShowCanvasIfInPromotionAndNotYetShowed(UnityEngine.GameObject canvas)
     {
     }
 }

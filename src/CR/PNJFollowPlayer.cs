@@ -1,5 +1,6 @@
 using UnityEngine;
 using ELLEDEX;
+using Functions = ELLEDEX.Functions;
 
 namespace CR
 {
