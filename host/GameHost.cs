@@ -25,6 +25,7 @@ namespace Host
             ABCScenes.Register();
             PuzzlesScenes.Register();
             GarageScenes.Register();
+            RoadScenes.Register();
 
             // The welcome questions canvas DataManager opens; its own script is not part of this project.
             Assets.Register("Prefabs/Menus/StartQuestionsCanvas", Engine.Prefab("StartQuestionsCanvas", go => go.AddComponent<UnityEngine.Canvas>()));

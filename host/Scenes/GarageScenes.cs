@@ -239,6 +239,8 @@ namespace Host
                 wheels[i] = wheel.transform;
             }
             GameObject body = Object("Body", go.transform);
+            body.layer = Layers.CarBody;
+            body.AddComponent<BetonCollision>();
             Add<PolygonCollider2D>(body, ("m_Points", new[] { new Vector2(-1.5f, -0.75f), new Vector2(1.5f, -0.75f), new Vector2(1.5f, 0.75f), new Vector2(-1.5f, 0.75f) }));
             var paint = body.AddComponent<SpriteRenderer>();
             var costumes = new GameObject[5];
@@ -253,7 +255,8 @@ namespace Host
             Add<WheelJointCarMovement>(go, ("carID", carID), ("carRigidbody2D", go.GetComponent<Rigidbody2D>()), ("wheels", wheels),
                 ("wheelJoints", joints), ("wheelsMotors", new JointMotor2D[2]), ("brakeSounds", new[] { "SFX/Car/brake" }),
                 ("toolTransform", Object("Tool", go.transform).transform),
-                ("additionalToolTransform", Object("AdditionalTool", go.transform).transform));
+                ("additionalToolTransform", Object("AdditionalTool", go.transform).transform),
+                ("spineTransform", Object("Spine", go.transform).AddComponent<Spine.Unity.SkeletonAnimation>().transform));
         }
 
         static void Ground(Transform block, float width)

@@ -17,24 +17,16 @@ namespace Game.Tests
     public class GarageRoadTests : GarageTest
     {
         /// <summary>
-        /// Leaves the garage for the city and puts up what the road holds around these pieces: its
-        /// camera following the truck and its touch manager.
+        /// Leaves the garage for the city and waits for its truck, placed by these pieces.
         /// </summary>
         void DriveToTheCity()
         {
             OpenGarage();
             UIClick.Click(Find<SecondMenuCarSelector>().cityButton.gameObject);
-            Assert.True(Engine.RunUntil(() => Settled("Roadworks_Game"), 10f));
-            Data.isMinigameMap = true;
-
-            GameObject truck = new GameObject("Truck");
-            truck.AddComponent<WheelJointCarMovement>().carID = -1;
-            truck.transform.position = new Vector3(-3f, -2f, 0f);
-            GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>().orthographicSize = 5f;
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            Build.Add<FollowCameraCR>(camera, ("carScript", truck.GetComponent<WheelJointCarMovement>()));
-            new GameObject("TouchManagerCR").AddComponent<CR.Managers.TouchManagerCR>();
+            Assert.True(Engine.RunUntil(() => Settled("Roadworks_Game") && CR.Managers.DataRoadworks.GetCar() != null, 10f));
+            Assert.True(Data.isMinigameMap);
+            CR.Managers.DataRoadworks.GetCar().transform.position = new Vector3(-3f, -2f, 0f);
+            Engine.Run(3f);
         }
 
         GarageUIButton GarageButton(bool isCityButton)
@@ -47,7 +39,7 @@ namespace Game.Tests
 
         LoadSceneOnClickCR House()
         {
-            GameObject house = new GameObject("PaintshopHouse");
+            GameObject house = new GameObject("PaintshopHouse") { layer = Layers.InteractableObject };
             house.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
             GameObject spine = Build.Object("Spine", house.transform);
             spine.AddComponent<MeshRenderer>();

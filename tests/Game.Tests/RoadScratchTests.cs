@@ -1,0 +1,58 @@
+using System.Linq;
+using CR;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+    public class RoadScratchTests : RoadTest
+    {
+        readonly ITestOutputHelper output;
+        public RoadScratchTests(ITestOutputHelper output) { this.output = output; }
+
+        [Fact]
+        public void Scratch2()
+        {
+            OpenGarage();
+            UnityEngine.StandIn.UIClick.Click(Find<SecondMenuCarSelector>().cityButton.gameObject);
+            Assert.True(Engine.RunUntil(() => Settled("Roadworks_Game") && CR.Managers.DataRoadworks.GetCar() != null, 10f));
+            output.WriteLine("gfv " + ELLEDEX.UIManager.GetFullVersionTools.canvasGroup.gameObject.activeInHierarchy + " " + ELLEDEX.UIManager.GetFullVersionTools.canvasGroup.alpha);
+            output.WriteLine("fp " + ELLEDEX.UIManager.ForParentsTools.canvasGroup.gameObject.activeInHierarchy + " " + ELLEDEX.UIManager.ForParentsTools.canvasGroup.alpha);
+            output.WriteLine("pp " + ELLEDEX.UIManager.PopupTools.PopupPanel.canvasGroup.gameObject.activeInHierarchy + " " + ELLEDEX.UIManager.PopupTools.PopupPanel.canvasGroup.alpha);
+            output.WriteLine("allowed " + CR.Managers.BlockingCanvasRoadworksManager.ColliderIsAllowed());
+            CR.Managers.DataRoadworks.GetCar().transform.position = new Vector3(-3f, -2f, 0f);
+            GameObject house = new GameObject("PaintshopHouse") { layer = 17 };
+            house.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+            var entrance = house.AddComponent<LoadSceneOnClickCR>();
+            entrance.checkInapForPopup = true;
+            Engine.Step(2);
+            var pos = Screen(house.transform.position + new Vector3(0.8f, 0.8f, 0f));
+            output.WriteLine("screen " + pos + " cam " + Camera.main.transform.position + " " + Camera.main.name + " n " + Object.FindObjectsOfType<Camera>().Length);
+            foreach (var c in Physics2D.OverlapPointAll(house.transform.position + new Vector3(0.8f, 0.8f, 0f))) output.WriteLine("col " + c.name + " " + c.gameObject.layer);
+            Pointer.Down(pos);
+            Engine.Step(2);
+            var tm = CR.Managers.TouchManagerCR.Instance;
+            output.WriteLine("touches " + tm.currentTouches.Count + " " + (tm.currentTouches.Count > 0 ? tm.currentTouches[0].interactableSelected + " " + tm.currentTouches[0].touchPos : ""));
+            Pointer.Up();
+            Engine.Step(3);
+            output.WriteLine("parents " + ELLEDEX.UIManager.Instance.ParentsVerificator.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void Scratch()
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            OpenRoad(3, 1);
+            output.WriteLine("open " + sw.ElapsedMilliseconds);
+            foreach (Transform b in Map.transform) output.WriteLine(b.name + " " + b.position);
+            output.WriteLine("truck " + Truck.transform.position + " grounded " + Truck.isGrounded + " map " + Map.SelectedMap.name + " cam " + Camera.main.transform.position + " size " + Camera.main.orthographicSize);
+            Hold(0.9f, 3f);
+            output.WriteLine("truck " + Truck.transform.position + " moveDir " + Truck.moveDir + " dir " + Truck.dirSpeed + " cam " + Camera.main.transform.position);
+            output.WriteLine("t " + sw.ElapsedMilliseconds);
+            foreach (var l in Engine.Errors) output.WriteLine("ERR " + l);
+            foreach (var l in Engine.Log.Skip(System.Math.Max(0, Engine.Log.Count - 40))) output.WriteLine("LOG " + l);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using CR;
+using ELLEDEX;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The Roadworks road: opens it as the garage does (its choice of vehicle and map set, then
+    /// "Roadworks_Game" loaded), and drives the truck with a finger near a screen edge.
+    /// </summary>
+    public abstract class RoadTest : GarageTest
+    {
+        protected void OpenRoad(int carID, int mapID)
+        {
+            OpenGarage();
+            Data.carID = carID;
+            Data.mapID = mapID;
+            ScenesManager.Instance.FadeAndLoadSceneAddressable(RoadScenes.Road);
+            Xunit.Assert.True(Engine.RunUntil(() => Settled(RoadScenes.Road) && Truck != null, 20f));
+            Engine.Step(5);
+        }
+
+        protected static WheelJointCarMovement Truck => CR.Managers.DataRoadworks.GetCar();
+
+        protected static MapGenerator2 Map => Find<MapGenerator2>();
+
+        /// <summary>Puts the truck on the road at x (the blocks are laid from x 0, 40 units each).</summary>
+        protected static void PlaceTruck(float x)
+        {
+            Truck.transform.position = new Vector3(x, RoadScenes.TruckY, 0f);
+            Engine.Step(2);
+        }
+
+        /// <summary>Holds a finger at a share of the screen width (0.9: drive forward) for some seconds.</summary>
+        protected static void Hold(float xShare, float seconds, float yShare = 0.5f)
+        {
+            Pointer.Down(new Vector2(UnityEngine.Screen.width * xShare, UnityEngine.Screen.height * yShare));
+            Engine.Run(seconds);
+            Pointer.Up();
+            Engine.Step(3);
+        }
+    }
+}
