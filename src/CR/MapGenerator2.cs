@@ -421,10 +421,11 @@ namespace CR
             // the timer are not updated in that time.
             if(timer > 0.25f || isFirstUpdate)
             {
-                // Reloads the scene once the car is more than 25000 units along x.
+                // Reloads the scene through the scenes manager once the car is more than 25000
+                // units along x.
                 if (car.transform.position.x > 25000)
                 {
-                    UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+                    Singleton<ScenesManager>.Instance.FadeAndLoadSceneAddressable(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
                 }
 
                 if (DataRoadworks.GetCar() != null)

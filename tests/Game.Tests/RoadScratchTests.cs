@@ -12,6 +12,31 @@ namespace Game.Tests
         readonly ITestOutputHelper output;
         public RoadScratchTests(ITestOutputHelper output) { this.output = output; }
 
+        static string[] Blocks() => Map.transform.Cast<Transform>().Where(t => t.name.EndsWith("(Clone)")).Select(t => t.name.Replace("(Clone)", "") + "@" + t.position.x).OrderBy(n => n).ToArray();
+        [Fact]
+        public void Scratch3()
+        {
+            OpenRoad(-1, 2);
+            output.WriteLine("T " + Truck.transform.position.x + " " + string.Join(",", Blocks()));
+            PlaceTruck(100f);
+            for (int i = 0; i < 30; i++) { Engine.Step(); output.WriteLine("T " + Truck.transform.position.x + " " + string.Join(",", Blocks())); }
+            PlaceTruck(30f);
+            for (int i = 0; i < 30; i++) { Engine.Step(); output.WriteLine("T " + Truck.transform.position.x + " " + string.Join(",", Blocks())); }
+        }
+
+        [Fact]
+        public void Scratch4()
+        {
+            OpenRoad(-1, -1);
+            for (int i = 0; i < UnityEngine.SceneManagement.SceneManager.sceneCount; i++) { var sc = UnityEngine.SceneManagement.SceneManager.GetSceneAt(i); output.WriteLine("scene " + sc.name + " " + sc.buildIndex + " roots " + string.Join(",", sc.GetRootGameObjects().Select(g => g.name))); }
+            PlaceTruck(25001f);
+            Engine.Run(0.5f);
+            Engine.Run(3f);
+            for (int i = 0; i < UnityEngine.SceneManagement.SceneManager.sceneCount; i++) { var sc = UnityEngine.SceneManagement.SceneManager.GetSceneAt(i); output.WriteLine("scene " + sc.name + " " + sc.buildIndex + " roots " + string.Join(",", sc.GetRootGameObjects().Select(g => g.name))); }
+            output.WriteLine("truck " + (Truck == null ? "null" : Truck.transform.position.ToString()) + " loading " + ELLEDEX.ScenesManager.Instance.IsLoadingScene + " fading " + ELLEDEX.ScenesManager.Instance.IsFading);
+            foreach (var l in Engine.Errors) output.WriteLine("ERR " + l);
+        }
+
         [Fact]
         public void Scratch2()
         {

@@ -12,9 +12,15 @@ namespace Game.Tests
     /// </summary>
     public abstract class RoadTest : GarageTest
     {
-        protected void OpenRoad(int carID, int mapID)
+        protected void OpenRoad(int carID, int mapID, bool subscribed = false)
         {
             OpenGarage();
+            if (subscribed)
+            {
+                UnityEngine.Purchasing.StandInStore.ApproveNextPurchase();
+                JALRITO.Managers.IAPEvraLioWorld.Instance.BuySubscribeLifetime();
+                Engine.Run(1f);
+            }
             Data.carID = carID;
             Data.mapID = mapID;
             ScenesManager.Instance.FadeAndLoadSceneAddressable(RoadScenes.Road);
