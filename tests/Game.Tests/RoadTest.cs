@@ -39,10 +39,17 @@ namespace Game.Tests
             Engine.Step(2);
         }
 
+        /// <summary>Whether the sound manager is playing (or loading) the sound at that address.</summary>
+        protected static bool Sounding(string address) =>
+            System.Linq.Enumerable.Any(ELLEDEX.SoundManager.Instance.GetComponentsInChildren<AudioSource>(), source => source.name == address);
+
+        protected static Vector2 ScreenShare(float xShare, float yShare = 0.5f) =>
+            new Vector2(UnityEngine.Screen.width * xShare, UnityEngine.Screen.height * yShare);
+
         /// <summary>Holds a finger at a share of the screen width (0.9: drive forward) for some seconds.</summary>
         protected static void Hold(float xShare, float seconds, float yShare = 0.5f)
         {
-            Pointer.Down(new Vector2(UnityEngine.Screen.width * xShare, UnityEngine.Screen.height * yShare));
+            Pointer.Down(ScreenShare(xShare, yShare));
             Engine.Run(seconds);
             Pointer.Up();
             Engine.Step(3);

@@ -95,5 +95,116 @@ namespace Game.Tests
             Assert.NotNull(Find<JALRITO.Managers.GameManagerJALRITO>());
             Assert.Empty(Engine.Errors);
         }
+    
+        [Fact]
+        public void TruckAndCameraComeBackFromTheMinigameHouseWhereTheyLeft()
+        {
+            OpenRoad(3, 0);
+            PlaceTruck(117f);
+            Engine.Run(3f);
+            Vector3 camera = Camera.main.transform.position;
+
+            Tap(GameObject.Find("PizzaHouse").transform.position);
+
+            Assert.True(Data.firstEnteredMinigame);
+            Assert.Equal(new Vector3(117f, RoadScenes.TruckY + 1f, 0f), Data.carPos);
+            Assert.Equal(camera, Data.cameraPos);
+            Assert.True(Engine.RunUntil(() => Settled(CR.Constants.Scenes.Pizza), 10f));
+            UIClick.Click(GameObject.Find("BackButton"));
+            Assert.True(Engine.RunUntil(() => Find<FollowCameraCR>() != null && Find<FollowCameraCR>().isActiveAndEnabled, 10f));
+            Engine.Step(2);
+            Assert.Equal(camera, Camera.main.transform.position);
+            Assert.True(Engine.RunUntil(() => Settled(RoadScenes.Road) && Truck != null, 10f));
+            Engine.Step(2);
+            Assert.Equal(new Vector3(117f, RoadScenes.TruckY + 1f, 0f), Truck.transform.position);
+            Engine.Run(1f);
+            Assert.Equal(Vector3.zero, Data.cameraPos);
+        }
+
+        [Fact]
+        public void SceneTruckBecomesThePlayersAndLateListenersGetItAtOnce()
+        {
+            OpenRoad(3, 0);
+            GameObject sceneTruck = Object.Instantiate(Truck.gameObject);
+            sceneTruck.AddComponent<SetAsPlayerCarCR>();
+
+            Assert.Equal(sceneTruck.GetComponent<WheelJointCarMovement>(), Truck);
+            WheelJointCarMovement told = null;
+            Data.AddOnCarSetListener(car => told = car);
+            Assert.Equal(Truck, told);
+        }
+    
+        [Fact]
+        public void FingerNearTheRightEdgeDrivesForwardFasterTowardTheEdgeAndBrakesOnRelease()
+        {
+            OpenRoad(3, 0);
+            float startX = Truck.transform.position.x;
+
+            Pointer.Down(ScreenShare(0.775f));
+            Engine.Run(0.5f);
+            Assert.Equal(0.5f, Truck.moveDir, 2);
+            Pointer.Move(ScreenShare(0.9f));
+            Engine.Run(1.5f);
+            Assert.Equal(1f, Truck.moveDir);
+            Assert.Equal(Truck.maxFwdSpeed, Truck.dirSpeed);
+            Assert.True(Truck.transform.position.x > startX + 5f);
+            Pointer.Up();
+            Engine.Step(2);
+
+            Assert.Equal(0f, Truck.moveDir);
+            Assert.True(Sounding("SFX/Car/brake"));
+        }
+
+        [Fact]
+        public void FingerNearTheLeftEdgeReversesButTheTopLeftCornerStops()
+        {
+            OpenRoad(3, 0);
+            PlaceTruck(60f);
+
+            Pointer.Down(ScreenShare(0.1f));
+            Engine.Run(1f);
+            Assert.Equal(-1f, Truck.moveDir);
+            Assert.True(Truck.transform.position.x < 57f);
+            Pointer.Move(ScreenShare(0.1f, 0.9f));
+            Engine.Run(0.5f);
+            Assert.Equal(0f, Truck.moveDir);
+            Pointer.Up();
+        }
+
+        [Fact]
+        public void LiftedTruckFollowsTheFingerAndIgnoresTheDrivingFinger()
+        {
+            OpenRoad(3, 0);
+            PlaceTruck(60f);
+            Engine.Run(2f);
+            Vector2 body = Screen(Truck.transform.position);
+
+            Pointer.Down(body, 0);
+            Engine.Step(3);
+            Assert.True(Truck.isLifted);
+            Pointer.Down(ScreenShare(0.9f), 1);
+            Pointer.Move(body + new Vector2(0f, 150f), 0);
+            Engine.Run(1f);
+            Assert.Equal(0f, Truck.moveDir);
+            Assert.True(Truck.transform.position.y > RoadScenes.TruckY + 1f);
+            Pointer.Up(0);
+            Engine.Step(3);
+            Assert.False(Truck.isLifted);
+            Engine.Run(0.5f);
+            Assert.Equal(1f, Truck.moveDir);
+            Pointer.Up(1);
+        }
+
+        [Fact]
+        public void DrivingFingerDoesNothingWhileTheRoadHoldsTheTruck()
+        {
+            OpenRoad(3, 0);
+            Truck.carMove.allowCarMovement = false;
+
+            Hold(0.9f, 1f);
+
+            Assert.Equal(0f, Truck.moveDir);
+            Assert.Equal(Map.carStartPosition.position, Truck.transform.position);
+        }
     }
 }
