@@ -73,6 +73,8 @@ namespace Host
             Add<FollowCameraCR>(camera, ("CameraRaycastGroundLayer", (LayerMask)Layers.GroundForWheelsMask), ("followTime", 0.3f),
                 ("fixedScreenOffset", new Vector3(0.5f, 0.3f, 0f)), ("zoomTime", 1f), ("zoomAmplitude", 3.5f),
                 ("liquidCam", Object("LiquidCam", camera.transform)));
+            Object("LiquidMesh", camera.transform.Find("LiquidCam")).AddComponent<MeshRenderer>();
+            camera.transform.Find("LiquidCam").gameObject.SetActive(false);
             Object("CamMinPos").transform.position = new Vector3(-8f, 0f, 0f);
             Add<TouchManagerCR>(Object("TouchManagerCR"), ("interactableObjectsLayer", (LayerMask)(Layers.InteractableObjectMask | Layers.CarBodyMask)));
 

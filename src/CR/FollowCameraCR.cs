@@ -289,8 +289,9 @@ namespace CR
 
         public void RestartLevel()
         {
+            // Run by the scenes manager: this camera goes with the scene the routine unloads.
             if (Singleton<ELLEDEX.ScenesManager>.Instance != null)
-                StartCoroutine(Tools.Scenes.ReloadRoadSceneCR(false));
+                Singleton<ELLEDEX.ScenesManager>.Instance.StartCoroutine(Tools.Scenes.ReloadRoadSceneCR(false));
             else
                 SceneManager.LoadScene("Roadworks_Game");
         }
