@@ -28,7 +28,7 @@ namespace Host
         public const float TruckY = GroundY + 1.8f;
 
         static readonly string[] Cars = { "Foreuse", "Bulldozer", "Pelleteuse", "Grue" };
-        static readonly string[] PNJs = { "Tom", "Bob", "Lisa" };
+        static readonly string[] PNJs = { "Lisa", "Tom" };
 
         public static void Register()
         {
@@ -59,8 +59,7 @@ namespace Host
                     go => go.AddComponent<SpriteRenderer>().sprite = Art(name, 30, 10, 1f)));
             for (int i = 0; i < PNJs.Length; i++)
             {
-                int index = i;
-                Assets.Register(BlocksPath + "PNJ/" + PNJs[i] + ".prefab", Engine.Prefab(PNJs[i], go => PNJ(go, index == 1)));
+                Assets.Register(BlocksPath + "PNJ/" + PNJs[i] + ".prefab", Engine.Prefab(PNJs[i], PNJ));
             }
         }
 
@@ -85,8 +84,7 @@ namespace Host
                 var pnj = (PNJ_Roadworks)RuntimeHelpers.GetUninitializedObject(typeof(PNJ_Roadworks));
                 pnj.carName = PNJs[i];
                 pnj.carSize = 1.3f;
-                pnj.hasCache = i != 2;
-                pnj.carWithRemorque = i == 1;
+                pnj.hasCache = i == 1;
                 pnj.onEnterScreenSound = "SFX/PNJ/" + PNJs[i] + "_enter";
                 pnj.onEventActionSound = "SFX/PNJ/" + PNJs[i] + "_action";
                 pnj.onFinishEventSound = "SFX/PNJ/" + PNJs[i] + "_finish";
@@ -281,9 +279,9 @@ namespace Host
 
         /// <summary>
         /// An NPC truck (layer 18): body and wheels on motor joints (no gravity: the stand-in has no
-        /// ground contact), its cache (or trailer), the digging parts, its sounds on screen.
+        /// ground contact), its cache, the digging parts, its sounds on screen.
         /// </summary>
-        static void PNJ(GameObject go, bool withRemorque)
+        static void PNJ(GameObject go)
         {
             go.layer = Layers.PNJ;
             var body = go.AddComponent<Rigidbody2D>();
@@ -310,8 +308,6 @@ namespace Host
             Object("Cache", bodyPart.transform).AddComponent<SpriteRenderer>().enabled = false;
             Object("Cache terre", bodyPart.transform).AddComponent<SpriteRenderer>().enabled = false;
             Object("Ground", bodyPart.transform).AddComponent<DynamicGroundMesh>();
-            if (withRemorque)
-                Object("Remorque", go.transform).SetActive(false);
             foreach (string part in new[] { "Pince", "Rope", "Poulie" })
                 Object(part, go.transform);
             GameObject spine = Object("Spine", go.transform);

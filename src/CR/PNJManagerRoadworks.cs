@@ -197,10 +197,10 @@ public class PNJManagerRoadworks : Singleton<PNJManagerRoadworks>
             {
                 yield return new WaitForSeconds(0.05f);
 
-                // The random pick is a position in the cache list, used directly as the car index,
-                // not the car id stored in the list.
+                // The random pick is a position in the cache list; the car index is the id stored
+                // there.
                 int length = Instance.carsWithCacheID.Count;
-                SetPnjIndex(ELLEDEX.DataManager.GetRandomRange(0, length));
+                SetPnjIndex(carsWithCacheID[ELLEDEX.DataManager.GetRandomRange(0, length)]);
                 carsWithCacheID.Clear();
                 carsWithCacheID = null;
             }

@@ -1,0 +1,82 @@
+using CR;
+using CR.Managers;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// What happens on the road as the truck drives: the event zone, the NPC truck, the help arrow
+    /// and the ending.
+    /// </summary>
+    public class RoadEventTests : RoadTest
+    {
+        [Fact]
+        public void EventZoneSlowsTheTruckFramesTheCameraAndGivesBackTheDefaultsOnExit()
+        {
+            OpenRoad(3, 0);
+            var zone = GameObject.Find("EventZone").GetComponent<CarlTriggerBehaviour>();
+            var follow = Camera.main.GetComponent<FollowCameraCR>();
+            var arrow = Find<HelpMovementCanvas>();
+
+            PlaceTruck(80f);
+            Assert.True(Sounding("SFX/Road/bridge"));
+            Engine.Run(1.5f);
+
+            Assert.Equal(CR.Constants.Layers.CarlTriggerLayer, zone.gameObject.layer);
+            Assert.True(Logged("Start Road Event: road_bridge"));
+            Assert.True(Truck.isSlowed);
+            Assert.Equal(0.5f, Truck.slowedSpeed, 2);
+            Assert.Equal(2f, Truck.accelerationTime);
+            Assert.True(Truck.digZoneWithPNJ);
+            Assert.True(follow.useCustomCamAmplitude);
+            Assert.Equal(12f, follow.customCamSize);
+            Assert.True((bool)Engine.Get(arrow, "blockArrow"));
+
+            PlaceTruck(101f);
+            Engine.Run(1.5f);
+
+            Assert.True(Logged("End Road Event: road_bridge"));
+            Assert.False(zone.GetComponent<Collider2D>().enabled);
+            Assert.False(Truck.isSlowed);
+            Assert.Equal(1f, Truck.slowedSpeed, 2);
+            Assert.Equal(1f, Truck.accelerationTime);
+            Assert.False(Truck.digZoneWithPNJ);
+            Assert.False(follow.useCustomCamAmplitude);
+            Assert.False((bool)Engine.Get(arrow, "blockArrow"));
+        }
+
+        [Fact]
+        public void NPCTruckWithItsCacheComesInBehindFollowsAndLeavesAhead()
+        {
+            OpenRoad(3, 0);
+            Assert.Equal(1, Data.pnjIndex);
+            Assert.Equal("Tom", PNJManagerRoadworks.Instance.pnjInfo.carName);
+            Assert.True(PNJManagerRoadworks.PNJExists());
+
+            PlaceTruck(58f);
+            Pointer.Down(ScreenShare(0.9f));
+            Assert.True(Engine.RunUntil(() => Find<PNJFollowPlayer>().generator.generatedPNJ != null, 3f));
+            Assert.True(Engine.RunUntil(() => Sounding("SFX/PNJ/Tom_enter"), 2f));
+            Assert.True(Engine.RunUntil(() => Truck.transform.position.x > 78f, 10f));
+            Pointer.Up();
+            Engine.Run(0.5f);
+
+            GameObject npc = Find<PNJFollowPlayer>().generator.generatedPNJ;
+            Assert.Equal("Tom(Clone)", npc.name);
+            Assert.Equal(new Vector3(1.3f, 1.3f, 1f), npc.transform.localScale);
+            Assert.Equal(-0.5f, npc.transform.position.z);
+            Assert.True(npc.transform.Find("Body/Cache").GetComponent<SpriteRenderer>().enabled);
+            Assert.Equal(new[] { "SFX/PNJ/eat_ground" }, npc.GetComponentInChildren<DynamicGroundMesh>().eatGroundSounds);
+            Engine.Run(4f);
+            Assert.InRange(npc.transform.position.x, Truck.transform.position.x - 10f, Truck.transform.position.x - 8f);
+
+            PlaceTruck(102f);
+            Assert.True(Engine.RunUntil(() => !npc.activeSelf, 10f));
+            Assert.Equal(PNJManagerRoadworks.Instance.transform, npc.transform.parent);
+            Assert.False(GameObject.Find("EventZone").GetComponent<Collider2D>().enabled);
+        }
+    }
+}
