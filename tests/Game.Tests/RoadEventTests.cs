@@ -78,5 +78,53 @@ namespace Game.Tests
             Assert.Equal(PNJManagerRoadworks.Instance.transform, npc.transform.parent);
             Assert.False(GameObject.Find("EventZone").GetComponent<Collider2D>().enabled);
         }
+    
+        [Fact]
+        public void HelpArrowShowsWhenIdleAndFadesWhileTouching()
+        {
+            OpenRoad(3, 0);
+            CanvasGroup arrow = Find<HelpMovementCanvas>().GetComponent<CanvasGroup>();
+            Engine.Run(1f);
+            Assert.Equal(0.6f, arrow.alpha, 2);
+
+            Pointer.Down(ScreenShare(0.9f));
+            Engine.Run(3f);
+            Assert.Equal(0f, arrow.alpha, 2);
+            Pointer.Up();
+            Engine.Run(2f);
+            Assert.Equal(0f, arrow.alpha, 2);
+            Engine.Run(2f);
+            Assert.Equal(0.6f, arrow.alpha, 2);
+        }
+
+        [Fact]
+        public void EndingDrivesTheTruckToItsPlaceTheNPCJumpsOnItAndTheGarageComesBack()
+        {
+            DriveFromGarage();
+            EndGameAnimationController ending = Map.endingController;
+            PlaceTruck(215f);
+
+            Pointer.Down(ScreenShare(0.9f));
+            Assert.True(Engine.RunUntil(() => ending.isInEnding, 5f));
+            Pointer.Up();
+            Assert.True(Logged("End Road Level: level_grue_1 Finished"));
+            Assert.True(Logged("End Road Mode: road Finished"));
+            Assert.True(Truck.carMove.isInEnding);
+            Assert.False(Truck.carMove.allowCarMovement);
+            Assert.True(Camera.main.GetComponent<FollowCameraCR>().isInEnding);
+            Assert.True(ending.particlesParent.activeSelf);
+
+            Assert.True(Engine.RunUntil(() => !Truck.autoMove, 10f));
+            Assert.InRange(Truck.transform.position.x, ending.carFinalPos.position.x - 2f, ending.carFinalPos.position.x + 2f);
+            Assert.True(Sounding("SFX/Car/brake"));
+            Assert.Equal(ending.pnjPos, ending.pnjCar.transform.parent);
+            Assert.True(Engine.RunUntil(() => Truck.spineTransform.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName == "wink", 3f));
+            Engine.Run(1f);
+            Assert.Equal(ending.screenZoom, Camera.main.orthographicSize, 1);
+
+            Assert.True(Engine.RunUntil(() => Settled(GarageScenes.Garage), 10f));
+            Assert.Equal((-1, -1), (Data.carID, Data.mapID));
+            Assert.Equal(Vector3.zero, Data.carPos);
+        }
     }
 }

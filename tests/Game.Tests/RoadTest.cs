@@ -28,6 +28,18 @@ namespace Game.Tests
             Engine.Step(5);
         }
 
+        /// <summary>Picks the crane and the middle television's map in the garage, as the child does.</summary>
+        protected void DriveFromGarage()
+        {
+            OpenGarage();
+            var selector = Find<SecondMenuCarSelector>();
+            Tap(selector.p_grue.panel.transform.position);
+            Engine.Run(3f);
+            Tap(selector.televisionMiddle.startPos);
+            Xunit.Assert.True(Engine.RunUntil(() => Settled(RoadScenes.Road) && Truck != null, 30f));
+            Engine.Step(5);
+        }
+
         protected static WheelJointCarMovement Truck => CR.Managers.DataRoadworks.GetCar();
 
         protected static MapGenerator2 Map => Find<MapGenerator2>();

@@ -18,7 +18,7 @@ namespace Game.Tests
         [Fact]
         public void RoadLevelLaysTheChosenMapsBlocksEndToEndWithTheFreeMinigameAndSpawnsTheTruck()
         {
-            OpenRoad(3, 1);
+            DriveFromGarage();
 
             Assert.Equal("Grue 1", Map.SelectedMap.name);
             Assert.False(Data.isMinigameMap);
