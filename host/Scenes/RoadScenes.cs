@@ -205,8 +205,8 @@ namespace Host
         }
 
         /// <summary>
-        /// Props on the road: one to tap, a spring, an animated building, balloons, concrete, a
-        /// cone the truck knocks and mud.
+        /// Props on the road: one to tap, a spring, an animated building, a spawner that fades while
+        /// covered, balloons, concrete, a cone the truck knocks and mud.
         /// </summary>
         static void PropsBlock(Transform block)
         {
@@ -235,10 +235,16 @@ namespace Host
 
             GameObject balloons = Object("Balloons", block);
             balloons.transform.localPosition = new Vector3(6f, GroundY + 3f, 0f);
-            Box(balloons, 2f, 6f);
+            Box(balloons, 2f, 6f).isTrigger = true;
             for (int i = 0; i < 3; i++)
                 Object("Balloon" + i, balloons.transform).AddComponent<SpriteRenderer>();
             Add<BalloonsTrigger>(balloons, ("timeToMove", 0.3f), ("tweenSpeed", 2f), ("targetXSumMinMaxPos", new Vector2(2f, 6f)), ("targetYMinMaxPos", new Vector2(15f, 20f)));
+
+            GameObject spawner = Object("Spawner", block);
+            spawner.transform.localPosition = new Vector3(2f, GroundY + 1.5f, 0f);
+            spawner.AddComponent<SpriteRenderer>().sprite = Art("Spawner", 2, 2, 1f);
+            spawner.AddComponent<InteractableObjectSpawner>();
+            Add<MakeNotInteractableIfTouchingSomething>(spawner, ("layers", (LayerMask)Layers.CarBodyMask));
 
             GameObject beton = Object("beton", block);
             beton.transform.localPosition = new Vector3(12f, GroundY + 1f, 0f);

@@ -144,6 +144,16 @@ namespace CR
                     listOfObjects[listOfObjects.Count - 1].transform.position.x);
             }
 
+            // Update and SetColor do nothing until here, so colour requests made earlier are
+            // stored and applied just below.
+            m_init = true;
+
+            if(m_changeColor)
+            {
+                SetColor(m_newColor);
+                m_changeColor = false;
+            }
+
             if (!loop) yield break;
 
             distances = new float[numberOfSpawns];
@@ -158,15 +168,6 @@ namespace CR
 
             previousXPos = -10000f;
 
-            // Update and SetColor do nothing until here, so colour requests made earlier are
-            // stored and applied just below.
-            m_init = true;
-
-            if(m_changeColor)
-            {
-                SetColor(m_newColor);
-                m_changeColor = false;
-            }
         }
 
         /// <summary>
