@@ -1,11 +1,13 @@
 using System.Collections.Generic;
+using ELLEDEX.Functions;
 using UnityEngine;
 
 namespace CR
 {
     /// <summary>
     /// Drops SpawnedDrop objects under the shower head every dropTime while animate, and takes back
-    /// the ones that leave the screen to drop them again.
+    /// the ones that leave the screen to drop them again. It works out the screen's extents each
+    /// frame, which the drops test themselves against.
     /// </summary>
     public class RainMaker : MonoBehaviour
     {
@@ -20,6 +22,8 @@ namespace CR
 
         void Update()
         {
+            ScreenInfo.Calculate();
+
             if (!animate)
                 return;
 

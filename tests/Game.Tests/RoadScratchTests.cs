@@ -38,6 +38,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Scratch5()
+        {
+            OpenGarage();
+            ELLEDEX.ScenesManager.Instance.FadeAndLoadSceneAddressable(CR.Constants.Scenes.Carwash);
+            Assert.True(Engine.RunUntil(() => Settled(CR.Constants.Scenes.Carwash), 10f));
+            var shower = Find<ShowerController>();
+            Pointer.Down(Screen(new Vector3(6f, -3f, 0f)));
+            for (int i = 0; i < 12; i++) { Engine.Run(0.25f); output.WriteLine("drops " + shower.rainMaker.animate + " " + Engine.Get(shower.rainMaker, "dropCount") + " " + ((System.Collections.ICollection)Engine.Get(shower.rainMaker, "freeDrops")).Count + " " + string.Join(" ", Object.FindObjectsOfType<SpawnedDrop>().Take(3).Select(d => d.transform.position + "/" + d.GetComponent<SpriteRenderer>().bounds.size))); }
+            foreach (var l in Engine.Errors) output.WriteLine("ERR " + l);
+            OpenScene2();
+        }
+        void OpenScene2()
+        {
+            ELLEDEX.ScenesManager.Instance.FadeAndLoadSceneAddressable(CR.Constants.Scenes.Fireworks);
+            Assert.True(Engine.RunUntil(() => Settled(CR.Constants.Scenes.Fireworks), 10f));
+            for (int i = 0; i < 12; i++) { Engine.Run(0.25f); output.WriteLine("plat " + GameObject.Find("Platform0").transform.position + " " + GameObject.Find("Platform0").GetComponent<PlatformSound>().distToGround + " " + GameObject.Find("Platform0").GetComponent<PlatformSound>().alreadyPlayed); }
+        }
+
+        [Fact]
         public void Scratch2()
         {
             OpenGarage();
