@@ -54,7 +54,7 @@ namespace Host
                 Block("LD/City/", "City" + (i + 1), b => House(b, house, house != Scenes.ScenesNames.Pizza));
             }
 
-            foreach (string name in new[] { "BG/Far", "BG/CityFar", "BG/Near" })
+            foreach (string name in new[] { "BG/Far", "BG/CityFar", "BG/Near", "BG/Cloud" })
                 Assets.Register(BlocksPath + name + ".prefab", Engine.Prefab(name.Substring(3),
                     go => go.AddComponent<SpriteRenderer>().sprite = Art(name, 30, 10, 1f)));
             for (int i = 0; i < PNJs.Length; i++)
@@ -101,6 +101,8 @@ namespace Host
             var near = Add<ParalaxLayer>(Object("NearBackground"), ("parallaxObjectsPath", new[] { "BG/Near" }), ("numberOfSpawns", 6),
                 ("parallaxMovement", new Vector2(0.2f, 0f)), ("loop", true), ("repositionIfDistanceFromCarIsBigerThan", 60f), ("timeToUpdatePositions", 1f));
             near.transform.position = new Vector3(-20f, -2f, 10f);
+            Add<ParalaxLayer>(Object("Clouds"), ("parallaxObjectsPath", new[] { "BG/Cloud" }), ("numberOfSpawns", 5), ("isCloud", true),
+                ("moveWhenCarIsStopped", true), ("parallaxMovement", new Vector2(0.8f, 0f))).transform.position = new Vector3(-20f, 5f, 30f);
 
             GameObject mapObject = Object("MapGenerator");
             var maps = new List<MapType>();
@@ -195,7 +197,7 @@ namespace Host
             GameObject generator = Object("PNJGenerator", block);
             generator.transform.localPosition = new Vector3(-16f, TruckY, 0f);
             Box(generator, 2f, 10f);
-            Add<GeneratePNJ>(generator, ("withCache", true), ("setDynamicMeshSounds", true), ("eatGroundSounds", new[] { "SFX/PNJ/eat_ground" }),
+            Add<GeneratePNJ>(generator, ("withCache", true), ("diggingCar", true), ("setDynamicMeshSounds", true), ("eatGroundSounds", new[] { "SFX/PNJ/eat_ground" }),
                 ("PNJWithRemorqueTransform", At("RemorquePos", generator.transform, new Vector3(-2f, TruckY, 0f))));
             GameObject follow = Object("PNJFollow", block);
             follow.transform.localPosition = new Vector3(0f, 0f, 0f);

@@ -70,6 +70,8 @@ namespace Game.Tests
             Assert.Equal(-0.5f, npc.transform.position.z);
             Assert.True(npc.transform.Find("Body/Cache").GetComponent<SpriteRenderer>().enabled);
             Assert.Equal(new[] { "SFX/PNJ/eat_ground" }, npc.GetComponentInChildren<DynamicGroundMesh>().eatGroundSounds);
+            Assert.All(npc.GetComponent<WheelJointCarMovement>().wheels, wheel => Assert.Equal(npc.GetComponent<WheelJointCarMovement>(), wheel.GetComponent<DigginWheel>().carScript));
+            Assert.False(npc.transform.Find("Pince").gameObject.activeSelf);
             Engine.Run(4f);
             Assert.InRange(npc.transform.position.x, Truck.transform.position.x - 10f, Truck.transform.position.x - 8f);
 
@@ -125,6 +127,45 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Settled(GarageScenes.Garage), 10f));
             Assert.Equal((-1, -1), (Data.carID, Data.mapID));
             Assert.Equal(Vector3.zero, Data.carPos);
+        }
+    
+        [Fact]
+        public void CustomCameraZoneHoldsTheCameraChangesGravityAndSendsPropsAway()
+        {
+            OpenRoad(3, 0);
+            PlaceTruck(20f);
+            Engine.Run(2f);
+            GameObject prop = new GameObject("Barrel");
+            prop.transform.position = Camera.main.transform.position + new Vector3(2f, 0f, 10f);
+            prop.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0f, 0f, 100f, 100f), new Vector2(0.5f, 0.5f));
+            prop.AddComponent<BoxCollider2D>();
+            prop.AddComponent<Rigidbody2D>().isKinematic = true;
+            prop.AddComponent<Physicstouch>();
+            GameObject zone = new GameObject("CraneZone");
+            zone.transform.position = new Vector3(40f, 0f, 0f);
+            zone.AddComponent<BoxCollider2D>().size = new Vector2(10f, 20f);
+            Transform view = new GameObject("CraneView").transform;
+            view.position = new Vector3(45f, 4f, 0f);
+            Build.Add<CarlTriggerBehaviour>(zone, ("changeCamToCustom", true), ("customCamPosition", view), ("camSize", 14f), ("changeYCamPos", true),
+                ("changeGravity", true), ("newGravity", 3f), ("makeScreenPhysicsTouchFallDownOnEnter", true),
+                ("playSound", true), ("soundName", "SFX/Road/crane_loop"), ("isLoopSound", true));
+            Engine.Step();
+
+            PlaceTruck(40f);
+            Engine.Run(3f);
+
+            Assert.False(Camera.main.GetComponent<FollowCameraCR>().enabled);
+            Assert.Equal(45f, Camera.main.transform.position.x, 0);
+            Assert.Equal(4f, Camera.main.transform.position.y, 0);
+            Assert.Equal(14f, Camera.main.orthographicSize, 0);
+            Assert.Equal(3f, Truck.carRigidbody2D.gravityScale);
+            Assert.True(Sounding("SFX/Road/crane_loop"));
+            Assert.True(prop == null);
+
+            PlaceTruck(70f);
+            Engine.Run(1f);
+            Assert.True(Camera.main.GetComponent<FollowCameraCR>().enabled);
+            Assert.Equal(Truck.startingGravity, Truck.carRigidbody2D.gravityScale);
         }
     }
 }

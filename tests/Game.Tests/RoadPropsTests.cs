@@ -92,6 +92,17 @@ namespace Game.Tests
             Assert.Equal(4, far.childCount);
             Assert.Equal(new[] { 0f, 29.95f, 59.9f, 89.85f }, far.Cast<Transform>().Select(t => (float)System.Math.Round(t.localPosition.x, 2)));
             Assert.Equal(6, near.childCount);
+            Transform clouds = GameObject.Find("Clouds").transform;
+            Assert.Equal(5, clouds.childCount);
+            for (int i = 0; i < 5; i++)
+            {
+                Transform cloud = clouds.GetChild(i);
+                Assert.InRange(cloud.GetComponent<SpriteRenderer>().color.a, 0.3f, 1f);
+                Assert.InRange(cloud.localScale.x, 0.5f, 1.5f);
+                Assert.InRange(cloud.localPosition.y, 0f, 40f);
+                if (i > 0)
+                    Assert.InRange(cloud.localPosition.x - clouds.GetChild(i - 1).localPosition.x, 22f, 40f);
+            }
 
             PlaceTruck(200f);
             Engine.Run(3f);
