@@ -167,7 +167,6 @@ namespace CR
             }
 
             previousXPos = -10000f;
-
         }
 
         /// <summary>
