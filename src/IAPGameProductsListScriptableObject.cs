@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Polyglot;
-using Unity.Collections;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
