@@ -138,7 +138,8 @@ namespace Host
 
             Add<PlayerMovement>(player, ("player", player.transform), ("rotationZPivot", z), ("rotationXPivot", x),
                 ("camPositionMenu", menuView), ("followingSlotsParent", slots));
-            Add<PlayerController>(player, ("playerGameObject", player), ("playerAnimation", animation));
+            Add<PlayerController>(player, ("playerGameObject", player), ("playerAnimation", animation),
+                ("playerCustomization", UnderwaterPaintshopScenes.SubmarineLook(player, body.transform)));
         }
 
         // The pooled prefabs of the maps: stars, star bursts and spark bursts.

@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ELLEDEX;
 using UnityEngine.Purchasing;
-using Slash.Unity.DataBind.Core.Data;
-using UI;
-using Carousel;
 using DORVEVO.Constants;
 using DORVEVO.Manager;
 

@@ -31,7 +31,7 @@ namespace DORVEVO.IAP {
 		}
 		public static bool NoProductsBought{
 			get{
-				if (PlayerPrefs.GetInt("cs_winter_product", 0) >= 1) {
+				if (PlayerPrefs.GetInt("cs_full_product", 0) >= 1) {
 					return false;
 				}
 				return PlayerPrefs.GetInt("cs_winter_product", 0) < 1 && PlayerPrefs.GetInt("cs_night_product", 0) < 1 && PlayerPrefs.GetInt("cs_alien_product", 0) < 1;
@@ -45,7 +45,7 @@ namespace DORVEVO.IAP {
 			PlayerPrefs.SetInt("cs_full_product", 1);
 			
 			if (Application.isPlaying) {
-				IAPManager.OnProductBoughtCallbackString.Invoke (string.Empty);
+				IAPManager.OnProductBoughtCallbackString?.Invoke (string.Empty);
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace DORVEVO.IAP {
 			PlayerPrefs.SetInt("cs_full_product", 0);
 			
 			if (Application.isPlaying) {
-				IAPManager.OnProductBoughtCallbackString.Invoke (string.Empty);
+				IAPManager.OnProductBoughtCallbackString?.Invoke (string.Empty);
 			}
 		}
 	}

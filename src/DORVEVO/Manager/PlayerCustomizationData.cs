@@ -233,9 +233,9 @@ namespace DORVEVO.Manager
                         PlayerPrefs.SetInt(this.customizationDetails[i].name, 1);
                     }
                     this.customizationDetails[i].bought = PlayerPrefs.GetInt(this.customizationDetails[i].name, 0) >= 1;
-                    // This reads the costume key, not the detail key, so the default detail is
-                    // used only when no costume was saved.
-                    if (string.IsNullOrEmpty(PlayerPrefs.GetString(kCurrentCostume)) && customizationDetails[i].name.Contains("default")) {
+                    // With no saved detail, the last entry whose name contains "default" becomes
+                    // current.
+                    if (string.IsNullOrEmpty(PlayerPrefs.GetString(kCurrentDetail)) && customizationDetails[i].name.Contains("default")) {
                         currentDetail = customizationDetails[i];
                     }
                     else if (PlayerPrefs.GetString(kCurrentDetail).Equals(customizationDetails[i].name)) {
