@@ -29,6 +29,16 @@ namespace Host
                 ("doorRenderer", Object("Door", body).AddComponent<SpriteRenderer>()));
         }
 
+        /// <summary>
+        /// The title's other-games icon and the panel it opens.
+        /// </summary>
+        public static void OtherGames(Transform canvas)
+        {
+            Button icon = Button("OtherGamesIcon", canvas);
+            icon.gameObject.AddComponent<GATitleScreenOtherGamesLogCU>();
+            Add<DisplayOtherGames>(icon.gameObject, ("OtherGamePanel", Rect("OtherGamesPanel", canvas).gameObject), ("IconButton", icon));
+        }
+
         static void BuildPaintshop()
         {
             GameObject camera = Object("Main Camera");

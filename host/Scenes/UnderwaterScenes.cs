@@ -97,6 +97,7 @@ namespace Host
             menu.carlSecondTargetPosition.position = new Vector3(6f, -3f, 0f);
             Engine.Set(menu, "m_availableMapTexture", Art("map_available"));
             Engine.Set(menu, "m_notAvailableMapTexture", Art("map_not_available"));
+            UnderwaterPaintshopScenes.OtherGames(canvas.transform);
         }
 
         static MapButton MapButton(string name, Transform parent, SceneNames.SceneName scene)

@@ -165,15 +165,13 @@ namespace DORVEVO
         }
 
         /// <summary>
-        /// Overwrites session.data each time, making its folder first; an I/O failure throws to
-        /// the caller.
+        /// Overwrites session.data each time; an I/O failure throws to the caller.
         /// </summary>
         public void SerializeToJson()
         {
             UnityEngine.Debug.Log("serializing to json");
             string path = Constants.LocalUrls.PersistentDataPath + "session.data";
             string contents = JsonUtility.ToJson(this);
-            Directory.CreateDirectory(Constants.LocalUrls.PersistentDataPath);
             File.WriteAllText(path, contents);
         }
 

@@ -31,7 +31,7 @@ namespace DORVEVO.IAP {
 		}
 		public static bool NoProductsBought{
 			get{
-				if (PlayerPrefs.GetInt("cs_full_product", 0) >= 1) {
+				if (PlayerPrefs.GetInt("cs_winter_product", 0) >= 1) {
 					return false;
 				}
 				return PlayerPrefs.GetInt("cs_winter_product", 0) < 1 && PlayerPrefs.GetInt("cs_night_product", 0) < 1 && PlayerPrefs.GetInt("cs_alien_product", 0) < 1;
