@@ -9,8 +9,8 @@ namespace Host
 {
     /// <summary>
     /// The Underwater paintshop (part H): "Underwater_Paintshop" with its controller, the costume and
-    /// sticker lists and their item prefabs, the confirm and back buttons; and the submarine's look
-    /// (body, sticker and door renderers) that the title's submarine wears.
+    /// sticker lists and their item prefabs, the confirm and back buttons; the submarine's look (body,
+    /// sticker and door renderers) and the other-games icon, both built into part F's title.
     /// </summary>
     public static class UnderwaterPaintshopScenes
     {
@@ -20,7 +20,8 @@ namespace Host
         }
 
         /// <summary>
-        /// The submarine's look on its body object: the renderers its costume and sticker are drawn with.
+        /// The submarine's look, on the player object: the renderers under its body that its costume and
+        /// sticker are drawn with.
         /// </summary>
         public static PlayerCustomization SubmarineLook(GameObject player, Transform body)
         {

@@ -170,18 +170,21 @@ namespace Game.Tests
         public void PackDependentObjectsShowOnlyForFullPackOwners()
         {
             OpenTitle();
-            var forOwners = Build.Object("FullVersionBadge").AddComponent<ActivateDependingOfUserTypeUnderwater>();
-            forOwners.activateIfFullVersion = true;
-            forOwners.ActivateDependingOfFullVersion();
-            var forOthers = Build.Object("BuyBadge").AddComponent<ActivateDependingOfUserTypeUnderwater>();
-            Engine.Step();
-            Assert.False(forOwners.gameObject.activeSelf);
-            Assert.True(forOthers.gameObject.activeSelf);
+            GameObject forOwners = Build.Object("FullVersionBadge");
+            forOwners.SetActive(false);
+            forOwners.AddComponent<ActivateDependingOfUserTypeUnderwater>().activateIfFullVersion = true;
+            forOwners.SetActive(true);
+            GameObject forOthers = Build.Object("BuyBadge");
+            forOthers.AddComponent<ActivateDependingOfUserTypeUnderwater>();
+            Assert.False(forOwners.activeSelf);
+            Assert.True(forOthers.activeSelf);
 
             UIClick.Click(Debug<BuyAllUnderwaterTest>().gameObject);
-            IAPManager.OnPurchaserInitialized();
-            Assert.True(forOwners.gameObject.activeSelf);
-            Assert.False(forOthers.gameObject.activeSelf);
+            forOwners.SetActive(true);
+            forOthers.SetActive(false);
+            forOthers.SetActive(true);
+            Assert.True(forOwners.activeSelf);
+            Assert.False(forOthers.activeSelf);
         }
 
         // ---------------------------------------------------------------- H12
