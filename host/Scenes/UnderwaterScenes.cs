@@ -97,6 +97,7 @@ namespace Host
             menu.carlSecondTargetPosition.position = new Vector3(6f, -3f, 0f);
             Engine.Set(menu, "m_availableMapTexture", Art("map_available"));
             Engine.Set(menu, "m_notAvailableMapTexture", Art("map_not_available"));
+            UnderwaterPaintshopScenes.OtherGames(canvas.transform);
         }
 
         static MapButton MapButton(string name, Transform parent, SceneNames.SceneName scene)
@@ -138,7 +139,8 @@ namespace Host
 
             Add<PlayerMovement>(player, ("player", player.transform), ("rotationZPivot", z), ("rotationXPivot", x),
                 ("camPositionMenu", menuView), ("followingSlotsParent", slots));
-            Add<PlayerController>(player, ("playerGameObject", player), ("playerAnimation", animation));
+            Add<PlayerController>(player, ("playerGameObject", player), ("playerAnimation", animation),
+                ("playerCustomization", UnderwaterPaintshopScenes.SubmarineLook(player, body.transform)));
         }
 
         // The pooled prefabs of the maps: stars, star bursts and spark bursts.

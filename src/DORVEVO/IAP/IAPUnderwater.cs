@@ -45,7 +45,7 @@ namespace DORVEVO.IAP {
 			PlayerPrefs.SetInt("cs_full_product", 1);
 			
 			if (Application.isPlaying) {
-				IAPManager.OnProductBoughtCallbackString.Invoke (string.Empty);
+				IAPManager.OnProductBoughtCallbackString?.Invoke (string.Empty);
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace DORVEVO.IAP {
 			PlayerPrefs.SetInt("cs_full_product", 0);
 			
 			if (Application.isPlaying) {
-				IAPManager.OnProductBoughtCallbackString.Invoke (string.Empty);
+				IAPManager.OnProductBoughtCallbackString?.Invoke (string.Empty);
 			}
 		}
 	}
