@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using Random = UnityEngine.Random;
 using ELLEDEX;
-using MM.Managers;
 using SVGImporter;
 using DORVEVO;
 using Object = UnityEngine.Object;

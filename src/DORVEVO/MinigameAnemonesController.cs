@@ -8,10 +8,7 @@ using DG.Tweening;
 using SVGImporter;
 
 using ELLEDEX;
-using MM.API.Data;
-using MM.Managers;
 using MM.Interfaces;
-using MM.SVG;
 using MM.Constants;
 using Spine.Unity;
 using UnityEngine.ResourceManagement;
