@@ -26,6 +26,7 @@ namespace Host
             PuzzlesScenes.Register();
             GarageScenes.Register();
             UnderwaterScenes.Register();
+            UnderwaterMinigameScenes.Register();
             RoadScenes.Register();
 
             // The welcome questions canvas DataManager opens; its own script is not part of this project.

@@ -160,7 +160,7 @@ namespace Host
             new PoolableObject { code = code, resourcesPath = path, startingNumber = number, persistBetweenScenes = scenes.Length == 0, includedInScenes = scenes };
 
         // A blank sprite standing in for a piece of art the scene references.
-        static Sprite Art(string name)
+        public static Sprite Art(string name)
         {
             Sprite sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
             sprite.name = name;

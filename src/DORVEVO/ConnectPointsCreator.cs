@@ -195,8 +195,13 @@ namespace DORVEVO {
 			if (!Application.isPlaying)
 				return;
 			ScoreManager.OnScoreChanged -= SetStarTouched;
-			// Cancels every LeanTween in the scene, not only the ones this object started.
-			LeanTween.cancelAll();
+			// Cancels only the tweens of this shape, its points and their numbers; the next shape is
+			// already running its own.
+			LeanTween.cancel(gameObject);
+			for (int i = 0; i < points.Length; i++) {
+				LeanTween.cancel(points[i].gameObject);
+				LeanTween.cancel(points[i].number.gameObject);
+			}
 		}
 
 		public ConnectionsPoint GetCurrentPoint() {
@@ -406,13 +411,13 @@ namespace DORVEVO {
 		}
 
 		void AfterAutoplacementCallback() {
+			this.m_allowTouch = true;
+			this.inEndingConnected = false;
 			// Reaching the last point through autoplacement ends the game here, after the line has
-			// finished moving.
+			// finished moving; EndGame shuts touches out again.
 			if (currentPointIndex >= this.points.Length - 1) {
 				this.EndGame();
 			}
-			this.m_allowTouch = true;
-			this.inEndingConnected = false;
 		}
 
 		void AutoplaceToNextPoint(Vector3 worldPos, float time) {

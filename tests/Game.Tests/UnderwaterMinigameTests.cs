@@ -1,0 +1,84 @@
+using System.Linq;
+using DORVEVO;
+using DORVEVO.Manager;
+using ELLEDEX;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class UnderwaterMinigameTests : UnderwaterMinigameTest
+    {
+        [Fact]
+        public void ConnectingTheDotsInOrderRevealsTheCreatureAndGivesStars()
+        {
+            OpenMinigame("Connections", "Underwater_Minigame_Connections");
+            var game = Find<MinigameConnectionsController>();
+            Assert.True(Engine.RunUntil(() => game.currentConnectionPiece != null, 2f));
+            ConnectPointsCreator shape = game.currentConnectionPiece;
+            Engine.Run(2f);
+            Assert.Equal(Vector3.zero, shape.transform.position);
+            Vector3[] points = shape.points.Select(p => p.transform.position).ToArray();
+            DragThrough(points.Concat(new[] { points[0] }).ToArray());
+            Assert.True(shape.inEndingConnected);
+            Assert.Equal(shape.points.Length, shape.currentPointIndex);
+            for (int i = 1; i < points.Length; i++)
+                Assert.Equal(points[i].x, shape.lineRenderer.GetPosition(i).x, 3);
+            Assert.True(game.background.enabled);
+            Assert.Equal(points[0], game.SelectedNumberOutline.position);
+
+            Engine.Run(1.1f);
+            Assert.Equal(points[0].x, shape.lineRenderer.GetPosition(points.Length).x, 3);
+            Assert.True(Engine.RunUntil(() => ScoreManager.Score > 0, 8f));
+            Assert.True(Engine.RunUntil(() => shape.shaderController.alpha == 1f, 4f));
+            Assert.True(shape.inEndingAnimation);
+            Assert.Equal(0f, shape.lineRenderer.startColor.a, 3);
+
+            string first = shape.name;
+            TapAt(new Vector3(-10f, 8f, 0f));
+            Engine.Run(2.5f);
+            Assert.True(shape.transform.position.x > 30f);
+            Assert.NotSame(shape, game.currentConnectionPiece);
+            Assert.True(Engine.RunUntil(() => shape == null, 4f));
+            Assert.NotEqual(first, game.currentConnectionPiece.name);
+            Assert.False(game.background.enabled);
+            // The old shape's end leaves the new one's first point pulsing.
+            Transform pulsing = game.currentConnectionPiece.points[0].transform;
+            float smallest = 9f, largest = 0f;
+            for (int i = 0; i < 40; i++) { Engine.Step(); smallest = Mathf.Min(smallest, pulsing.localScale.x); largest = Mathf.Max(largest, pulsing.localScale.x); }
+            Assert.True(largest - smallest > 0.05f);
+            Assert.Empty(Engine.Errors);
+        }
+    
+
+        [Fact]
+        public void AWrongNumberWigglesAndTappingEachNextPointClosesTheShapeWithTapsShutOut()
+        {
+            OpenMinigame("Connections", "Underwater_Minigame_Connections");
+            var game = Find<MinigameConnectionsController>();
+            Assert.True(Engine.RunUntil(() => game.currentConnectionPiece != null, 2f));
+            ConnectPointsCreator shape = game.currentConnectionPiece;
+            Engine.Run(2f);
+            Transform number = shape.points[2].number.transform;
+
+            TapAt(shape.points[2].transform.position);
+            Assert.NotEqual(0f, number.eulerAngles.z);
+            Assert.NotNull(Sound("minigames/connections/minigame_connections_incorrect"));
+            Assert.Equal(-1, shape.currentPointIndex);
+            Engine.Run(0.5f);
+            Assert.Equal(0f, number.eulerAngles.z, 3);
+
+            foreach (ConnectionsPoint point in shape.points)
+            {
+                TapAt(point.transform.position);
+                Engine.Run(1f);
+            }
+            Assert.Equal(shape.points.Length, shape.currentPointIndex);
+            Assert.True(game.background.enabled);
+            TapAt(shape.points[2].transform.position);
+            Assert.Equal(0f, number.eulerAngles.z, 3);
+            Assert.True(Engine.RunUntil(() => shape.inEndingAnimation, 6f));
+        }
+    }
+}
