@@ -80,5 +80,31 @@ namespace Game.Tests
             Assert.Equal(0f, number.eulerAngles.z, 3);
             Assert.True(Engine.RunUntil(() => shape.inEndingAnimation, 6f));
         }
+    
+
+        [Fact]
+        public void IdleConnectionsShowsTheFingerGlidingToTheNextPointUntilTouched()
+        {
+            OpenMinigame("Connections", "Underwater_Minigame_Connections");
+            var game = Find<MinigameConnectionsController>();
+            Assert.True(Engine.RunUntil(() => game.currentConnectionPiece != null, 2f));
+            ConnectPointsCreator shape = game.currentConnectionPiece;
+            SpriteRenderer finger = game.tutorialFinger;
+            Engine.Run(2f);
+            Assert.False(finger.gameObject.activeSelf);
+
+            Assert.True(Engine.RunUntil(() => finger.gameObject.activeSelf, 2f));
+            Vector3 first = shape.points[0].transform.position, next = shape.points[1].transform.position;
+            Assert.True(Vector3.Distance(first, finger.transform.position) < 0.2f);
+            Engine.Run(1.5f);
+            Assert.True(Vector3.Distance(next, finger.transform.position) < Vector3.Distance(first, next) / 2f);
+            Assert.True(finger.color.a > 0.9f);
+            Assert.True(game.tutorialTrail.gameObject.activeSelf);
+            Assert.True(Engine.RunUntil(() => finger.color.a < 0.1f, 3f));
+
+            TapAt(first);
+            Assert.False(finger.gameObject.activeSelf);
+            Assert.Equal(0, shape.currentPointIndex);
+        }
     }
 }
