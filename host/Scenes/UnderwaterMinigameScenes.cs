@@ -247,9 +247,10 @@ namespace Host
                 Add<SetMaterialOffset>(slot, ("m_textureName", "_MainTex"));
             }
             var slotsByNumber = new Transform[5];
+            Transform slots = At("SoupSlots", new Vector3(0f, -5f, 0f)).transform;
             for (int n = 3; n <= 7; n++)
             {
-                slotsByNumber[n - 3] = Object("SoupSlots" + n, soup).transform;
+                slotsByNumber[n - 3] = Object("SoupSlots" + n, slots).transform;
                 for (int i = 0; i < n; i++)
                     At("Slot" + i, new Vector3(-2f + 4f * i / (n - 1), 0f, 0f), slotsByNumber[n - 3]).transform.localScale = Vector3.one * (3f / n);
             }
@@ -269,9 +270,17 @@ namespace Host
             for (int n = 0; n < numbers.Length; n++)
                 numbers[n] = "Textures/Numbers/" + n;
 
+            // The final burst: two one-second systems that wait for Explosion.Play.
             GameObject burst = At("FinalCookBurst", new Vector3(0f, 0f, 0f));
-            Object("Bubbles", burst.transform).AddComponent<ParticleSystem>();
-            Object("Stars", burst.transform).AddComponent<ParticleSystem>();
+            burst.SetActive(false);
+            foreach (string part in new[] { "Bubbles", "Stars" })
+            {
+                ParticleSystem.MainModule main = Object(part, burst.transform).AddComponent<ParticleSystem>().main;
+                main.playOnAwake = false;
+                main.loop = false;
+                main.duration = 1f;
+            }
+            burst.SetActive(true);
 
             GameObject fishDish = Object("FishDish");
             Dish(fishDish);
@@ -285,6 +294,7 @@ namespace Host
             finger.transform.SetParent(path.transform, false);
             var follower = Add<FollowBezierCurve>(finger.gameObject, ("bezier", curve), ("useFastAnimation", true), ("bezierFollowTime", 0.5f),
                 ("spriteRend", finger), ("rotateAlongCurve", false), ("alwaysForward", true), ("updateOnlyOnPlayerDistance", false));
+            finger.gameObject.SetActive(false);
 
             Add<MinigameCookingController>(go, ("minigameCounter", Counter(go.transform, "minigame_cooking")), ("cookingPot", pot.transform),
                 ("ingredientsFinalPosition", final), ("coinsSpawner", coins), ("chef", chef.transform), ("chefEatPosition", eat),

@@ -684,7 +684,7 @@ namespace DORVEVO
             var secondNumber = 0;
 
             // The scan runs from the last ingredient to the first with a strict greater-than, so
-            // on a tie the ingredient with the lowest index wins. If every count is zero,
+            // on a tie the ingredient with the highest index wins. If every count is zero,
             // firstIngredient stays the empty placeholder.
             for (int i = m_ingredientsInSoup.Length-1; i >= 0; i--)
             {

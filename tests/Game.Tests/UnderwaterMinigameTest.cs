@@ -32,7 +32,8 @@ namespace Game.Tests
             }
             Assert.True(UIClick.Click(load));
             WaitForScene(scene);
-            // What the map logged is not the minigame's.
+            Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
+            // The map logs an error of its own as it unloads; the tests read only the minigame's.
             Engine.Errors.Clear();
         }
 
