@@ -159,13 +159,13 @@ namespace Host
                 ("tutorialGroup", tutorial), ("tutorialFinger", finger));
         }
 
-        // A bubble with its inside object (hue-tinted, falls when popped) and its spark burst.
+        // A bubble bobbing on its spot, with its inside object (hue-tinted, falls when popped) and its spark burst.
         static MinigameBubbleSpawned ColorBubble(int index, Vector3 position)
         {
-            GameObject go = At("Bubble" + index, position);
+            GameObject go = Object("Bubble" + index, At("BubbleSpot" + index, position).transform);
             var bubble = Sprite(go, "bubble");
             go.AddComponent<CircleCollider2D>().radius = 1.2f;
-            Add<WaveSineMovement>(go, ("movementAmplitude", 0.3f), ("movementFrequency", 1f));
+            Add<WaveSineMovement>(go, ("movementAmplitude", 0.3f), ("movementFrequency", 1f), ("updateOnPlayerDistance", false));
             GameObject inside = Object("Inside", go.transform);
             var insideRenderer = inside.AddComponent<SpriteRenderer>();
             inside.AddComponent<HueSpriteController>();

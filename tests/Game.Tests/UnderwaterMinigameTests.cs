@@ -31,6 +31,10 @@ namespace Game.Tests
             Engine.Run(1.1f);
             Assert.Equal(points[0].x, shape.lineRenderer.GetPosition(points.Length).x, 3);
             Assert.True(Engine.RunUntil(() => ScoreManager.Score > 0, 8f));
+            var counter = game.GetComponent<MinigameCounter>();
+            Assert.Equal("minigame_", counter.minigameCode);
+            // The added counter starts after the first shape has counted itself, and clears that count.
+            Assert.Equal(0, counter.totalTimesPlayed);
             Assert.True(Engine.RunUntil(() => shape.shaderController.alpha == 1f, 4f));
             Assert.True(shape.inEndingAnimation);
             Assert.Equal(0f, shape.lineRenderer.startColor.a, 3);
@@ -40,6 +44,9 @@ namespace Game.Tests
             Engine.Run(2.5f);
             Assert.True(shape.transform.position.x > 30f);
             Assert.NotSame(shape, game.currentConnectionPiece);
+            Assert.Equal(1, counter.totalTimesPlayed);
+            Assert.InRange(counter.currentGameTime, 0f, 1f);
+            Assert.Equal(ScoreManager.Score, counter.collectedStars);
             Assert.True(Engine.RunUntil(() => shape == null, 4f));
             Assert.NotEqual(first, game.currentConnectionPiece.name);
             Assert.False(game.background.enabled);
@@ -105,6 +112,25 @@ namespace Game.Tests
             TapAt(first);
             Assert.False(finger.gameObject.activeSelf);
             Assert.Equal(0, shape.currentPointIndex);
+        }
+    
+
+        [Fact]
+        public void LockedMinigamesOpenThePaywallAndLoadNothing()
+        {
+            OpenSummerMap();
+            var menus = Find<MapUIMenuController>();
+            FirstTouch(menus);
+            Assert.True(UIClick.Click(menus.minigamesTopMenu.gameObject));
+            Engine.Run(1.5f);
+            foreach (string locked in new[] { "Colors", "Cooking", "Sandcastles" })
+            {
+                Assert.True(UIClick.Click(menus.minigamesCanvas.Find(locked).gameObject));
+                Engine.Run(1f);
+                Assert.True(UIManager.GetFullVersionTools.gameObject.activeSelf);
+                Assert.False(ScenesManager.Instance.IsLoadingScene);
+                Assert.Equal("Underwater_Summer_Map", ScenesManager.Instance.CurrentSceneName);
+            }
         }
     }
 }
