@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using UnityPooler;
 using static Host.Build;
 
 namespace Host
