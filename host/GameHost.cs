@@ -27,6 +27,7 @@ namespace Host
             GarageScenes.Register();
             UnderwaterScenes.Register();
             UnderwaterPaintshopScenes.Register();
+            UnderwaterMinigameScenes.Register();
             RoadScenes.Register();
 
             // The welcome questions canvas DataManager opens; its own script is not part of this project.
