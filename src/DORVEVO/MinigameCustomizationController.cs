@@ -315,7 +315,6 @@ namespace DORVEVO{
                 // Adding its collider means later drops that touch this piece also count as on the
                 // castle.
                 castleColliders.Add(spawnedObject.GetComponent<Collider2D>());
-                placedObjects.Add(spawnedObject);
             }
             else
             {

@@ -7,6 +7,7 @@ using SVGImporter;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.U2D;
+using UnityPooler;
 using Xunit;
 
 namespace Game.Tests
@@ -92,6 +93,95 @@ namespace Game.Tests
             special.transform.position = Vector3.zero;
             Pointer.Tap(Camera.main.WorldToScreenPoint(asked.collider.transform.position));
             Assert.Equal(Vector3.zero, special.transform.position);
+        }
+
+        MinigameCustomizationController OpenCustomization()
+        {
+            Engine.RegisterScene("Customization", () =>
+            {
+                var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+                camera.transform.position = new Vector3(0f, 0f, -10f);
+                camera.AddComponent<Camera>().orthographicSize = 12f;
+                Build.Add<MapPoolableObjects>(new GameObject("MapPoolableObjects"), ("poolableObjects", new System.Collections.Generic.List<PoolableObject>()));
+                Transform centre = new GameObject("SelectedPoolPosition").transform;
+                centre.position = new Vector3(-14f, -9f, 0f);
+                var castle = new GameObject("Sandcastle").AddComponent<BoxCollider2D>();
+                castle.size = new Vector2(8f, 8f);
+                GameObject tower = Engine.Prefab("Tower", go => { go.AddComponent<SpriteRenderer>(); go.AddComponent<BoxCollider2D>(); go.AddComponent<PoolableGameObject>(); });
+                var pools = new[] { "Shell", "Tower" }.Select((name, i) =>
+                {
+                    GameObject swatch = new GameObject("Swatch" + i);
+                    swatch.transform.position = new Vector3(-16f + 4f * i, 9f, 0f);
+                    swatch.AddComponent<SpriteRenderer>();
+                    swatch.AddComponent<SVGRenderer>();
+                    Transform palette = new GameObject("Palette" + i).transform;
+                    GameObject item = Build.Object(name, palette);
+                    item.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0f, 0f, 100f, 100f), new Vector2(0.5f, 0.5f));
+                    item.AddComponent<BoxCollider2D>();
+                    item.AddComponent<CustomizationObject>().objectToSpawn = i == 1 ? tower : null;
+                    return new CustomizationPool { parent = palette, collider2D = swatch.AddComponent<BoxCollider2D>() };
+                }).ToArray();
+                Build.Add<MinigameCustomizationController>(new GameObject("MinigameCustomizationController"), ("sandcastleCollider", castle),
+                    ("selectedPoolPosition", centre), ("hueMaterial", new Material((Shader)null)), ("pools", pools),
+                    ("objectsToMakePools", new[] { tower.GetComponent<PoolableGameObject>() }));
+            });
+            StartGame();
+            ScenesManager.Instance.FadeAndLoadScene("Customization", false);
+            Assert.True(Engine.RunUntil(() => ScenesManager.Instance.CurrentSceneName == "Customization" && !ScenesManager.Instance.IsFading, 5f));
+            return Find<MinigameCustomizationController>();
+        }
+
+        static void Drag(Vector3 from, Vector3 to)
+        {
+            Pointer.Down(Camera.main.WorldToScreenPoint(from));
+            Engine.Step(3);
+            for (int i = 1; i <= 20; i++)
+            {
+                Pointer.Move(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, i / 20f)));
+                Engine.Step();
+            }
+            Pointer.Up();
+            Engine.Step(2);
+        }
+
+        [Fact]
+        public void PalettePiecesStayOnTheCastleAreFlungElsewhereAndResetReleasesEachOnce()
+        {
+            MinigameCustomizationController game = OpenCustomization();
+            Engine.Run(0.5f);
+            Transform swatch1 = game.pools[1].collider2D.transform, palette0 = game.pools[0].parent;
+            Pointer.Tap(Camera.main.WorldToScreenPoint(swatch1.position));
+            Assert.Equal(Vector3.one * 1.25f, swatch1.localScale);
+            Assert.Equal(Vector3.one, game.pools[0].collider2D.transform.localScale);
+            Assert.Equal(game.selectedPoolPosition.position, game.pools[1].parent.position);
+            Assert.Equal(Vector3.one * 20f, palette0.position);
+            Pointer.Tap(Camera.main.WorldToScreenPoint(game.pools[0].collider2D.transform.position));
+
+            Drag(game.selectedPoolPosition.position, new Vector3(1f, -3f, 0f));
+            Engine.Run(0.6f);
+            GameObject shell = GameObject.Find("customization_sprite_Shell");
+            Assert.True(new Vector3(1f, -3f, 0f) == shell.transform.position);
+            Assert.Same(palette0.GetChild(0).GetComponent<SpriteRenderer>().sprite, shell.GetComponent<SpriteRenderer>().sprite);
+            Assert.Equal(10, shell.GetComponent<SpriteRenderer>().sortingOrder);
+            Assert.Equal(Vector3.one, shell.transform.localScale);
+
+            Drag(game.selectedPoolPosition.position, new Vector3(14f, 6f, 0f));
+            GameObject flung = Object.FindObjectsOfType<SpriteRenderer>().Single(r => r.name == shell.name && r.gameObject != shell).gameObject;
+            Assert.Equal(1f, flung.GetComponent<Rigidbody2D>().gravityScale);
+            Engine.Run(3.2f);
+            Assert.False(flung.activeSelf);
+
+            Pointer.Tap(Camera.main.WorldToScreenPoint(swatch1.position));
+            Assert.False(palette0.gameObject.activeSelf);
+            Drag(game.selectedPoolPosition.position, new Vector3(-2f, 6f, 0f));
+            Engine.Run(0.3f);
+            GameObject tower = Object.FindObjectsOfType<PoolableGameObject>().Single(p => p.name == "Tower" && p.gameObject.activeInHierarchy).gameObject;
+            Assert.Contains(tower.GetComponent<Collider2D>(), game.castleColliders);
+            Assert.Equal(2, ((System.Collections.Generic.List<GameObject>)Engine.Get(game, "placedObjects")).Count);
+
+            game.ResetMinigame();
+            Assert.False(shell.activeSelf);
+            Assert.False(tower.activeSelf);
         }
 
         [Fact]

@@ -80,13 +80,13 @@ namespace Game.Tests
             DragThrough(slot, block.silhouette.position);
             Assert.NotNull(Sound("minigames/sandcastles/minigame_sandcastles_wrong_shape"));
             Engine.Run(0.7f);
-            Assert.Equal(slot, decoy.position);
+            Assert.True(slot == decoy.position);
             Assert.True(decoy.GetComponent<Collider2D>().enabled);
 
             Vector3 piece = block.decoration.position;
             DragThrough(piece, piece + new Vector3(0f, 4f, 0f));
             Engine.Run(0.7f);
-            Assert.Equal(piece, block.decoration.position);
+            Assert.True(piece == block.decoration.position);
             Assert.Same(block.decoration, castle.GetCurrentDecoration().decoration);
         }
 
