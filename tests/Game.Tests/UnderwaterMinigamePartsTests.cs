@@ -178,6 +178,11 @@ namespace Game.Tests
             GameObject tower = Object.FindObjectsOfType<PoolableGameObject>().Single(p => p.name == "Tower" && p.gameObject.activeInHierarchy).gameObject;
             Assert.Contains(tower.GetComponent<Collider2D>(), game.castleColliders);
             Assert.Equal(2, ((System.Collections.Generic.List<GameObject>)Engine.Get(game, "placedObjects")).Count);
+            Drag(game.selectedPoolPosition.position, new Vector3(-10f, 2f, 0f));
+            GameObject sunk = Object.FindObjectsOfType<PoolableGameObject>().Single(p => p.name == "Tower" && p.gameObject.activeInHierarchy && p.gameObject != tower).gameObject;
+            Engine.Run(2.1f);
+            Assert.True(sunk == null);
+            Assert.Equal(2, ((System.Collections.Generic.List<GameObject>)Engine.Get(game, "placedObjects")).Count);
 
             game.ResetMinigame();
             Assert.False(shell.activeSelf);
