@@ -19,6 +19,17 @@ namespace Host
             return go;
         }
 
+        // The scene's main camera: tagged "MainCamera", 10 units in front of the plane, at the given orthographic size.
+        public static Camera SceneCamera(float size, string name = "Main Camera")
+        {
+            GameObject go = Object(name);
+            go.tag = "MainCamera";
+            go.transform.position = new Vector3(0f, 0f, -10f);
+            Camera camera = go.AddComponent<Camera>();
+            camera.orthographicSize = size;
+            return camera;
+        }
+
         public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
         {
             T component = go.AddComponent<T>();

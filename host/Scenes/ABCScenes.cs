@@ -79,10 +79,7 @@ namespace Host
 
         static void BuildGame()
         {
-            GameObject camera = Object("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            camera.AddComponent<Camera>().orthographicSize = 5f;
+            SceneCamera(5f);
 
             Object("ABCGameController").AddComponent<ABCGameController>();
         }

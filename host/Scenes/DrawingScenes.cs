@@ -101,10 +101,7 @@ namespace Host
 
         static void BuildPainting()
         {
-            GameObject cameraObject = Object("Main Camera");
-            cameraObject.tag = "MainCamera";
-            cameraObject.transform.position = new Vector3(0f, 0f, -10f);
-            cameraObject.AddComponent<Camera>().orthographicSize = 5f;
+            GameObject cameraObject = SceneCamera(5f).gameObject;
             Transform camEndingPos = Object("CamEndingPos").transform;
             camEndingPos.position = new Vector3(0f, -4f, -10f);
 

@@ -158,11 +158,8 @@ namespace Host
 
         static void Camera()
         {
-            GameObject go = Object("Main Camera");
-            go.tag = "MainCamera";
-            go.AddComponent<Camera>().orthographicSize = 5f;
+            GameObject go = SceneCamera(5f).gameObject;
             go.AddComponent<FollowCameraCR>();
-            go.transform.position = new Vector3(0f, 0f, -10f);
         }
 
         static PanelSelector Panel(Transform root, SecondMenuCarSelector selector, string vehicle, int carID, Vector3 position, Vector3 postPosition)

@@ -49,10 +49,7 @@ namespace Host
 
         static void BuildScene()
         {
-            var camera = Object("Main Camera").AddComponent<Camera>();
-            camera.tag = "MainCamera";
-            camera.orthographicSize = 5f;
-            camera.transform.position = new Vector3(0f, 0f, -10f);
+            var camera = SceneCamera(5f);
 
             Canvas hub = Canvas("GameSelectionCanvas");
             var hubGroup = hub.gameObject.AddComponent<CanvasGroup>();

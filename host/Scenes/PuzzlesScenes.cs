@@ -144,9 +144,7 @@ namespace Host
 
         static void BuildGame()
         {
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>().orthographicSize = 5f;
-            camera.transform.position = new Vector3(0f, 0f, -10f);
+            var camera = SceneCamera(5f).gameObject;
 
             // The deck along the bottom of the screen: its background carries the container
             // collider, its slots are the children of the modes' container parent.

@@ -65,10 +65,7 @@ namespace Host
 
         static void BuildRoad()
         {
-            GameObject camera = Object("Main Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>().orthographicSize = 10f;
-            camera.transform.position = new Vector3(0f, 0f, -10f);
+            GameObject camera = SceneCamera(10f).gameObject;
             Add<FollowCameraCR>(camera, ("CameraRaycastGroundLayer", (LayerMask)Layers.GroundForWheelsMask), ("followTime", 0.3f),
                 ("fixedScreenOffset", new Vector3(0.5f, 0.3f, 0f)), ("zoomTime", 1f), ("zoomAmplitude", 3.5f),
                 ("liquidCam", Object("LiquidCam", camera.transform)));
@@ -389,10 +386,7 @@ namespace Host
 
         static void Camera()
         {
-            GameObject go = Object("Main Camera");
-            go.tag = "MainCamera";
-            go.AddComponent<Camera>().orthographicSize = 10f;
-            go.transform.position = new Vector3(0f, 0f, -10f);
+            SceneCamera(10f);
         }
 
         /// <summary>The minigame's back button: back to the road where the truck left it.</summary>

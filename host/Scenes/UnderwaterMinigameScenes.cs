@@ -40,10 +40,7 @@ namespace Host
 
         static Transform SceneBase()
         {
-            GameObject camera = Object("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            camera.AddComponent<Camera>().orthographicSize = 12f;
+            SceneCamera(12f);
             Canvas canvas = Canvas("MainCanvas");
             Button("GoBack", canvas.transform).gameObject.AddComponent<LoadLastMapScene>();
             return canvas.transform;

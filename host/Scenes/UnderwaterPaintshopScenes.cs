@@ -42,10 +42,7 @@ namespace Host
 
         static void BuildPaintshop()
         {
-            GameObject camera = Object("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            camera.AddComponent<Camera>().orthographicSize = 8f;
+            SceneCamera(8f);
 
             Canvas canvas = Canvas("PaintshopCanvas");
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(1920f, 1080f);

@@ -75,10 +75,7 @@ namespace Host
             Submarine();
             Pools();
 
-            GameObject camera = Object("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            camera.AddComponent<Camera>().orthographicSize = 12f;
+            SceneCamera(12f);
 
             Add<CUSetMusicAndAmbianceSounds>(Object("Sounds"), ("musicClipName", "Music/music_title_screen"), ("ambianceClipName", "Ambiance/ambiance_underwater"));
 
@@ -175,10 +172,9 @@ namespace Host
         {
             string mapCode = "map_" + scene.Split('_')[1].ToLower();
 
-            GameObject cameraObject = Object("MainCamera");
-            cameraObject.tag = "MainCamera";
-            cameraObject.transform.position = new Vector3(0f, 0f, -10f);
-            Add<MainCamera>(cameraObject, ("cam", cameraObject.AddComponent<Camera>()));
+            Camera sceneCamera = SceneCamera(5f, "MainCamera");
+            GameObject cameraObject = sceneCamera.gameObject;
+            Add<MainCamera>(cameraObject, ("cam", sceneCamera));
 
             Object("UpdateOnPlayerDistanceManager").AddComponent<UpdateOnPlayerDistanceManager>();
             Object("PlayerStartPosition").AddComponent<SetPlayerStartPosition>();

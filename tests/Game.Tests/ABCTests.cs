@@ -2,6 +2,7 @@ using System.Linq;
 using BezierCurves;
 using ELLEDEX;
 using FENROREX;
+using Host;
 using Spine.Unity;
 using SVGImporter;
 using UnityEngine;
@@ -437,9 +438,7 @@ namespace Game.Tests
         public void MarkerFollowsADragThatStartsAtTheCurveStartOnly()
         {
             StartGame();
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>().orthographicSize = 5f;
-            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Build.SceneCamera(5f);
             var curve = new GameObject("Curve").AddComponent<BezierCurve3D>();
             curve.AddKeyPoint(new Vector3(-3f, 0f, 0f));
             curve.AddKeyPoint(new Vector3(3f, 0f, 0f));

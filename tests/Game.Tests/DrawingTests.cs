@@ -417,9 +417,7 @@ namespace Game.Tests
         public void TextureUnderTheBrushBecomesAPaintTarget()
         {
             StartGame();
-            var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
-            cameraObject.AddComponent<Camera>().orthographicSize = 5f;
-            cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+            Build.SceneCamera(5f);
             var board = new GameObject("Board");
             board.AddComponent<BoxCollider>();
             board.AddComponent<MeshRenderer>();

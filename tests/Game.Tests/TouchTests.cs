@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ELLEDEX;
 using ELLEDEX.Interfaces;
+using Host;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -23,10 +24,7 @@ namespace Game.Tests
         void StartWithCamera()
         {
             StartGame();
-            var go = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera = go.AddComponent<Camera>();
-            camera.orthographicSize = 5f;
-            go.transform.position = new Vector3(0f, 0f, -10f);
+            camera = Build.SceneCamera(5f);
         }
 
         Vector2 Screen(float x, float y) => camera.WorldToScreenPoint(new Vector3(x, y, 0f));

@@ -34,9 +34,7 @@ namespace Game.Tests
             Assets.Register("Prefabs/Minigames/Bubble_Explosion", Engine.Prefab("Bubble_Explosion", go => go.AddComponent<SparkParticles>()));
             Engine.RegisterScene("Anemones", () =>
             {
-                var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-                camera.transform.position = new Vector3(0f, 0f, -10f);
-                camera.AddComponent<Camera>().orthographicSize = 12f;
+                Build.SceneCamera(12f);
                 Transform thinking = new GameObject("ThinkingBubbles").transform;
                 for (int i = 0; i < 3; i++)
                     Build.Object("Thought" + i, thinking).AddComponent<SVGRenderer>();
@@ -99,9 +97,7 @@ namespace Game.Tests
         {
             Engine.RegisterScene("Customization", () =>
             {
-                var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-                camera.transform.position = new Vector3(0f, 0f, -10f);
-                camera.AddComponent<Camera>().orthographicSize = 12f;
+                Build.SceneCamera(12f);
                 Build.Add<MapPoolableObjects>(new GameObject("MapPoolableObjects"), ("poolableObjects", new System.Collections.Generic.List<PoolableObject>()));
                 Transform centre = new GameObject("SelectedPoolPosition").transform;
                 centre.position = new Vector3(-14f, -9f, 0f);
