@@ -197,6 +197,8 @@ public class PopupPanel : MonoBehaviour
 
 		imagePlusTextPanel.text.text = LocalizedText(bodyTextID);
 		imagePlusTextPanel.panel.SetActive(true);
+		imagePlusTextPanel.longButton.gameObject.SetActive(useLongButton);
+		imagePlusTextPanel.shortButton.gameObject.SetActive(!useLongButton);
 
 		if (useLongButton)
 		{
@@ -212,9 +214,6 @@ public class PopupPanel : MonoBehaviour
 			imagePlusTextPanel.longButton.onClick.RemoveAllListeners();
 			imagePlusTextPanel.shortButton.GetComponentInChildren<Text>().text = LocalizedText(buttonTextID);
 		}
-
-		imagePlusTextPanel.longButton.gameObject.SetActive(useLongButton);
-		imagePlusTextPanel.shortButton.gameObject.SetActive(!useLongButton);
     }
 
     public void SetRateUsPanel(UnityEngine.Events.UnityAction onGoodFeedbackClicked, UnityEngine.Events.UnityAction onBadFeedbackClicked)

@@ -188,22 +188,23 @@ public class PopupPanelTools
 	}
 
 	/// <summary>
-	/// The callback runs once and is cleared, before the animation is hidden and the popup closes.
+	/// The callback runs once and is cleared, after the animation is hidden and the popup closes,
+	/// so a popup it opens stays.
 	/// </summary>
 	void OnWaitingMangoClosed()
 	{
-		if(waitingMangoClosedCallback != null)
-		{
-			waitingMangoClosedCallback();
-			waitingMangoClosedCallback = null;
-		}
-
 		PopupPanel.waitingMango.transform.DOKill();
         PopupPanel.waitingMango.gameObject.SetActive(false);
         CloseMainPanel();
         // Also re-enables the cancel buttons and hides the parent canvas, which CloseMainPanel
         // skips when the panel is already flagged closed.
         ClosePanelStatic();
+
+		if(waitingMangoClosedCallback != null)
+		{
+			waitingMangoClosedCallback();
+			waitingMangoClosedCallback = null;
+		}
     }
 
     /// <summary>

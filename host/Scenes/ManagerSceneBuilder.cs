@@ -103,7 +103,7 @@ namespace Host
             var waitingMango = Object("WaitingMango", go.transform).AddComponent<Image>();
             waitingMango.gameObject.AddComponent<CanvasGroup>();
             var panel = Add<PopupPanel>(go,
-                ("canvasGroup", go.AddComponent<CanvasGroup>()),
+                ("canvasGroup", positionCanvas.parent.gameObject.AddComponent<CanvasGroup>()),
                 ("parentCanvas", positionCanvas.parent),
                 ("positionCanvas", positionCanvas),
                 ("waitingMango", waitingMango),

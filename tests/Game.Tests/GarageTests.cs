@@ -125,6 +125,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOpenPopupBlocksTheSignpostsAndAClosedOneNoLonger()
+        {
+            OpenGarage();
+            var selector = Find<SecondMenuCarSelector>();
+            UIManager.PopupTools.OpenProductNotBoughtPanel();
+            Engine.Run(1.2f);
+
+            Tap(selector.p_grue.panel.transform.position);
+            Assert.Equal("null", selector.panelSelectedName);
+            UIClick.Click(UIManager.Instance.PopupPanel.imagePlusTextPanel.shortButton.gameObject);
+            Engine.Run(1f);
+            Tap(selector.p_grue.panel.transform.position);
+            Assert.Equal("Grue", selector.panelSelectedName);
+        }
+
+        [Fact]
         public void SubscribingUnlocksEveryVehicle()
         {
             OpenGarage();

@@ -200,6 +200,14 @@ namespace Game.Tests
             UIManager.PopupTools.OpenProductNotRecuperated();
             Assert.Equal("Nothing to restore.", Popup.imagePlusTextPanel.text.text);
             Assert.True(Popup.imagePlusTextPanel.carlSadAnimation.gameObject.activeSelf);
+
+            UIManager.PopupTools.OpenProductBoughtPanel();
+            UIManager.PopupTools.OpenProductNotBoughtPanel();
+            Assert.Equal("The purchase could not be completed.", Popup.imagePlusTextPanel.text.text);
+            Engine.Run(1.2f);
+            UIClick.Click(Popup.imagePlusTextPanel.shortButton.gameObject);
+            Engine.Run(1f);
+            Assert.False(Popup.parentCanvas.gameObject.activeSelf);
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace Game.Tests
             StartGame();
 
             Assert.True(IAPManager.PurchaserIsInitialized());
-            Assert.True(IAPEvraLioWorld.IsSubscribed);
+            Assert.False(IAPEvraLioWorld.IsSubscribed);
             Assert.Equal(0, PlayerPrefs.GetInt("jalrito_sub_year1"));
             Assert.False(File.Exists(receipt));
             Assert.True(notFound);
@@ -80,6 +80,7 @@ namespace Game.Tests
             Assert.False(IAPEvraLioWorld.IsSubscribed);
             Assert.Equal(0, PlayerPrefs.GetInt("jalrito_sub_monthly1"));
             Assert.Equal("Oops!", PopupTitle.text);
+            Assert.False(UIManager.Instance.PopupPanel.waitingMango.gameObject.activeSelf);
         }
 
         [Fact]
@@ -104,12 +105,13 @@ namespace Game.Tests
 
             UIClick.Click(Paywall.annualButtons[0].gameObject);
             Engine.Run(1f);
-            Calculator.Answer(right: true);
+            Calculator.Answer(right: true, wait: 4f);
 
             Assert.True(IAPEvraLioWorld.IsSubscribed);
             Assert.Equal(1, PlayerPrefs.GetInt("jalrito_sub_year1"));
             Assert.False(Paywall.gameObject.activeSelf);
             Assert.Equal("Yes!", PopupTitle.text);
+            Assert.False(UIManager.Instance.PopupPanel.waitingMango.gameObject.activeSelf);
             OpenPaywall();
             Assert.True(Paywall.annualSubscribedRT[0].gameObject.activeSelf);
             Assert.False(Paywall.annualButtons[0].gameObject.activeSelf);
@@ -120,8 +122,10 @@ namespace Game.Tests
         {
             StartGame();
             IAPManager.Instance.RestorePurchases();
-            Engine.Run(2.5f);
+            Engine.Run(3.5f);
             Assert.False(IAPEvraLioWorld.IsSubscribed);
+            Assert.Equal("Nothing to restore.", UIManager.Instance.PopupPanel.imagePlusTextPanel.text.text);
+            Assert.False(UIManager.Instance.PopupPanel.waitingMango.gameObject.activeSelf);
 
             StandInStore.ApproveRestore("jalrito_lifetime1");
             IAPManager.Instance.RestorePurchases();
@@ -180,6 +184,7 @@ namespace Game.Tests
 
             Assert.Equal("$1.99", product.GetLocalizedPriceString());
             Assert.Equal("$", IAPManager.Instance.GetCurrencySymbol());
+            Assert.Equal("€", IAPManager.Instance.GetCurrencySymbol("EUR"));
             Assert.Equal("***", IAPManager.Instance.GetLocalizedProductPriceString("no_such_product", "***"));
             Assert.False(product.IsProductBought());
             PlayerPrefs.SetInt("jalrito_sub_week1", 1);

@@ -117,8 +117,6 @@ namespace Game.Tests
             OpenSummerMap();
             Engine.Run(1f);
             ScoreAdder[] stars = Object.FindObjectsOfType<ScoreAdder>();
-            foreach (var st in stars) System.Console.WriteLine("STAR " + st.transform.position + " " + st.allowCarlContact + " " + st.gameObject.activeInHierarchy);
-            foreach (var st in MapPoolableObjects.Instance.GetCurrentActivePoolableObjects()) System.Console.WriteLine("ACTIVE " + st.transform.position + " " + st.activeSelf+ " " + st.activeInHierarchy + " " + (st.transform.parent==null?"-":st.transform.parent.name));
             Assert.InRange(stars.Length, 1, 4);
             foreach (ScoreAdder star in stars)
                 Assert.Contains(star.transform.position, Enumerable.Range(0, 6).Select(i => new Vector3(8f + 2f * i, 6f, 0f)));

@@ -432,7 +432,7 @@ namespace ELLEDEX.IAP
 				}
 				OnProductCanceledCallback = null;
 
-				PopupTools.OpenProductNotBoughtPanel();
+				PopupTools.CloseWaitingMango(PopupTools.OpenProductNotBoughtPanel);
 			}
 
 			m_PurchaseInProgress = false;
@@ -504,12 +504,12 @@ namespace ELLEDEX.IAP
 			if (recuperatingProduct && recuperatedProductFound)
 			{
 				ConsoleProDebug.LogToFilter("something bought found", "IAP");
-				PopupTools.OpenProductRecuperated();
+				PopupTools.CloseWaitingMango(PopupTools.OpenProductRecuperated);
 			}
 			else
 			{
 				ConsoleProDebug.LogToFilter("nothing bought found", "IAP");
-				PopupTools.OpenProductNotRecuperated();
+				PopupTools.CloseWaitingMango(PopupTools.OpenProductNotRecuperated);
 			}
 			recuperatingProduct = false;
 			recuperatedProductFound = false;
@@ -594,7 +594,7 @@ namespace ELLEDEX.IAP
 		IEnumerator OpenProductBoughtAfterTime(float time)
 		{
 			yield return new WaitForSeconds(time);
-			PopupTools.OpenProductBoughtPanel();
+			PopupTools.CloseWaitingMango(PopupTools.OpenProductBoughtPanel);
 		}
 
 		public void RestorePurchases()
@@ -917,9 +917,9 @@ namespace ELLEDEX.IAP
 
 		public string GetCurrencySymbol(string code)
 		{
-			var region = (from culture in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.InstalledWin32Cultures)
+			var region = (from culture in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures)
 						  where culture.Name.Length > 0 && !culture.IsNeutralCulture
-						  select new { culture, region = new System.Globalization.RegionInfo(culture.LCID) }
+						  select new { culture, region = new System.Globalization.RegionInfo(culture.Name) }
 						  into a
 						  where string.Equals(a.region.ISOCurrencySymbol, code, StringComparison.InvariantCultureIgnoreCase)
 						  select a.region).First();

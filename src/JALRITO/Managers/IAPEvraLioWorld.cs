@@ -237,6 +237,7 @@ namespace JALRITO.Managers {
 			if (PlayerPrefs.GetInt ("jalrito_lifetime1", 0) == 1) {
 				DebugIAPEvraLioWorldCanvas.LogText ("It actually is lifetime product bought!, so nothing gets desactivated");
 			} else {
+				IsSubscribed = false;
 
 				DebugIAPEvraLioWorldCanvas.LogText ("Calling OnSubscriptionsNotFound Callback");
 
