@@ -51,6 +51,7 @@ namespace Host
             Transform root = canvas.transform;
             GameObject letters = Rect("Letters", root).gameObject;
             GameObject numbers = Rect("Numbers", root).gameObject;
+            Button("MainMenuButton", root).gameObject.AddComponent<LoadSceneOnClickBasic>().loadEvraLioWorldGameSelector = true;
             Add<ABCCanvasSelector>(canvas.gameObject,
                 ("lettersButton", Button("LettersButton", root, "ABC")),
                 ("numbersButton", Button("NumbersButton", root, "123")),

@@ -133,6 +133,9 @@ namespace Host
             screenshot.test = Rect("Test", mainCanvas).gameObject.AddComponent<RawImage>();
             Canvas flash = Canvas("FlashCanvas");
             Canvas toolsOverlay = Canvas("ToolsOverlay");
+            var goBack = Button("GoBackButton", mainCanvas).gameObject.AddComponent<LoadSceneOnClickBasic>();
+            goBack.sceneName = "CC_Drawing_Selection_Menu";
+            goBack.addJALRITOPrefix = true;
 
             var controller = Add<DrawingController>(Object("DrawingController"),
                 ("outlineSVGRenderer", outlineRenderer),

@@ -83,6 +83,7 @@ namespace Host
         static GameObject LoadingToys()
         {
             GameObject toys = Object("LoadingMinigame");
+            toys.SetActive(false);
             GameObject ball = Object("Ball", toys.transform);
             ball.AddComponent<CircleCollider2D>().sharedMaterial = new PhysicsMaterial2D();
             ball.AddComponent<Rigidbody2D>().gravityScale = 0f;
@@ -90,7 +91,7 @@ namespace Host
             GameObject prop = Object("Prop", toys.transform);
             prop.transform.localPosition = new Vector3(3f, 0f, 0f);
             prop.AddComponent<CircleCollider2D>();
-            prop.AddComponent<LaunchAnimationOnTap>().skeleton = prop.AddComponent<SkeletonAnimation>();
+            Add<LaunchAnimationOnTap>(prop, ("skeleton", prop.AddComponent<SkeletonAnimation>()), ("animationToLaunch", "tap"), ("idleAnimation", "idle"));
             Add<LoadingMinigameControllerEvraLioWorld>(toys, ("background", Object("Background", toys.transform).AddComponent<SpriteRenderer>()));
             return toys;
         }

@@ -88,6 +88,7 @@ namespace Host
             menu.alienButton = MapButton("Alien", canvas.transform, SceneNames.SceneName.AlienMap);
             menu.forParentsButton = Button("ForParents", canvas.transform);
             menu.rateUsButton = Button("RateUs", canvas.transform);
+            Button("MainMenuButton", canvas.transform).gameObject.AddComponent<LoadSceneOnClickBasic>().loadEvraLioWorldGameSelector = true;
             menu.carlFirstTargetPosition = Object("CarlFirstTarget").transform;
             menu.carlFirstTargetPosition.position = new Vector3(-6f, -3f, 0f);
             menu.carlSecondTargetPosition = Object("CarlSecondTarget").transform;

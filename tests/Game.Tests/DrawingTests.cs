@@ -346,6 +346,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GoBackAfterTheEndingReopensTheMenuOnTheChosenCategory()
+        {
+            OpenPainting();
+            UIClick.Click(Painting.endingButton.gameObject);
+            Engine.Run(3.5f);
+
+            Assert.True(UIClick.Click(GameObject.Find("GoBackButton")));
+            Assert.True(Engine.RunUntil(() => Menu != null && SceneReady(MenuScene), 10f));
+            Engine.Run(1.5f);
+            Assert.True(Menu.drawingSelectorCanvas.gameObject.activeSelf);
+            Assert.NotNull(DrawingTile("cat"));
+        }
+
+        [Fact]
         public void SavedPictureLoadsBackAndResizes()
         {
             OpenPainting();

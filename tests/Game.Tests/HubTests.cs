@@ -191,9 +191,13 @@ namespace Game.Tests
         {
             StartHub();
             GameObject toys = GameLoaderJALRITO.Instance.minigameParent;
-            toys.SetActive(true);
-            Engine.Run(1.5f);
             Transform prop = toys.transform.Find("Prop");
+            Engine.Run(1.5f);
+            Assert.Equal(1f, prop.localScale.x);
+            GameManagerJALRITO.Instance.selectedCellData = Planet(0).data;
+            GameLoaderJALRITO.Instance.OpenWaitingCanvas();
+            Engine.Run(2.5f);
+            Assert.True(toys.activeInHierarchy);
             Assert.Equal(1.4f, prop.localScale.x, 2);
             var camera = Camera.main;
 
@@ -203,9 +207,37 @@ namespace Game.Tests
             Assert.InRange(ball.angularVelocity, 300f, 800f);
 
             Pointer.Tap(camera.WorldToScreenPoint(prop.position));
+            Assert.Equal("tap", prop.GetComponent<SkeletonAnimation>().AnimationState.GetCurrent(0).Animation.Name);
             Engine.Run(1.2f);
             Assert.Equal(1.5f, prop.localScale.x, 2);
             Assert.True(prop.GetComponent<LaunchAnimationOnTap>().allowTouch);
+        }
+
+        // Waits out the app's own fade-in, which a scene change must not cross.
+        static void TapMainMenuButton()
+        {
+            Assert.True(Engine.RunUntil(() => !ScenesManager.Instance.IsFading, 5f));
+            Engine.Run(2f);
+            UIClick.Click(GameObject.Find("MainMenuButton"));
+            Assert.True(Opened(Host.HubSceneBuilder.Scene));
+        }
+
+        [Fact]
+        public void UnderwaterAndABCMenusGoBackToTheHubAndOpenAgain()
+        {
+            StartHub();
+            UIClick.Click(Planet(0).playButtons[0].gameObject);
+            Assert.True(Opened("JALRITO_Underwater_Main_Menu"));
+            TapMainMenuButton();
+            Assert.True(DORVEVO.Manager.GameManagerUnderwater.Instance == null);
+
+            ScenesManager.Instance.FadeAndLoadScene("JALRITO_FENROREX_Selection_Menu", true, false, true, true);
+            Assert.True(Opened("JALRITO_FENROREX_Selection_Menu"));
+            TapMainMenuButton();
+
+            Engine.Run(1f);
+            UIClick.Click(Planet(0).playButtons[0].gameObject);
+            Assert.True(Opened("JALRITO_Underwater_Main_Menu"));
         }
 
         [Fact]

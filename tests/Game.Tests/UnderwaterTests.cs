@@ -115,7 +115,7 @@ namespace Game.Tests
         public void StarsLieOnTheMapSpotsAndATapCollectsOneOnce()
         {
             OpenSummerMap();
-            Engine.Run(1f);
+            FirstTouch(Find<MapUIMenuController>());
             ScoreAdder[] stars = Object.FindObjectsOfType<ScoreAdder>();
             Assert.InRange(stars.Length, 1, 4);
             foreach (ScoreAdder star in stars)
@@ -132,6 +132,10 @@ namespace Game.Tests
             Engine.Run(3f);
             Assert.False(tapped.gameObject.activeInHierarchy);
             Assert.InRange(ScoreManager.Score, 1, stars.Length);
+            var meter = ScoreCanvasController.Instance;
+            Assert.True(meter.unlockCanvasGroup.gameObject.activeSelf);
+            Assert.True(Engine.RunUntil(() => !(bool)Engine.Get(meter, "m_playingUnlockedAnimation"), 8f));
+            Assert.True(Engine.RunUntil(() => !meter.unlockCanvasGroup.gameObject.activeSelf, 1.2f));
         }
     
         [Fact]
