@@ -17,7 +17,8 @@ namespace Game.Tests
     public class PurchaseTests : GameTest
     {
         static SubscribePanelJALRITO Paywall => (SubscribePanelJALRITO)UIManager.GetFullVersionTools;
-        static Text PopupTitle => UIManager.Instance.PopupPanel.titleInfo.text;
+        static PopupPanel Popup => UIManager.Instance.PopupPanel;
+        static Text PopupTitle => Popup.titleInfo.text;
 
         static void OpenPaywall()
         {
@@ -80,7 +81,7 @@ namespace Game.Tests
             Assert.False(IAPEvraLioWorld.IsSubscribed);
             Assert.Equal(0, PlayerPrefs.GetInt("jalrito_sub_monthly1"));
             Assert.Equal("Oops!", PopupTitle.text);
-            Assert.False(UIManager.Instance.PopupPanel.waitingMango.gameObject.activeSelf);
+            Assert.False(Popup.waitingMango.gameObject.activeSelf);
         }
 
         [Fact]
@@ -111,7 +112,7 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("jalrito_sub_year1"));
             Assert.False(Paywall.gameObject.activeSelf);
             Assert.Equal("Yes!", PopupTitle.text);
-            Assert.False(UIManager.Instance.PopupPanel.waitingMango.gameObject.activeSelf);
+            Assert.False(Popup.waitingMango.gameObject.activeSelf);
             OpenPaywall();
             Assert.True(Paywall.annualSubscribedRT[0].gameObject.activeSelf);
             Assert.False(Paywall.annualButtons[0].gameObject.activeSelf);
@@ -124,8 +125,8 @@ namespace Game.Tests
             IAPManager.Instance.RestorePurchases();
             Engine.Run(3.5f);
             Assert.False(IAPEvraLioWorld.IsSubscribed);
-            Assert.Equal("Nothing to restore.", UIManager.Instance.PopupPanel.imagePlusTextPanel.text.text);
-            Assert.False(UIManager.Instance.PopupPanel.waitingMango.gameObject.activeSelf);
+            Assert.Equal("Nothing to restore.", Popup.imagePlusTextPanel.text.text);
+            Assert.False(Popup.waitingMango.gameObject.activeSelf);
 
             StandInStore.ApproveRestore("jalrito_lifetime1");
             IAPManager.Instance.RestorePurchases();
