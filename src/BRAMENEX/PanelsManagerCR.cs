@@ -294,8 +294,8 @@ namespace BRAMENEX
 		public void SetImageButtonsPanel(ImageButtonsPanel.PanelType panelType, Sprite acceptSprite, 
             Sprite cancelSprite, UnityAction acceptAction, UnityAction cancelAction = null)
         {
-            // OneButton never touches cancelButton's sprite, listeners or visibility, so whatever
-            // the last popup left on it stays.
+            // OneButton hides cancelButton but leaves its sprite and listeners as the last popup
+            // left them.
             switch (panelType)
             {
                 case ImageButtonsPanel.PanelType.OneButton:
@@ -315,6 +315,7 @@ namespace BRAMENEX
                     {
                         imageButtonsPanel.acceptButton.onClick.AddListener(acceptAction);
                     }
+                    imageButtonsPanel.cancelButton.gameObject.SetActive(false);
                     break;
                 case ImageButtonsPanel.PanelType.TwoButtons:
                     if (acceptSprite != null)
@@ -345,6 +346,7 @@ namespace BRAMENEX
                     {
                         imageButtonsPanel.cancelButton.onClick.AddListener(cancelAction);
                     }
+                    imageButtonsPanel.cancelButton.gameObject.SetActive(true);
                     break;
             }
             imageButtonsPanel.panel.SetActive(true);
