@@ -161,13 +161,13 @@ namespace CCPUZZLES
         public string endingDate = "dd-MM-yy";
 
         /// <summary>
-        /// The tooltip shows dd-MM-yy but the parse uses dd-MM-yyyy; whether both range ends count
-        /// depends on DateIsBetweenRange.
+        /// The dates are parsed as dd-MM-yy when written with a two-digit year, as the tooltip shows,
+        /// and as dd-MM-yyyy otherwise; whether both range ends count depends on DateIsBetweenRange.
         /// </summary>
         public bool IsInRange()
         {
-            var from = ELLEDEX.Functions.Date.ToDateTime(startingDate, "dd-MM-yyyy");
-            var to = ELLEDEX.Functions.Date.ToDateTime(endingDate, "dd-MM-yyyy");
+            var from = ELLEDEX.Functions.Date.ToDateTime(startingDate, startingDate != null && startingDate.Length == 8 ? "dd-MM-yy" : "dd-MM-yyyy");
+            var to = ELLEDEX.Functions.Date.ToDateTime(endingDate, endingDate != null && endingDate.Length == 8 ? "dd-MM-yy" : "dd-MM-yyyy");
             var date = System.DateTime.Now;
 
             return ELLEDEX.Functions.Date.DateIsBetweenRange(date, from, to);
