@@ -347,7 +347,7 @@ public class PuzzleSelectionMenuController : Singleton<PuzzleSelectionMenuContro
 		{
 			// The puzzle-of-the-week selector lives in the same content and is kept; every other
 			// child is rebuilt.
-			if (content.GetChild(i).gameObject != puzzleOfTheWeekSelector.gameObject)
+			if (puzzleOfTheWeekSelector == null || content.GetChild(i).gameObject != puzzleOfTheWeekSelector.gameObject)
 			{
 				Destroy(content.GetChild(i).gameObject);
 			}
@@ -358,7 +358,7 @@ public class PuzzleSelectionMenuController : Singleton<PuzzleSelectionMenuContro
         {
 			// With no weekly puzzle its selector is destroyed for good, so later rebuilds have no
 			// such child to keep.
-			Destroy(puzzleOfTheWeekSelector.gameObject);
+			if (puzzleOfTheWeekSelector != null) Destroy(puzzleOfTheWeekSelector.gameObject);
         }
         else
         {
