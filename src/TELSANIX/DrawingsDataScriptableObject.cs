@@ -108,7 +108,8 @@ namespace TELSANIX {
                 }
             } else {
                 for (int c = 0; c < categories.Length; c++) {
-                    ConsoleProDebug.LogToFilter("category " + categories[c] + " is new: " + categories[c].isNew, "Player");
+                    if (categories[c] != null)
+                        ConsoleProDebug.LogToFilter("category " + categories[c] + " is new: " + categories[c].isNew, "Player");
                 }
             }
             // The callback fires before saving so the menu is shown without waiting on the file

@@ -158,7 +158,8 @@ namespace CCPUZZLES.Managers
                 // asset.
                 for (int i = 0; i < categories.Length; i++)
                 {
-                    ConsoleProDebug.LogToFilter("category " + categories[i] + " is new: " + categories[i].isNew, "Player");
+                    if (categories[i] != null)
+                        ConsoleProDebug.LogToFilter("category " + categories[i] + " is new: " + categories[i].isNew, "Player");
                 }
             }
 
