@@ -253,13 +253,13 @@ namespace CR
 
         void OnTriggerEnter2D(Collider2D col)
         {
-            // Physicstouch objects that enter are pushed off screen and then fall through to the
-            // zone logic below as if they were the player.
+            // Physicstouch objects that enter are pushed off screen; only the player's colliders
+            // go on to the zone logic below.
             if (this.makeScreenPhysicsTouchFallDownOnEnter && col.GetComponent<Physicstouch>() != null)
             {
                 col.GetComponent<Physicstouch>().MakeDisappearFromScreen();
             }
-            else if (!CR.Managers.DataRoadworks.PlayerIsCollider(col))
+            if (!CR.Managers.DataRoadworks.PlayerIsCollider(col))
             {
                 return;
             }
@@ -315,7 +315,7 @@ namespace CR
                     this.tickTimerPhysicsTouchDisappear = 0;
                 }
             }
-            else if (!CR.Managers.DataRoadworks.PlayerIsCollider(col))
+            if (!CR.Managers.DataRoadworks.PlayerIsCollider(col))
             {
                 return;
             }
