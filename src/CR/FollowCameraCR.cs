@@ -79,7 +79,7 @@ namespace CR
                 // is destroyed.
                 if (!Singleton<DataRoadworks>.Instance.isMinigameMap && !camMinPos)
                     camMinPos = GameObject.Find("CamMinPos");
-                else if (camMinPos)
+                else if (Singleton<DataRoadworks>.Instance.isMinigameMap && camMinPos)
                     Destroy(camMinPos.gameObject);
 
                 if (Singleton<DataRoadworks>.Instance.cameraPos != Vectors.Zero)
