@@ -19,6 +19,8 @@ namespace CR
 
         public System.Action onPNJGenerated;
 
+        private bool waitingToGenerate = false;
+
         private void Awake()
         {
             GetComponent<Collider2D>().isTrigger = true;
@@ -55,7 +57,7 @@ namespace CR
             }
             // Only the player's car counts, matched by the root of the touching collider, and only
             // while no car has been generated here yet.
-            if (generatedPNJ == null && col.transform.root.Equals(car.transform))
+            if (generatedPNJ == null && !waitingToGenerate && col.transform.root.Equals(car.transform))
             {
                 // With no index in the manager, take the one kept by the data manager; if that is
                 // also unset, wait so the manager's own start routine can pick one.
@@ -69,6 +71,7 @@ namespace CR
 
                     if (PNJManagerRoadworks.Instance.pnjIndex == -1)
                     {
+                        waitingToGenerate = true;
                         StartCoroutine(WaitAndGeneratePNJ());
                     }
                     else
@@ -89,7 +92,14 @@ namespace CR
             // time to finish.
             yield return new WaitForSeconds(0.3f);
 
+            waitingToGenerate = false;
             GenerateThePNJ();
+        }
+
+        private void OnDisable()
+        {
+            // A stopped wait must not block the trigger when the object is enabled again.
+            waitingToGenerate = false;
         }
 
         private void GenerateThePNJ()
