@@ -170,7 +170,7 @@ namespace CR.Managers
                                     zPosition = currentColliderTouched.transform.position.z;
                                     currentInteractableSelected.OnTouchBegan();
 
-                                    CurrentSingleTouchID = 1;
+                                    CurrentSingleTouchID = 0;
                                     isUsingTool = true;
                                 }
                             }
@@ -214,7 +214,8 @@ namespace CR.Managers
                                     // lookup found an interactable.
                                     if (!allowToTakeObjects && infoTouch.interactableTransform.GetComponent<Physicstouch>() != null)
                                     {
-                                        infoTouch = new TouchInfoCR(null, 0, touchPos, null, false);
+                                        infoTouch.interactableSelected = null;
+                                        infoTouch.touchCol = null;
                                         infoTouch.interactableTransform = null;
                                         infoTouch.isUsingTouch = false;
 
@@ -465,7 +466,8 @@ namespace CR.Managers
 
                                     if (!allowToTakeObjects && infoTouch.interactableTransform.GetComponent<Physicstouch>() != null)
                                     {
-                                        infoTouch = new TouchInfoCR(null, touchStates[index].fingerId, touchPos, null, false);
+                                        infoTouch.interactableSelected = null;
+                                        infoTouch.touchCol = null;
                                         infoTouch.interactableTransform = null;
                                         infoTouch.isUsingTouch = false;
 
