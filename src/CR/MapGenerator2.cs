@@ -656,7 +656,8 @@ namespace CR
             GameObject go = Instantiate(prefab);
             for(int i = 0; i < go.transform.childCount; i++)
             {
-                if(go.transform.GetChild(i).GetComponent<ZippyTerrain2D>() || go.transform.GetChild(i).GetComponent<TerrainPlatZippyless>())
+                if(go.transform.GetChild(i).GetComponent<ZippyTerrain2D>() || go.transform.GetChild(i).GetComponent<TerrainPlatZippyless>()
+                    || go.transform.GetChild(i).name.Equals("GroundWithHole", System.StringComparison.Ordinal))
                 {
                     // Only the first child with ground counts, to match how PositionInstance
                     // advances xOffset.
@@ -708,7 +709,8 @@ namespace CR
             go.transform.position = this.transform.position + new Vector3(xOffset, 0, 0);
             for (int i = 0; i < go.transform.childCount; i++)
             {
-                if (go.transform.GetChild(i).GetComponent<ZippyTerrain2D>() || go.transform.GetChild(i).GetComponent<TerrainPlatZippyless>())
+                if (go.transform.GetChild(i).GetComponent<ZippyTerrain2D>() || go.transform.GetChild(i).GetComponent<TerrainPlatZippyless>()
+                    || go.transform.GetChild(i).name.Equals("GroundWithHole", System.StringComparison.Ordinal))
                 {
                     xOffset += go.transform.GetChild(i).GetComponent<Collider2D>().bounds.size.x;
                     break;
@@ -726,7 +728,8 @@ namespace CR
             go.transform.position -= new Vector3(blocksSize, 0, 0);
             for (int i = 0; i < go.transform.childCount; i++)
             {
-                if (go.transform.GetChild(i).GetComponent<ZippyTerrain2D>() || go.transform.GetChild(i).GetComponent<TerrainPlatZippyless>())
+                if (go.transform.GetChild(i).GetComponent<ZippyTerrain2D>() || go.transform.GetChild(i).GetComponent<TerrainPlatZippyless>()
+                    || go.transform.GetChild(i).name.Equals("GroundWithHole", System.StringComparison.Ordinal))
                 {
                     xOffset -= go.transform.GetChild(i).GetComponent<Collider2D>().bounds.size.x;
                     break;
