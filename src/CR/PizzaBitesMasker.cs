@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 namespace CR
@@ -22,10 +23,10 @@ namespace CR
         {
             pizza = GetComponentInParent<PizzaController>();
 
-            // Falls back to every child, including this object's own transform, which
+            // Falls back to every child, leaving out this object's own transform, which
             // GetComponentsInChildren also returns.
             if (biteMarks == null || biteMarks.Length <= 0f)
-                biteMarks = gameObject.GetComponentsInChildren<Transform>(true);
+                biteMarks = gameObject.GetComponentsInChildren<Transform>(true).Where(t => t != transform).ToArray();
 
             foreach (var biteMark in biteMarks)
             {
