@@ -51,9 +51,8 @@ namespace CR
 
             yield return www.SendWebRequest();
 
-            // Only network errors are caught; an HTTP error response still goes down the success
-            // path.
-            if (www.isNetworkError)
+            // Network errors and HTTP error responses are both logged and skip the success path.
+            if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
             }

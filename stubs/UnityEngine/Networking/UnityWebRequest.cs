@@ -18,6 +18,7 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
+        public bool isHttpError => isDone && !isNetworkError && error != null;
         public string error { get; private set; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, new DownloadHandlerBuffer());
