@@ -79,6 +79,8 @@ namespace CR
 		private PanelSelector panelSelected;
 		private TelevisionSelector televisionSelected;
 		[HideInInspector] private int numUpdates;
+		private Dictionary<GameObject, Vector3> televisionBaseScales = new Dictionary<GameObject, Vector3>();
+		private Dictionary<GameObject, int> televisionPulseIds = new Dictionary<GameObject, int>();
 
 		[Header("Read Only")][SerializeField]private bool isInteractable = true;
 		public bool IsInteractable
@@ -859,9 +861,9 @@ namespace CR
 
 			// These pulse tweens are not kept in tweensToCancel, so CancelTweens does not stop
 			// them. The pulse on the chosen television is cancelled when a television is touched.
-			LeanTween.scale(televisionLeft.television, televisionLeft.television.transform.localScale * 0.9f, 1f).setEaseInOutSine().setLoopPingPong(-1);
-			LeanTween.scale(televisionMiddle.television, televisionMiddle.television.transform.localScale * 0.9f, 1f).setEaseInOutSine().setLoopPingPong(-1);
-			LeanTween.scale(televisionRight.television, televisionRight.television.transform.localScale * 0.9f, 1f).setEaseInOutSine().setLoopPingPong(-1);
+			PulseTelevision(televisionLeft);
+			PulseTelevision(televisionMiddle);
+			PulseTelevision(televisionRight);
 
 			MoveTelevision(ref televisionMiddle, true, televisionsPositioningTime);
 			yield return wfs;
@@ -885,6 +887,24 @@ namespace CR
 			}
 
 			isInteractable = true;
+		}
+
+		private void PulseTelevision(TelevisionSelector tv)
+		{
+			GameObject g = tv.television;
+			int id;
+			if(televisionPulseIds.TryGetValue(g, out id))
+			{
+				LeanTween.cancel(id);
+			}
+			Vector3 baseScale;
+			if(!televisionBaseScales.TryGetValue(g, out baseScale))
+			{
+				baseScale = g.transform.localScale;
+				televisionBaseScales[g] = baseScale;
+			}
+			g.transform.localScale = baseScale;
+			televisionPulseIds[g] = LeanTween.scale(g, baseScale * 0.9f, 1f).setEaseInOutSine().setLoopPingPong(-1).id;
 		}
 
 		void MoveTelevision(ref TelevisionSelector tv, bool insideScreen, float positioningTime, bool playSound = true)
