@@ -96,6 +96,7 @@ namespace CR
 
                 var vector2 = showerMover.position;
                 vector2.z += 0.1f;
+                lineRenderer.SetPosition(1, vector2);
             }
 
             // Interaction is re-evaluated on every touch update, so this flag holds the result of
