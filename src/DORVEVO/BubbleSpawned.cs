@@ -158,6 +158,8 @@ namespace DORVEVO
 			this.exploding = true;
 
 			if (useParticles) {
+				// A fade still running would hide and release this bubble again once it is reused.
+				LeanTween.cancel(gameObject);
 
 				var _particles = Singleton<MapPoolableObjects>.Instance.Get(this.poolableParticlesCode);
 
