@@ -46,9 +46,8 @@ namespace DORVEVO
             number = transform.GetChild(0).GetComponent<SVGRenderer>();
             if (number == null)
             {
-                // Added to this object instead if the first child has no renderer, so the number
-                // then draws at the point itself.
-                number = gameObject.AddComponent<SVGRenderer>();
+                // Added to the first child if it has no renderer yet.
+                number = transform.GetChild(0).gameObject.AddComponent<SVGRenderer>();
             }
 
             // Expects an asset named after the index under Resources/Textures/Numbers.
