@@ -57,6 +57,7 @@ namespace DORVEVO
         private Vector3 m_startPos;
         private int m_currentSlotIndex = -1;
         private bool m_lastFollowTarget;
+        private float m_lastSinOffset;
 
 
         //IUpdateDependsOnPlayerDistance implementation
@@ -79,6 +80,9 @@ namespace DORVEVO
         void OnDestroy()
         {
             UpdateOnPlayerDistanceManager.RemoveListener(this);
+            if (m_currentSlotIndex >= 0 && PlayerController.Movement != null && m_currentSlotIndex < PlayerController.Movement.followingSlots.Length)
+                PlayerController.Movement.followingSlots[m_currentSlotIndex].free = true;
+            m_currentSlotIndex = -1;
         }
 
         void FollowTarget()
@@ -125,13 +129,14 @@ namespace DORVEVO
                 transform.position = newPos;
             }
 
-            // Bob only when there is no FishAnimator. The offset is added every call, not set from
-            // a base position, so the motion builds on whatever position the fish already has.
+            // Bob only when there is no FishAnimator. Only the change in offset since the last call
+            // is added, so the bob stays within the amplitude on top of the follow motion.
             if (!m_fishAnimator && useSinWave)
             {
                 Vector3 newPos = Vector3.zero;
                 float movement = Mathf.Sin(Time.time * sinFrequency) * sinAmplitude;
-                newPos.y = movement;
+                newPos.y = movement - m_lastSinOffset;
+                m_lastSinOffset = movement;
                 transform.position += newPos;
             }
         }

@@ -78,6 +78,12 @@ namespace DORVEVO {
 
 		private void OnDestroy() {
 			UpdateOnPlayerDistanceManager.RemoveListener(this);
+			// The player and its slots outlive this group, so the slots its fish hold are freed.
+			for (int i = 0; i < followingFish.Length; i++) {
+				if (followingFish[i].slotIndex >= 0 && DORVEVO.Manager.PlayerController.Movement != null && followingFish[i].slotIndex < DORVEVO.Manager.PlayerController.Movement.followingSlots.Length)
+					DORVEVO.Manager.PlayerController.Movement.followingSlots[followingFish[i].slotIndex].free = true;
+				followingFish[i].slotIndex = -1;
+			}
 		}
 
 		/// <summary>
@@ -159,6 +165,7 @@ namespace DORVEVO {
 						for (int j = 0; j < DORVEVO.Manager.PlayerController.Movement.followingSlots.Length; j++) {
 							if (followingFish[i].slotIndex.Equals(j)) {
 								DORVEVO.Manager.PlayerController.Movement.followingSlots[j].free = true;
+								followingFish[i].slotIndex = -1;
 
 								followingFish[i].currentTarget = null;
 								// Fish head to where their slot was when the player left.
