@@ -88,7 +88,7 @@ namespace DORVEVO {
 			if (!this.m_fishAnimator && group.useSinWave) {
 
 				Vector3 temp = Vector3.zero;
-				var sinPos = Mathf.Sin(Time.time * group.sinFrequency) * group.sinAmplitude;
+				var sinPos = (Mathf.Sin(Time.time * group.sinFrequency) - Mathf.Sin((Time.time - Time.deltaTime) * group.sinFrequency)) * group.sinAmplitude;
 				temp.y = sinPos;
 				this.transform.position += temp;
 			}
