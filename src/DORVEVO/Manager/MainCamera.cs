@@ -96,7 +96,7 @@ namespace DORVEVO.Manager
                 if (clampPositions == null)
                 {
                     // The clamp prefab loads asynchronously, so it is not yet assigned when the
-                    // lines below run and top and bottom stay unset.
+                    // lines below run; the load callback sets top and bottom.
                     AssignCameraClampPositions();
                 }
             }
@@ -134,6 +134,12 @@ namespace DORVEVO.Manager
                 if (op.Status == UnityEngine.ResourceManagement.AsyncOperationStatus.Succeeded)
                 {
                     clampPositions = GameObject.Instantiate(op.Result).GetComponent<ClamperTopBottomPositions>();
+                    if (clampPositions)
+                    {
+                        clampPositions.transform.position = Vector3.zero;
+                        m_camTopPosition = clampPositions.topPos;
+                        m_camBottomPosition = clampPositions.bottomPos;
+                    }
                 }
             },false);
         }
@@ -183,9 +189,9 @@ namespace DORVEVO.Manager
                             // Cleared after it runs, so each GoToPosition callback fires at most
                             // once.
                             m_onPlaceAction = null;
-                        }
 
-                        m_customTarget = false;
+                            m_customTarget = false;
+                        }
                     }
                 }
             }
