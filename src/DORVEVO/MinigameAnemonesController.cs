@@ -301,8 +301,9 @@ namespace DORVEVO
                 m_thinkingBubbles.GetChild(i).GetComponent<SVGRenderer>().color = Colors.White;
                 // Reverses the order, so the child nearest the end gets the shortest delay. With 4
                 // children, i=1 gives 2 and i=3 gives 0. The update callback writes to
-                // GetChild(childIndex), which is not always child i.
+                // child i, captured in its own local.
                 int childIndex = Mathf.Abs( i - m_thinkingBubbles.childCount + 1 );
+                int bubbleIndex = i;
 
                 Tween.LaunchValue(m_thinkingBubbles.GetChild(i).gameObject, 1F, 0F, 0.15F)
                     .setEaseInOutSine()
@@ -311,7 +312,7 @@ namespace DORVEVO
                     {
                         Color temp = Colors.Invisible;
                         temp.a = value;
-                        m_thinkingBubbles.GetChild( childIndex ).GetComponent<SVGRenderer>().color = temp;
+                        m_thinkingBubbles.GetChild( bubbleIndex ).GetComponent<SVGRenderer>().color = temp;
                     } );
             }
 
