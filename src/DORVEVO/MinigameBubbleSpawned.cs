@@ -138,6 +138,8 @@ namespace DORVEVO
             if (m_insideObjectRB)
             {
                 m_insideObjectRB.bodyType = RigidbodyType2D.Kinematic;
+                m_insideObjectRB.velocity = Vector2.zero;
+                m_insideObjectRB.angularVelocity = 0f;
                 m_insideObjectRB.transform.localScale = m_startObjectInsideScale;
             }
             // Waits one physics step after going kinematic before moving the object, so a frame of
