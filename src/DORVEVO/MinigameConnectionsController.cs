@@ -164,6 +164,7 @@ namespace DORVEVO
                     tutorialTrail.Clear();
                     tutorialFinger.color = m_tutorialColor;
                     tutorialFinger.gameObject.SetActive(true);
+                    tutorialGroup.gameObject.SetActive(true);
                     // Reset so that the next hint, after this one is stopped, waits the full
                     // timeToShowTutorial.
                     m_tutorialTimer = 0f;
