@@ -269,6 +269,8 @@ namespace DORVEVO{
 
             if (!_inCastle)
             {
+                // A piece thrown off the castle goes back to the pool, so it is no longer placed.
+                placedObjects.Remove(draggable);
                 // Maps the screen origin and the screen velocity vector to world space and takes
                 // their difference. This turns the screen-space velocity into world units with the
                 // camera offset cancelled.
