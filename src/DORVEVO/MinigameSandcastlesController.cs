@@ -212,6 +212,7 @@ namespace DORVEVO
                     m_tutorialColor.a = 0;
                     tutorialFinger.color = m_tutorialColor;
                     tutorialFinger.gameObject.SetActive(true);
+                    tutorialGroup.SetActive(true);
                     tutorialTrail.gameObject.SetActive(true);
                     tutorialTrail.Clear();
                     m_tutorialTimer = 0;
