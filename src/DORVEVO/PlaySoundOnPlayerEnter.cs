@@ -140,6 +140,10 @@ namespace DORVEVO
         private void PlaySoundInternal()
         {
             m_stoppingSound = false;
+            if (m_SMLoopSound != null)
+            {
+                SoundManager.StopLoopSound(m_SMLoopSound, false, 0.8f);
+            }
             // The loop starts at volume 0 and ramps toward x (volume) and y (pitch), using z as
             // the fade step.
             m_SMLoopSound = SoundManager.PlayLoopSound(m_loopSound, 0, 1, targetVolumePitchAndFadeStep.z, true)
