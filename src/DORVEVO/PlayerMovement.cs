@@ -277,7 +277,7 @@ namespace DORVEVO
             {
                 if (op.Status == AsyncOperationStatus.Succeeded)
                 {
-                    var resGO = op.Result;
+                    var resGO = Instantiate(op.Result);
 
                     clampPositions = resGO.GetComponent<ClamperTopBottomPositions>();
                     if (clampPositions != null)
@@ -295,7 +295,7 @@ namespace DORVEVO
                     {
                         if (op2.Status == AsyncOperationStatus.Succeeded)
                         {
-                            var resGO = op2.Result;
+                            var resGO = Instantiate(op2.Result);
 
                             clampPositions = resGO.GetComponent<ClamperTopBottomPositions>();
                             if (clampPositions != null)
