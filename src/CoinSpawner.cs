@@ -58,8 +58,10 @@ public class CoinSpawner : MonoBehaviour {
         var spawnedScoreAdders = new ScoreAdder[numberOfCoins];
 
         for (int i = 0; i < numberOfCoins; i++) {
-            var scoreAdder = Singleton<MapPoolableObjects>.Instance.Get(COIN).GetComponent<ScoreAdder>();
+            var scoreAdderGO = Singleton<MapPoolableObjects>.Instance.Get(COIN);
+            var scoreAdder = scoreAdderGO ? scoreAdderGO.GetComponent<ScoreAdder>() : null;
             spawnedScoreAdders[i] = scoreAdder;
+            if (!scoreAdder) continue;
 
             scoreAdder.Init(-1f, coinsGoToPosition, false);
             scoreAdder.transform.position = transform.position;

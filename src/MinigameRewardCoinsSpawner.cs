@@ -28,12 +28,11 @@ public class MinigameRewardCoinsSpawner : MonoBehaviour {
         coins = null;
 
         if (Singleton<MapPoolableObjects>.Instance && Singleton<ScoreCanvasController>.Instance) {
-            var coinSpawner = Singleton<MapPoolableObjects>.Instance.Get("coin_spawner").GetComponent<CoinSpawner>();
-            coinSpawner.transform.position = m_poppingStarsPosition.position;
+            var coinSpawnerGO = Singleton<MapPoolableObjects>.Instance.Get("coin_spawner");
+            var coinSpawner = coinSpawnerGO ? coinSpawnerGO.GetComponent<CoinSpawner>() : null;
 
-            // This check follows the position write, so a pooled object without CoinSpawner throws
-            // on the line above instead.
             if (coinSpawner) {
+                coinSpawner.transform.position = m_poppingStarsPosition.position;
                 coins = coinSpawner.SpawnCoins(m_numberOfStarsToGet.x, m_numberOfStarsToGet.y, Singleton<ScoreCanvasController>.Instance.unlockCanvasGroup.transform);
             }
 

@@ -146,7 +146,7 @@ namespace DORVEVO
         void SpawnCoins(Vector3 position)
         {
             GameObject coinSpawnerGO = Singleton<MapPoolableObjects>.Instance.Get(COIN_SPAWNER);
-            CoinSpawner coinSpawner = coinSpawnerGO.GetComponent<CoinSpawner>();
+            CoinSpawner coinSpawner = coinSpawnerGO ? coinSpawnerGO.GetComponent<CoinSpawner>() : null;
 
             if (coinSpawner)
             {
