@@ -169,9 +169,9 @@ namespace DORVEVO
 			skeletonAnimation.timeScale = idleTimeScale;
 			skeletonAnimation.AnimationState.Start += OnAnimationStarted;
 			skeletonAnimation.AnimationState.End += OnAnimationEnded;
-			// A reset is only needed when a passive animation exists and the loop it falls back to
-			// differs from the first idle loop; if both names match there is nothing to restore.
-			needsReset = usePasiveAnimation && !idleLoopAnimation.Equals (idleLoopEndedAnimation);
+			// A reset is only needed when a passive animation exists and either taps wait for a
+			// distance reset or the loop it falls back to differs from the first idle loop.
+			needsReset = usePasiveAnimation && (secondaryNeedsDistanceReset || !idleLoopAnimation.Equals (idleLoopEndedAnimation));
 
 			if (starAnimation == null) {
 				starAnimation = GetComponentInChildren<Anim_Star_Rotate_Trigger>();
@@ -338,9 +338,8 @@ namespace DORVEVO
 				}
 			}
 
-			// Triggers are parented under the skeletonAnimation field; if it is still unassigned
-			// this dereference fails, since the field is only set at the end.
-			animationContainer = CreateOrGetGOAndPlaceAsChild ("triggers", skeletonAnimation.transform);
+			// Triggers are parented under the local skeleton, since the field is only set at the end.
+			animationContainer = CreateOrGetGOAndPlaceAsChild ("triggers", skeleton.transform);
 
 			CircleCollider2D col = null;
 			if (isActive) {
@@ -642,7 +641,7 @@ namespace DORVEVO
 				doingPasiveAnimation = false;
 
 				if (onThisSecondaryAnimationFinished != null) {
-					onThisSecondaryAnimationFinished (carlPosition.position);
+					onThisSecondaryAnimationFinished (carlPosition ? carlPosition.position : transform.position);
 				}
 			}
 			else if (entry.Animation.name.Equals (activeAnimationName) && currentAnimation.Equals(AnimationType.Primary)) {
@@ -680,7 +679,7 @@ namespace DORVEVO
 				}
 
 				if (onThisPrimaryAnimationFinished != null) {
-					onThisPrimaryAnimationFinished(carlPosition.position);
+					onThisPrimaryAnimationFinished(carlPosition ? carlPosition.position : transform.position);
 				}
 			}
 		}
