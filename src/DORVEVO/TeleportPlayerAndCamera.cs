@@ -150,8 +150,9 @@ namespace DORVEVO
 
             PlayerController.Transform.SetParent(go);
             Singleton<MainCamera>.Instance.transform.SetParent(go);
-            // Throws if parallax is null, even though the teleport branches check for it.
-            parallax.transform.SetParent(go);
+            // Parallax is optional, as in the teleport branches.
+            if (parallax != null)
+                parallax.transform.SetParent(go);
         }
     }
 }
