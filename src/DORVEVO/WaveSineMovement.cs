@@ -100,6 +100,8 @@ namespace DORVEVO
                     newPosition.y += startPos.y;
                 else
                     newPosition.y = transform.position.y;
+
+                newPosition.z = transform.position.z;
             }
 
             if (useLocalPos)
