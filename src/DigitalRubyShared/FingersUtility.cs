@@ -48,7 +48,7 @@ namespace DigitalRubyShared
             UnityEngine.RectTransform rect = img.rectTransform;
 
             // update image color
-            img.material.color = color;
+            img.color = color;
 
             // calculate distance
             UnityEngine.Vector3 diff = pointB - pointA;
