@@ -90,7 +90,7 @@ public class DrawingTexture : MonoBehaviour
 
         // RaycastHit.textureCoord is only meaningful for MeshCollider hits; other colliders report
         // zero.
-        if (Physics.Raycast(ray, out hitInfo))
+        if (Physics.Raycast(ray, out hitInfo) && hitInfo.collider.gameObject == gameObject)
             HandleClick(hitInfo); //if ray hit, get hit information
     }
 
@@ -108,6 +108,8 @@ public class DrawingTexture : MonoBehaviour
 
     public void ResetDrawing()
     {
+        Init();
+
         Texture2D tex = new Texture2D(1, 1);
         tex.SetPixel(0, 0, clearColour);
         tex.Apply();

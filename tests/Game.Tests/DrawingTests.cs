@@ -439,7 +439,7 @@ namespace Game.Tests
             paint.clearColour = Color.green;
             paint.paintShader = new Material(Shader.Find("Paint"));
             paint.brushPosition = new GameObject("Brush").transform;
-            Assert.Throws<System.NullReferenceException>(() => paint.ResetDrawing());
+            paint.ResetDrawing();
             paint.brushPosition.position = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
 
             Engine.Step(2);
