@@ -488,6 +488,7 @@ namespace ELLEDEX
             else
             {
                 Debug.LogError("sceneNotFound");
+                OnAddressableSceneLoaded(op);
             }
         }
 
@@ -593,6 +594,8 @@ namespace ELLEDEX
             else
             {
                 Debug.LogError("Addressable Scene could not be loaded, reloading last scene here!");
+                isFading = false;
+                isLoadingScene = false;
                 Singleton<ScenesManager>.Instance.LoadSceneAdditive(sceneName);
             }
 
