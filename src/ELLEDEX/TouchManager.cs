@@ -237,6 +237,7 @@ namespace ELLEDEX
 			RaycastHit2D[] results = Physics2D.CircleCastAll(worldPos, 1f, Vector2.zero);
 
 			ITouchTapOnObject touchTapInterface = null;
+			draggingObject = null;
 
 			// 1000 acts as "nothing found yet"; a hit farther than 1000 units from the touch is
 			// never picked.
