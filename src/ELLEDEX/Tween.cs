@@ -113,6 +113,7 @@ namespace ELLEDEX
                 {
                     if (GameObjectTweens[go][i].type == descr.type)
                     {
+                        LTDescr old = GameObjectTweens[go][i];
                         GameObjectTweens[go][i].toggle = false;
                         if (onCompleteCallback != null)
                         {
@@ -127,9 +128,8 @@ namespace ELLEDEX
                             LeanTween.cancel(GameObjectTweens[go][i].id, false);
                         }
                         // Cancelling with completion can already have removed the entry and shrunk
-                        // the list, so the index is checked again.
-                        if (GameObjectTweens[go] != null && GameObjectTweens[go].Count > i && GameObjectTweens[go][i] != null)
-                            GameObjectTweens[go].Remove(GameObjectTweens[go][i]);
+                        // the list, so the old tween is removed by reference, not by index.
+                        GameObjectTweens[go].Remove(old);
                     }
                 }
                 GameObjectTweens[go].Add(descr);
@@ -268,8 +268,9 @@ namespace ELLEDEX
                     {
                         // The entry is removed directly because callOnComplete may be false, in
                         // which case no completion cleanup runs.
-                        LeanTween.cancel(GameObjectTweens[gameObject][i].id, callOnComplete);
-                        Tween.RemoveFromList(gameObject, GameObjectTweens[gameObject][i]);
+                        LTDescr tween = GameObjectTweens[gameObject][i];
+                        LeanTween.cancel(tween.id, callOnComplete);
+                        Tween.RemoveFromList(gameObject, tween);
                         return true;
                     }
                 }
