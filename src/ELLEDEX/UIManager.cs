@@ -222,8 +222,8 @@ namespace ELLEDEX
         }
 
         /// <summary>
-        /// Only one group waits for the next-frame activation. A second ShowPanel call before that
-        /// frame replaces it.
+        /// The group most recently passed to ShowPanel, until its next-frame activation. Each call
+        /// activates its own group.
         /// </summary>
         private CanvasGroup m_group;
 
@@ -250,7 +250,7 @@ namespace ELLEDEX
             // activated so the move applies, then switched off and turned back on one frame later.
             group.transform.SetAsLastSibling();
             group.gameObject.SetActive(false);
-            StartCoroutine(SetActiveAfterOneFrame());
+            StartCoroutine(SetActiveAfterOneFrame(group));
             
             group.DOFade(1f, fadingTime).OnComplete(() => 
             {
@@ -267,15 +267,18 @@ namespace ELLEDEX
         /// <summary>
         /// Skips activation if the group was destroyed or is already active in the hierarchy.
         /// </summary>
-        private IEnumerator SetActiveAfterOneFrame()
+        private IEnumerator SetActiveAfterOneFrame(CanvasGroup group)
         {
             yield return null;
-            if (m_group && !m_group.gameObject.activeInHierarchy)
+            if (group && !group.gameObject.activeInHierarchy)
             {
-                m_group.gameObject.SetActive(true);
+                group.gameObject.SetActive(true);
             }
 
-            m_group = null;
+            if (m_group == group)
+            {
+                m_group = null;
+            }
         }
 
 
