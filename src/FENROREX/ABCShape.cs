@@ -170,7 +170,7 @@ namespace FENROREX
                         if (settings.secondLineGoesBack) {
                             lineRend.sortingLayerID = 0;
                         }
-                        AnimationCurve lineCurve = lineRend.widthCurve;
+                        AnimationCurve lineCurve = connectors[i].lineRenderer.widthCurve;
                         // The curve is a copy, so moving keys does not touch the primary line
                         // until it is assigned back.
                         for (int j = 0; j < lineCurve.keys.Length; j++) {
@@ -383,15 +383,16 @@ namespace FENROREX
                 AnimationCurve curve = connectors[currentConnectorIndexForCurve].lineRenderer.widthCurve;
                 int loopMulti = 1;
 
-                // This replaces the array without killing any earlier tweens, so only the last
-                // connector's tweens get killed in OnDestroy.
-                m_lineRendTweeners = new DG.Tweening.Tweener[curve.keys.Length];
+                // This extends the array and keeps earlier tweens, so OnDestroy kills the tweens
+                // of every finished connector.
+                int tweenOffset = m_lineRendTweeners == null ? 0 : m_lineRendTweeners.Length;
+                System.Array.Resize(ref m_lineRendTweeners, tweenOffset + curve.keys.Length);
                 // The first and last keys are skipped. Inner keys alternate between +0.25 and
                 // −0.25, so neighbors pulse in opposite phase.
                 for (int i = 1; i < curve.keys.Length - 1; i++) {
                     int index = i;
                     ConsoleProDebug.LogToFilter("Check errors in this tween", "Debug");
-                    m_lineRendTweeners[i] = DOVirtual.Float(curve.keys[i].value, curve.keys[i].value + (.25f * loopMulti), 2, delegate (float value)
+                    m_lineRendTweeners[tweenOffset + i] = DOVirtual.Float(curve.keys[i].value, curve.keys[i].value + (.25f * loopMulti), 2, delegate (float value)
                     {
                         //Animates the lines curves the line endings alternating phase
                         Keyframe key = curve.keys[index];
