@@ -140,6 +140,8 @@ public class GetFullVersionCanvasWithEvraLioWorld : CanvasTools, IIapAppHandler
 
     private void OnDestroy()
     {
+        IAPManager.OnProductBoughtCallbackString -= LogEventOnProductBought;
+        IAPManager.OnProductCanceledCallback -= LogEventOnProductCanceled;
         // Unregisters this panel as the IAP handler so the manager no longer calls into a
         // destroyed object.
         if (IAPManager.Instance != null)
@@ -413,7 +415,10 @@ public class GetFullVersionCanvasWithEvraLioWorld : CanvasTools, IIapAppHandler
         // button.
         for (int i = 0; i < m_productObjects.Length; i++)
         {
-            m_productObjects[i].SetUIDependingOnProductBought();
+            if (m_productObjects[i] != null)
+            {
+                m_productObjects[i].SetUIDependingOnProductBought();
+            }
         }
 
         // Returns true once every shown button has been refreshed.
