@@ -40,6 +40,9 @@ namespace JALRITO
 
         [SerializeField] bool m_loading = false;
         IAsyncOperation op = null;
+        IAsyncOperation m_extraOp = null;
+        int m_loadId = 0;
+        System.Collections.IEnumerator m_onlineCheckCR;
 
         int m_numberOfLoadingPoints = 0;
         float m_changeLoadingPointsTime = 0;
@@ -181,13 +184,19 @@ namespace JALRITO
             m_loadingScene = loadingScene;
             this.fadeOutWhenLoaded = fadeOutWhenLoaded;
 
+            if (m_onlineCheckCR != null)
+                StopCoroutine(m_onlineCheckCR);
+            m_onlineCheckCR = null;
+
             if (!isDownloaded)
             {
                 // Content that is not yet downloaded goes ahead only after the online check's
                 // callback runs.
-                StartCoroutine(WWWUtility.GetIfIsOnlineCoroutine(true,
+                m_onlineCheckCR = WWWUtility.GetIfIsOnlineCoroutine(true,
                     new UnityAction(delegate { 
-                    PreloadDependenciesAndOpenScene(); })));
+                    m_onlineCheckCR = null;
+                    PreloadDependenciesAndOpenScene(); }));
+                StartCoroutine(m_onlineCheckCR);
             }
             else
             {
@@ -211,11 +220,13 @@ namespace JALRITO
                     {
                         // The extra asset loads first. The scene's dependencies start only in its
                         // callback, so op stays null until then and progress stays at 0 meanwhile.
-                        AddressablesManager.PreloadDependencies(m_extraAssetToPreload,
-                            (operation) => { op = AddressablesManager.PreloadDependencies(m_loadingScene, OnCatalogueLoaded); });
+                        int loadId = m_loadId;
+                        m_extraOp = AddressablesManager.PreloadDependencies(m_extraAssetToPreload,
+                            (operation) => { if (loadId != m_loadId) return; op = AddressablesManager.PreloadDependencies(m_loadingScene, OnCatalogueLoaded); });
                     }
                     else
                     {
+                        m_extraOp = null;
                         op = AddressablesManager.PreloadDependencies(m_loadingScene, OnCatalogueLoaded);
                     }
                 }
@@ -307,6 +318,13 @@ namespace JALRITO
                 op = null;
                 m_time = 0f;
             }
+
+            if (m_extraOp != null)
+            {
+                m_extraOp.Release();
+                m_extraOp = null;
+            }
+            m_loadId++;
 
             // Stops the opening coroutine so that a late fade-in cannot reopen the canvas after a
             // cancel.
