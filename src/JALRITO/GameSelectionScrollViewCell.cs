@@ -131,7 +131,7 @@ namespace JALRITO
             if (m_startCounter < 10)
                 m_startCounter += Time.deltaTime;
 
-            if (movementRectTransform)
+            if (movementRectTransform && Application.isPlaying)
             {
                 // Offset between 0 and sinAmplitude: with amplitude 20 and frequency 2, y goes 10,
                 // 20, 10, 0 over one 1 s period, since sin(PI*2*t) repeats each second.
