@@ -91,6 +91,7 @@ public class LinkedMeshSample : MonoBehaviour {
 			attachment.b = 1;
 			attachment.a = 1;
 
+			attachment.InheritDeform = inheritDeform;
 			attachment.ParentMesh = parentMesh;
 			attachment.UpdateUVs();
 

@@ -106,6 +106,7 @@ namespace Spine
         public float r = 1, g = 1, b = 1, a = 1;
         public float[] RegionUVs = new float[0];
         public float[] UVs = new float[0];
+        public bool InheritDeform;
         MeshAttachment parentMesh;
 
         public MeshAttachment(string name) : base(name) { }
