@@ -116,9 +116,8 @@ public class PopupPanel : MonoBehaviour
 			if (m_movingImagesTimer > timeToGoToNextImage)
 			{
 				int currentPage = titleInfo.imagesScrollSnap.CurrentPage + 1;
-				// The last child is treated as not a page, so the wrap happens one page early;
-				// with three children the pages run 0, 1, 0.
-				if (currentPage >= titleInfo.imagesScrollSnap.ChildObjects.Length - 1) currentPage = 0;
+				// After the last page the carousel wraps back to the first one.
+				if (currentPage >= titleInfo.imagesScrollSnap.ChildObjects.Length) currentPage = 0;
 
 				titleInfo.imagesScrollSnap.GoToScreen(currentPage);
 				m_movingImagesTimer = 0;
@@ -202,14 +201,15 @@ public class PopupPanel : MonoBehaviour
 
 		if (useLongButton)
 		{
-			// The chosen button keeps its earlier listeners and gains another one on each call,
-			// while the other button is cleared.
+			// The chosen button is cleared and given the new listener, while the other button is cleared.
+			imagePlusTextPanel.longButton.onClick.RemoveAllListeners();
 			imagePlusTextPanel.longButton.onClick.AddListener(onButtonClicked);
 			imagePlusTextPanel.shortButton.onClick.RemoveAllListeners();
 			imagePlusTextPanel.longButton.GetComponentInChildren<Text>().text = LocalizedText(buttonTextID);
 		}
 		else
 		{
+			imagePlusTextPanel.shortButton.onClick.RemoveAllListeners();
 			imagePlusTextPanel.shortButton.onClick.AddListener(onButtonClicked);
 			imagePlusTextPanel.longButton.onClick.RemoveAllListeners();
 			imagePlusTextPanel.shortButton.GetComponentInChildren<Text>().text = LocalizedText(buttonTextID);
@@ -354,9 +354,10 @@ public class PopupPanel : MonoBehaviour
             }
 
 			// Extra pages beyond the sprite count are destroyed and their indicators hidden.
-			for (int i = sprites.Length; i < titleInfo.imagesParent.childCount; i++)
+			for (int i = titleInfo.imagesParent.childCount - 1; i >= sprites.Length; i--)
 			{
 				Transform imageObj = titleInfo.imagesParent.GetChild(i);
+				imageObj.SetParent(null, false);
                 Destroy(imageObj.gameObject);
 				imageObj = titleInfo.topButtonsParent.GetChild(i);
 				imageObj.gameObject.SetActive(false);
