@@ -24,8 +24,8 @@ public class SandCastleShaderController : MonoBehaviour
     {
     	mpb = new MaterialPropertyBlock();
 
-        // Replaces any renderer assigned in the Inspector with this object's own Renderer.
-        rend = GetComponent<Renderer>();
+        // Uses this object's own Renderer when none is assigned in the Inspector.
+        if(rend == null) rend = GetComponent<Renderer>();
     }
 
     void Update()
