@@ -87,11 +87,8 @@ public class ScaleObjectInScreenSpace : MonoBehaviour
             lastXProportion = xProportion;
             lastXScale = scaleX;
 
-            // The component disables itself before the scale is tried, so a failed attempt is only
-            // retried if it is enabled again; triedTimes keeps counting across those enables.
-            if (!updateValuesInGame)
-                enabled = false;
-
+            // A failed attempt is retried on the next frames; the component disables itself only
+            // once the first update is done.
             triedTimes++;
             firstUpdateDone = UpdateScale();
 
@@ -99,6 +96,9 @@ public class ScaleObjectInScreenSpace : MonoBehaviour
             // were found.
             if (triedTimes > 10)
                 firstUpdateDone = true;
+
+            if (firstUpdateDone && !updateValuesInGame)
+                enabled = false;
         }
 
         if (!scaleX && !scaleY)
