@@ -30,6 +30,10 @@ public class ScaleTransformDependingOnDevicePhysicSize : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        // Only if we are playing.
+        if (!Application.isPlaying)
+            return;
+
         // Check whether the device is a tablet.
         if(Device.IsTablet())
             transform.localScale = Vectors.One * tabletScale;

@@ -71,6 +71,10 @@ public class SetCameraSizeAndPositionDependingOnDevicePhysicalSize : MonoBehavio
     // Update is called once per frame
     void Update()
     {
+        // Only if we are playing.
+        if (!Application.isPlaying)
+            return;
+
         // Check whether the device is a tablet.
         GetComponent<Camera>().orthographicSize = Device.IsTablet() ? tabletSize : smartphoneSize;
         transform.position = Device.IsTablet() ? tabletPosition : smartphonePosition;
