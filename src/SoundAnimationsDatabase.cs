@@ -32,6 +32,7 @@ public class SoundAnimationsDatabase : MonoBehaviour
   int m_skeletonIndex, m_animationIndex;
 
   UnityEngine.Events.UnityAction m_onFinishedShowingCanvas;
+  Coroutine m_hideCanvasCoroutine;
 
   SkeletonAnimation m_skeletonCurrent;
   SoundAnimationsSceneInfo.AnimationAndSound[] m_animationSoundsCurrent;
@@ -237,15 +238,17 @@ public class SoundAnimationsDatabase : MonoBehaviour
   void ShowTitleCanvas(string info,float time,UnityEngine.Events.UnityAction onFinished)
   {
     // Only one pending callback is kept, so a newer canvas replaces the callback of one still
-    // showing. The older coroutine still runs and may invoke the newer callback early.
+    // showing. The older coroutine is stopped, so only the newest callback runs.
+    if(m_hideCanvasCoroutine!=null)StopCoroutine(m_hideCanvasCoroutine);
     m_onFinishedShowingCanvas=onFinished;
     titleCanvasText.text=info;
     titleCanvasImage.gameObject.SetActive(true);
-    StartCoroutine(HideCanvasAfterTime(time));
+    m_hideCanvasCoroutine=StartCoroutine(HideCanvasAfterTime(time));
   }
 
   void ShowTitleCanvas(string skeletonName,string animationName,float time,UnityEngine.Events.UnityAction onFinished)
   {
+    if(m_hideCanvasCoroutine!=null)StopCoroutine(m_hideCanvasCoroutine);
     m_onFinishedShowingCanvas=onFinished;
 
     // Strips the "_SkeletonData" asset suffix, so "Frog_SkeletonData" displays as "Frog".
@@ -258,7 +261,7 @@ public class SoundAnimationsDatabase : MonoBehaviour
     titleCanvasText.text=skeletonName+newLine+animationName;
 
     titleCanvasImage.gameObject.SetActive(true);
-    StartCoroutine(HideCanvasAfterTime(time));
+    m_hideCanvasCoroutine=StartCoroutine(HideCanvasAfterTime(time));
   }
 
   System.Collections.IEnumerator HideCanvasAfterTime(float time)
