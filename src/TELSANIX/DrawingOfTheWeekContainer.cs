@@ -12,12 +12,12 @@ namespace TELSANIX {
         public string endingDate = "dd-MM-yy";
 
         /// <summary>
-        /// Both dates are parsed as dd-MM-yyyy, four-digit year, although the defaults and tooltips
-        /// show two digits.
+        /// Both dates are parsed as dd-MM-yy when written with a two-digit year, as the defaults and tooltips
+        /// show, and as dd-MM-yyyy otherwise.
         /// </summary>
         public bool IsInRange() {
-            DateTime start = Date.ToDateTime(startingDate, "dd-MM-yyyy");
-            DateTime end = Date.ToDateTime(endingDate, "dd-MM-yyyy");
+            DateTime start = Date.ToDateTime(startingDate, startingDate != null && startingDate.Length == 8 ? "dd-MM-yy" : "dd-MM-yyyy");
+            DateTime end = Date.ToDateTime(endingDate, endingDate != null && endingDate.Length == 8 ? "dd-MM-yy" : "dd-MM-yyyy");
             return Date.DateIsBetweenRange(DateTime.Now, start, end);
         }
     }
