@@ -86,8 +86,8 @@ namespace TELSANIX
       DrawingBrushSelector activeBrush = Singleton<DrawingController>.Instance.selectedBrush;
       if (activeBrush != null)
       {
-        if (activeBrush.brushType != DrawingBrushSelector.BrushType.Tampon || activeBrush.brushType != DrawingBrushSelector.BrushType.Pattern
-                    || activeBrush.brushType != DrawingBrushSelector.BrushType.Eraser)
+        if (activeBrush.brushType == DrawingBrushSelector.BrushType.Tampon || activeBrush.brushType == DrawingBrushSelector.BrushType.Pattern
+                    || activeBrush.brushType == DrawingBrushSelector.BrushType.Eraser)
         {
           // Set Pattern trail renderer/spriteRend0 to instantiate
           if (activeBrush.brushType == DrawingBrushSelector.BrushType.Pattern || activeBrush.brushType == DrawingBrushSelector.BrushType.Tampon)
@@ -107,7 +107,7 @@ namespace TELSANIX
           }
           else
           {
-            // Any other brush type takes eraserWidth, but only when it has a line renderer.
+            // An eraser brush takes eraserWidth, but only when it has a line renderer.
             if (activeBrush.lineRenderer != null)
               activeBrush.lineWidth = eraserWidth;
           }
