@@ -42,6 +42,6 @@ public class UISetHeightDependingOnActivePanels : MonoBehaviour
         newHeight += heightOffset;
 
         // Width is kept as is and only the height is rewritten.
-        rect.sizeDelta = new Vector2(rect.rect.width, newHeight);
+        rect.sizeDelta = new Vector2(rect.sizeDelta.x, newHeight);
     }
 }
