@@ -241,6 +241,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASceneThatFailsToLoadGivesTheHubBack()
+        {
+            StartHub();
+            ScenesManager.Instance.FadeAndLoadScene(new UnityEngine.AddressableAssets.AssetReference(""));
+            Assert.True(Engine.RunUntil(() => !ScenesManager.Instance.IsLoadingScene && !ScenesManager.Instance.IsFading, 10f));
+            Assert.Equal(Host.HubSceneBuilder.Scene, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void TitleScreenPlayButtonGoesToTheHub()
         {
             StartHub();

@@ -211,6 +211,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APopupButtonRunsOnlyItsOwnPopupsAction()
+        {
+            StartGame();
+            UIManager.PopupTools.OpenUpdateMandatoryPanel();
+            UIManager.PopupTools.OpenProductBoughtPanel();
+            Engine.Run(1.2f);
+            UIClick.Click(Popup.imagePlusTextPanel.longButton.gameObject);
+            Assert.False(Logged("Good feedback"));
+        }
+
+        [Fact]
         public void WaitingSpinnerPulsesUntilClosedThenCallsBack()
         {
             StartGame();

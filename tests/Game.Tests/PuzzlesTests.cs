@@ -140,6 +140,7 @@ namespace Game.Tests
             var old = new PuzzleOfTheWeekContainer { data = new PuzzleElementData("old", ""), startingDate = "01-01-2018", endingDate = "07-01-2018" };
             data.puzzlesOfTheWeek = new[] { old };
             Assert.Same(old.data, data.GetPuzzleOfTheWeek(null));
+            Assert.True(new PuzzleOfTheWeekContainer { startingDate = "01-01-20", endingDate = "31-12-49" }.IsInRange());
 
             var free = new PuzzleElementData("free", "");
             data.puzzlesOfTheWeek = new PuzzleOfTheWeekContainer[0];

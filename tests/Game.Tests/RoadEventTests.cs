@@ -167,5 +167,27 @@ namespace Game.Tests
             Assert.True(Camera.main.GetComponent<FollowCameraCR>().enabled);
             Assert.Equal(Truck.startingGravity, Truck.carRigidbody2D.gravityScale);
         }
+
+        [Fact]
+        public void APropInAZoneLeavesTheTruckOutsideItAlone()
+        {
+            OpenRoad(3, 0);
+            PlaceTruck(20f);
+            Engine.Run(1f);
+            GameObject zone = new GameObject("LockZone");
+            zone.transform.position = new Vector3(200f, 0f, 0f);
+            zone.AddComponent<BoxCollider2D>().size = new Vector2(10f, 20f);
+            Build.Add<CarlTriggerBehaviour>(zone, ("changeCarValues", true), ("allowCarMovement", false), ("changeGravity", true), ("newGravity", 3f),
+                ("makeScreenPhysicsTouchFallDownInsideZone", true));
+            GameObject prop = new GameObject("Barrel");
+            prop.transform.position = zone.transform.position;
+            prop.AddComponent<BoxCollider2D>();
+            prop.AddComponent<Rigidbody2D>().isKinematic = true;
+            prop.AddComponent<Physicstouch>();
+            Engine.Run(1f);
+
+            Assert.True(Truck.carMove.allowCarMovement);
+            Assert.Equal(Truck.startingGravity, Truck.carRigidbody2D.gravityScale);
+        }
     }
 }

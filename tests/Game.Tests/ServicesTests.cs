@@ -41,6 +41,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TwoPanelsShownInOneFrameBothAppear()
+        {
+            StartGame();
+            var first = new GameObject("First").AddComponent<CanvasGroup>();
+            var second = new GameObject("Second").AddComponent<CanvasGroup>();
+            UIManager.Instance.ShowPanel(first);
+            UIManager.Instance.ShowPanel(second);
+            Engine.Run(0.5f);
+            Assert.True(first.gameObject.activeSelf);
+            Assert.True(second.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void ShowPanelWithATweenSlidesItsRootInFromBelow()
         {
             StartGame();
@@ -214,6 +227,20 @@ namespace Game.Tests
             Assert.Equal(1, secondDone);
             Assert.Equal(5f, go.transform.position.y, 2);
             Assert.Empty(Tween.TweensOfGameObject(go));
+        }
+
+        [Fact]
+        public void ReplacingOrCancellingATweenWithItsCallbackKeepsTheOtherTweensRegistered()
+        {
+            StartGame();
+            var go = new GameObject("Crab");
+            Tween.LaunchMove(go, new Vector3(5f, 0f, 0f), 1f);
+            LTDescr scale = Tween.LaunchScale(go, 2f, 1f);
+            Tween.LaunchMove(go, new Vector3(0f, 5f, 0f), 1f, () => { });
+            Assert.True(Tween.HasTweenOfType(go, TweenAction.SCALE));
+
+            Assert.True(Tween.CancelTween(go, scale.id, true));
+            Assert.True(Tween.HasTweenOfType(go, TweenAction.MOVE));
         }
 
         [Fact]

@@ -87,6 +87,23 @@ namespace Game.Tests
             Engine.Run(1.1f);
             Assert.False(sparks.activeSelf);
         }
+
+        [Fact]
+        public void ABubblePoppedWhileFadingStaysWhenItIsSpawnedAgain()
+        {
+            OpenSummerMap();
+            BubbleSpawned Fading() => Object.FindObjectsOfType<BubbleSpawned>().FirstOrDefault(b => b.gameObject.activeSelf && (bool)Engine.Get(b, "exploding") && b.transform.position.y < 5f);
+            Assert.True(Engine.RunUntil(() => Fading() != null, 15f));
+            BubbleSpawned bubble = Fading();
+            Pointer.Tap(ScreenOf(bubble.transform.position.x, bubble.transform.position.y));
+            Assert.False(bubble.gameObject.activeSelf);
+
+            var spawner = Object.FindObjectOfType<BubblesSpawner>();
+            for (int i = 0; i < 20 && !bubble.gameObject.activeSelf; i++) spawner.InstantiateBubble();
+            Assert.True(bubble.gameObject.activeSelf);
+            Engine.Run(0.8f);
+            Assert.True(bubble.gameObject.activeSelf);
+        }
     
         [Fact]
         public void SoundZonePlaysItsLoopWhileTheSubmarineIsInside()
