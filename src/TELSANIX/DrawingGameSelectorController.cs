@@ -133,6 +133,7 @@ namespace TELSANIX {
                         AddressablesManager.ReleaseAsset(drawings[d].svgAssetAddress);
                     }
                 }
+                m_lastCategoryId = string.Empty;
             }
             float delay = 0;
             if (drawingSelectorCanvas.gameObject.activeInHierarchy) {
@@ -162,7 +163,7 @@ namespace TELSANIX {
                     m_drawingsMenuBackSprites[c].DOFade(0, 0.25f).SetEase(Ease.InOutSine);
                 }
                 for (int c = 0; c < m_drawingsMenuBackSVGs.Length; c++) {
-                    m_drawingsMenuBackSVGs[c].DOFade(1, 0.25f).SetEase(Ease.InOutSine);
+                    m_drawingsMenuBackSVGs[c].DOFade(0, 0.25f).SetEase(Ease.InOutSine);
                 }
                 yield return new WaitForSeconds(0.25f);
             }
@@ -219,8 +220,8 @@ namespace TELSANIX {
                 GameManagerAppDrawing.Instance.CurrentCategory = ScriptableObjectAddressable<DrawingsDataScriptableObject>.Instance.categories[0];
             }
 
-            // m_lastCategoryId starts as the text "null", so the first visit always builds the
-            // tiles.
+            // m_lastCategoryId starts as the text "null" and is cleared when the category menu
+            // releases the drawings, so the first visit and each return build the tiles.
             if (m_lastCategoryId != GameManagerAppDrawing.Instance.CurrentCategory.id) {
                 yield return InitDrawingSelectors();
                 m_lastCategoryId = GameManagerAppDrawing.Instance.CurrentCategory.id;

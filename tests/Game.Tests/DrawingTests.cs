@@ -181,6 +181,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACategoryOpenedAgainPaintsTheChosenOutline()
+        {
+            OpenDrawingApp();
+            OpenCategory("category_animals");
+            UIClick.Click(Menu.goBackButton.gameObject);
+            Engine.Run(1.5f);
+            OpenCategory("category_animals");
+
+            UIClick.Click(DrawingTile("cat").gameObject);
+            Assert.True(Engine.RunUntil(() => Painting != null && SceneReady(PaintingScene), 10f));
+            Engine.Step(5);
+
+            Assert.NotNull(Painting.outlineSVGRenderer.vectorGraphics);
+        }
+
+        [Fact]
         public void LockedDrawingAsksForTheFullVersionButTheWeeklyOneOpens()
         {
             OpenDrawingApp();
