@@ -18,6 +18,12 @@ namespace CCPUZZLES
 
 		void Start()
 		{
+			// With no selectors assigned, all game-mode buttons in the scene are used.
+			if (gameModeSelectors == null || gameModeSelectors.Length <= 0)
+			{
+				gameModeSelectors = FindObjectsOfType<PuzzlesSelectGameModeButton>();
+			}
+
 			// The button matching the stored difficulty starts selected, so the UI reflects the
 			// current state on scene load.
 			if (Singleton<GameManagerAppPuzzles>.Instance.CurrentDifficulty == difficulty)
@@ -30,12 +36,6 @@ namespace CCPUZZLES
 			}
 
 			GetComponent<Button>().onClick.AddListener(OnButtonClicked);
-
-			// With no selectors assigned, all game-mode buttons in the scene are used.
-			if (gameModeSelectors == null || gameModeSelectors.Length <= 0)
-			{
-				gameModeSelectors = FindObjectsOfType<PuzzlesSelectGameModeButton>();
-			}
 		}
 
 		void OnButtonClicked()

@@ -216,6 +216,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GameModesShowTheStoredDifficultyWhenTheMenuFirstOpens()
+        {
+            OpenPuzzles();
+            Tap(Category("animals"));
+
+            Tap(Puzzle("cat"));
+
+            Color medium = Button<PuzzlesSelectGameDifficultyButton>(b => b.difficulty == GameDifficulty.Medium).difficultyColor;
+            Assert.All(Object.FindObjectsOfType<PuzzlesSelectGameModeButton>(), b =>
+            {
+                Assert.Equal(medium, b.frameImage.color);
+                Assert.True(b.medium.activeSelf && !b.hard.activeSelf && !b.easy.activeSelf);
+            });
+        }
+
+        [Fact]
         public void DifficultyButtonMarksItselfAndTheModeButtons()
         {
             OpenPuzzles();
