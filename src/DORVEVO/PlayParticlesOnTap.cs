@@ -52,8 +52,8 @@ namespace DORVEVO
 
         public bool OnTapOnObject(Vector3 worldPos)
         {
-            // allowSpawn only becomes true again through AllowSpawn, which is scheduled only when
-            // particlesPosAndRot is set.
+            // allowSpawn becomes true again through AllowSpawn, which is scheduled only when
+            // particlesPosAndRot is set, or at once when the tap is ignored below.
             if (!allowSpawn) return true;
             allowSpawn = false;
 
@@ -66,7 +66,11 @@ namespace DORVEVO
             }
 
             // A non-pooled system that is already playing is left alone so it does not restart.
-            if (m_particles == null || (!useFromPool && m_particles.isPlaying)) return true;
+            if (m_particles == null || (!useFromPool && m_particles.isPlaying))
+            {
+                allowSpawn = true;
+                return true;
+            }
 
             Animate();
             return true;

@@ -49,6 +49,24 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void ATapOnTheCoralWhilePuffingIsIgnoredAndLaterTapsWork()
+        {
+            OpenSummerMap();
+            var coral = Find<PlayParticlesOnTap>();
+            Pointer.Tap(ScreenOf(-12f, -6f));
+            Engine.Run(1f);
+            Pointer.Tap(ScreenOf(-12f, -6f));
+            Engine.Run(5f);
+            Assert.False(coral.particles.isPlaying);
+
+            Pointer.Tap(ScreenOf(-12f, -6f));
+            Engine.Run(0.3f);
+
+            Assert.True(coral.particles.isPlaying);
+            Assert.Equal("shake", coral.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+        }
+    
+        [Fact]
         public void TappedBubbleBurstsDropsItsShellAndRegrows()
         {
             OpenSummerMap();
