@@ -482,7 +482,7 @@ namespace CR
 
 			// The panels array order (foreuse, bulldozer, pelleteuse, grue) is independent of the
 			// on-screen slots chosen above. This method also runs again on subscription, so it
-			// must be safe to repeat.
+			// must be safe to repeat: a signpost that is pulsing keeps the size it started from.
 			panels = new PanelSelector[4];
 			panels[0] = p_foreuse;
 			panels[1] = p_bulldozer;
@@ -491,7 +491,7 @@ namespace CR
             
 			for(int i = 0; i < panels.Length; i++)
 			{
-				if(panels[i].animator != null)
+				if(panels[i].animator != null && panels[i].animator.theTween == null)
 				{
 					panels[i].animator.SetStartingScale();
 				}

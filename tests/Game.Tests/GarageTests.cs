@@ -155,6 +155,20 @@ namespace Game.Tests
             Assert.False(selector.p_pelleteuse.lockedSign.activeSelf);
         }
     
+        [Fact]
+        public void SubscribingMidPulseKeepsTheFreeSignpostsOwnSize()
+        {
+            OpenGarage();
+            var selector = Find<SecondMenuCarSelector>();
+            Assert.True(Engine.RunUntil(() => selector.p_grue.animator.transform.localScale.x < 0.9f, 2f));
+
+            StandInStore.ApproveNextPurchase();
+            JALRITO.Managers.IAPEvraLioWorld.Instance.BuySubscribeLifetime();
+            Engine.Run(1f);
+
+            Assert.Equal(Vector3.one, selector.p_grue.animator.startingScale);
+        }
+    
         SecondMenuCarSelector ChooseCrane()
         {
             var selector = Find<SecondMenuCarSelector>();
