@@ -50,6 +50,11 @@ namespace Game.Tests
         {
             OpenDrawingApp();
             OpenCategory("category_animals");
+            PaintTheCat();
+        }
+
+        static void PaintTheCat()
+        {
             UIClick.Click(DrawingTile("cat").gameObject);
             Assert.True(Engine.RunUntil(() => Painting != null && SceneReady(PaintingScene), 10f));
             Engine.Step(5);
@@ -189,9 +194,7 @@ namespace Game.Tests
             Engine.Run(1.5f);
             OpenCategory("category_animals");
 
-            UIClick.Click(DrawingTile("cat").gameObject);
-            Assert.True(Engine.RunUntil(() => Painting != null && SceneReady(PaintingScene), 10f));
-            Engine.Step(5);
+            PaintTheCat();
 
             Assert.NotNull(Painting.outlineSVGRenderer.vectorGraphics);
         }
