@@ -203,8 +203,11 @@ namespace FENROREX {
                 float minDistance = touchMinDistance;
                 SpineEnvironmentElement element = null;
                 for (int i = 0; i < spineAnimations.Length; i++) {
+                    if (spineAnimations[i] == null || !spineAnimations[i].skeleton) {
+                        continue;
+                    }
                     float distance = Vector2.Distance(touchWorldPos, spineAnimations[i].skeleton.transform.position);
-                    if (spineAnimations[i] != null && distance <= minDistance) {
+                    if (distance <= minDistance) {
                         element = spineAnimations[i];
                         minDistance = distance;
                     }
@@ -219,8 +222,11 @@ namespace FENROREX {
                 float minDistance = touchMinDistance;
                 SpriteEnvironmentElement element = null;
                 for (int i = 0; i < spriteAnimations.Length; i++) {
+                    if (spriteAnimations[i] == null || !spriteAnimations[i].spriteRend) {
+                        continue;
+                    }
                     float distance = Vector2.Distance(touchWorldPos, spriteAnimations[i].spriteRend.transform.position);
-                    if (spriteAnimations[i] != null && distance <= minDistance) {
+                    if (distance <= minDistance) {
                         element = spriteAnimations[i];
                         minDistance = distance;
                     }

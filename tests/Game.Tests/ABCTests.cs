@@ -353,6 +353,9 @@ namespace Game.Tests
             SkeletonAnimation dog = props.spineAnimations[0].skeleton;
             Transform tree = props.spriteAnimations[0].spriteRend.transform;
             Assert.Equal("idle", dog.AnimationState.GetCurrent(0).Animation.Name);
+            // Entries left unassigned in the inspector are passed over.
+            props.spineAnimations = props.spineAnimations.Append(new ABCEnvironmentPropsSettings.SpineEnvironmentElement()).ToArray();
+            props.spriteAnimations = props.spriteAnimations.Append(new ABCEnvironmentPropsSettings.SpriteEnvironmentElement()).ToArray();
 
             Pointer.Tap(Screen(new Vector3(-5f, -2f)));
             Assert.Equal("bark", dog.AnimationState.GetCurrent(0).Animation.Name);
@@ -366,6 +369,7 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.Equal(-3f, tree.position.y, 3);
             Assert.Equal("idle", dog.AnimationState.GetCurrent(0).Animation.Name);
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
