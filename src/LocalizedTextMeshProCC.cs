@@ -11,6 +11,8 @@ using Polyglot;
 public class LocalizedTextMeshProCC : MonoBehaviour,ILocalize
 {
 	private TextMeshProUGUI mTextMeshProUGUI;
+	// The text as authored, with its keys, so each localization translates the keys again.
+	private string mKeysText;
 
 	public void OnLocalize()
     {
@@ -19,9 +21,10 @@ public class LocalizedTextMeshProCC : MonoBehaviour,ILocalize
         if (!mTextMeshProUGUI)
         {
 			mTextMeshProUGUI = GetComponent<TextMeshProUGUI>();
+			mKeysText = mTextMeshProUGUI.text;
         }
 
-		mTextMeshProUGUI.SetText(process(mTextMeshProUGUI.text));
+		mTextMeshProUGUI.SetText(process(mKeysText));
     }
 
 	void Start()

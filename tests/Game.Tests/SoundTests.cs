@@ -76,6 +76,11 @@ namespace Game.Tests
             Engine.Step();
 
             Assert.Equal("Yes or No" + System.Environment.NewLine + "OK", text.text);
+
+            // A later language change translates the same keys again.
+            LocalizationImporter.ImportTextFileAtRuntime("fr", "Key\tEnglish\tFrench\nCAT-YES\tYes\tOui", LocalizationAssetFormat.TSV);
+            Localization.Instance.SelectedLanguage = Language.French;
+            Assert.Equal("Oui or No" + System.Environment.NewLine + "OK", text.text);
         }
 
         [Fact]
