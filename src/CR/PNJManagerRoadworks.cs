@@ -41,6 +41,7 @@ public class PNJManagerRoadworks : Singleton<PNJManagerRoadworks>
     /// Set to the same value as pnjIndex.
     /// </summary>
     private int pnjCacheID = -1;
+    private bool loadingPNJ;
     
     public static bool PlayingOnEventClip()
     {
@@ -70,8 +71,9 @@ public class PNJManagerRoadworks : Singleton<PNJManagerRoadworks>
     }
 
     /// <summary>
-    /// With a car already loaded, it is placed again and the callbacks run at once; otherwise it is
-    /// loaded and the callbacks run when loading ends. Callbacks are cleared after one run.
+    /// With a car already loaded, it is placed again and the callbacks run at once; while it loads,
+    /// the request waits for it; otherwise it is loaded and the callbacks run when loading ends.
+    /// Callbacks are cleared after one run.
     /// </summary>
     public static void AssignPNJ(Transform transformPos, bool withCache, float scaleMultiplier = 1f, Transform carWithRemorquePos = null, UnityAction<GameObject> onCarRecuperated = null)
     {
@@ -90,11 +92,22 @@ public class PNJManagerRoadworks : Singleton<PNJManagerRoadworks>
                     Singleton<PNJManagerRoadworks>.Instance.onCarRecuperated = null;
                 }
             }
+            else if (Singleton<PNJManagerRoadworks>.Instance.loadingPNJ)
+            {
+                Singleton<PNJManagerRoadworks>.Instance.onCarRecuperated -= onCarRecuperated;
+                Singleton<PNJManagerRoadworks>.Instance.StartCoroutine(Singleton<PNJManagerRoadworks>.Instance.AssignPNJWhenLoaded(transformPos, withCache, scaleMultiplier, carWithRemorquePos, onCarRecuperated));
+            }
             else
             {
                 Singleton<PNJManagerRoadworks>.Instance.LoadPNJCarFromAddressables(transformPos, withCache, scaleMultiplier, carWithRemorquePos);
             }
         }
+    }
+
+    private IEnumerator AssignPNJWhenLoaded(Transform transformPos, bool withCache, float scaleMultiplier, Transform carWithRemorquePos, UnityAction<GameObject> onCarRecuperated)
+    {
+        yield return new WaitWhile(() => loadingPNJ);
+        AssignPNJ(transformPos, withCache, scaleMultiplier, carWithRemorquePos, onCarRecuperated);
     }
 
     public static void SetPNJCarActive(bool active)
@@ -287,11 +300,13 @@ public class PNJManagerRoadworks : Singleton<PNJManagerRoadworks>
         this.withCache = withCache;
         this.scaleMultiplier = scaleMultiplier;
         this.carWithRemorquePos = carWithRemorquePos;
+        loadingPNJ = true;
         AddressablesManager.Instantiate<GameObject>(path, OnPNJInstantiatedFromAddressables, null);
     }
 
     private void OnPNJInstantiatedFromAddressables(IAsyncOperation<GameObject> op)
     {
+        loadingPNJ = false;
         if(op.Status == AsyncOperationStatus.Succeeded)
         {
             GameObject pnj = op.Result;

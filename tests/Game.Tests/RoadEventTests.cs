@@ -80,6 +80,30 @@ namespace Game.Tests
             Assert.Equal(PNJManagerRoadworks.Instance.transform, npc.transform.parent);
             Assert.False(GameObject.Find("EventZone").GetComponent<Collider2D>().enabled);
         }
+
+        [Fact]
+        public void ATriggerAskingWhileTheNPCTruckLoadsGetsThatOneTruckAtItsPlace()
+        {
+            OpenGarage();
+            Data.carID = 3;
+            ELLEDEX.ScenesManager.Instance.FadeAndLoadSceneAddressable(RoadScenes.Road);
+            Assert.True(Engine.RunUntil(() => PNJManagerRoadworks.Instance != null && Engine.Get(PNJManagerRoadworks.Instance, "transformPosition") != null, 20f));
+            Assert.False(PNJManagerRoadworks.PNJExists());
+
+            Transform trigger = new GameObject("Trigger").transform;
+            trigger.position = new Vector3(30f, RoadScenes.TruckY, 0f);
+            GameObject given = null;
+            PNJManagerRoadworks.AssignPNJ(trigger, true, 1f, null, car => given = car);
+            Assert.True(Engine.RunUntil(() => given != null, 2f));
+            Engine.Step(3);
+
+            Assert.True(given.activeSelf);
+            Assert.Equal(trigger, given.transform.parent);
+            Assert.Equal(30f, given.transform.position.x);
+            Assert.Single(System.Linq.Enumerable.SelectMany(UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(),
+                root => root.GetComponentsInChildren<WheelJointCarMovement>(true)), car => car.name == "Tom(Clone)");
+            Assert.Empty(Engine.Errors);
+        }
     
         [Fact]
         public void HelpArrowShowsWhenIdleAndFadesWhileTouching()
